@@ -233,7 +233,7 @@ public class GameWinUI : PopupBase
                 DOUBELED_UP(total.TextValue);
             }
 
-            DisplayButtons();
+            DisplayButtons(true);
             ActivateButtons(false);
 
         }
@@ -243,7 +243,7 @@ public class GameWinUI : PopupBase
         }
         else
         {
-            DisplayButtons();
+            DisplayButtons(true);
             ActivateButtons(false);
         }
     }
@@ -323,7 +323,7 @@ public class GameWinUI : PopupBase
     /// </summary>
     void EnableButtons()
     {
-        DisplayButtons();
+        DisplayButtons(true);
     }
     /// <summary>
     /// Hides the UI.

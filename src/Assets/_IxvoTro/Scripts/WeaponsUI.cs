@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using DG.Tweening.Plugins.Core.PathCore;
 
 public delegate void WeaponsUIEvent(string param);
 public class WeaponsUI : MonoBehaviour

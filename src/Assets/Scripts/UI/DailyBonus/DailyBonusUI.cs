@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using VoxelBusters.NativePlugins;
-using Boomlagoon.JSON;
 using System.Collections.Generic;
 using DragonBones;
 

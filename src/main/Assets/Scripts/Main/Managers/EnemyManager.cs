@@ -163,8 +163,8 @@ public class EnemyManager : MonoBehaviour
             Penguin.PenguinFreezed += OnPenguineFreez;
             HudUI.GAME_PAUSED += OnGamePausedHandler;
             PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
-            TutorialHandler.START += OnTutorialStartHandler;
-            TutorialHandler.END += OnTutorialStartHandler;
+            TutorialHandler.TUTORIAL_START += OnTutorialStartHandler;
+            TutorialHandler.TUTORIAL_END += OnTutorialStartHandler;
 			_instance = this;
 			DontDestroyOnLoad(this);
 		}
@@ -749,8 +749,8 @@ public class EnemyManager : MonoBehaviour
         Penguin.PenguinFreezed -= OnPenguineFreez;
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
-        TutorialHandler.START -= OnTutorialStartHandler;
-        TutorialHandler.END -= OnTutorialStartHandler;
+        TutorialHandler.TUTORIAL_START -= OnTutorialStartHandler;
+        TutorialHandler.TUTORIAL_END -= OnTutorialStartHandler;
     }
 }
 

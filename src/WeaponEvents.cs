@@ -1,0 +1,1 @@
+public delegate void WeaponEvents(Weapon weapon);

@@ -1,0 +1,67 @@
+// Stand-in for UnityEngine's renderers, Animator and media: Renderer, SpriteRenderer, Sprite, Material, AudioClip, AudioSource (state only, no output).
+namespace UnityEngine
+{
+    // Marker for components outside UnityEngine (e.g. DragonBones armatures) that count as renderers for OnBecameVisible.
+    public interface IVisibleRenderer { }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+        public string sortingLayerName = "Default";
+        Material instance;
+        public Material material { get { return instance ?? (instance = new Material()); } set { instance = value; } }
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(Vector3.one, transform.lossyScale)); } }
+    }
+
+    public class MeshRenderer : Renderer { }
+    public class TrailRenderer : Renderer { }
+
+    public class Animator : Behaviour
+    {
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { }
+        public void SetInteger(string name, int value) { }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text;
+    }
+
+    public class Material : Object
+    {
+        public Color color = Color.white;
+    }
+
+    public class Sprite : Object
+    {
+        public Vector2 size = Vector2.one;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+        public bool flipX, flipY;
+        public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(sprite == null ? Vector2.zero : sprite.size, transform.lossyScale)); } }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        float startedAt;
+        bool playing;
+        public AudioClip clip;
+        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f, pitch = 1f;
+        public bool isPlaying { get { return playing && (loop || clip != null && Time.unscaledTime - startedAt < clip.length); } }
+        public void Play() { playing = true; startedAt = Time.unscaledTime; }
+        public void Stop() { playing = false; }
+        public void Pause() { playing = false; }
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+    }
+}
