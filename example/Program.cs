@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -22,7 +23,8 @@ public static class Program
 		{
 			string[] a = line.Trim().Split(' ', 2);
 			if (a[0] == "quit") break;
-			if (!Run(a[0], a.Length > 1 ? a[1].Trim() : "")) Console.WriteLine("unknown command: " + line);
+			try { if (!Run(a[0], a.Length > 1 ? a[1].Trim() : "")) Console.WriteLine("unknown command: " + line); }
+			catch (Exception e) { Debug.LogException(e); }
 			Engine.Run(0.1f);
 		}
 	}
@@ -34,12 +36,12 @@ public static class Program
 		string[] p = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (cmd)
 		{
-			case "": case "#": return true;
+			case "": return true;
 			case "wait": Engine.Run(F(arg)); return true;
 			case "click": Click(arg); return true;
 			case "show": Show(arg); return true;
 			case "tap": Mouse(p, true); Mouse(p, false); return true;
-			case "down": case "move": Mouse(p, cmd != "up"); return true;
+			case "down": case "move": Mouse(p, true); return true;
 			case "up": Mouse(p, false); return true;
 		}
 		return cmd.StartsWith("#");
@@ -66,14 +68,13 @@ public static class Program
 	static void Click(string path)
 	{
 		GameObject go = Find(path);
-		Button b = go != null ? go.GetComponent<Button>() : null;
-		Toggle t = go != null ? go.GetComponent<Toggle>() : null;
-		if (b == null && t == null) Console.WriteLine("click " + path + ": not found or inactive");
-		else if (!(b != null ? b.interactable && b.enabled : t.interactable)) Console.WriteLine("click " + path + ": not interactable");
+		Selectable s = go != null ? go.GetComponent<Selectable>() : null;
+		if (s == null) Console.WriteLine("click " + path + ": not found or inactive");
+		else if (!s.IsInteractable() || !s.enabled) Console.WriteLine("click " + path + ": not interactable");
 		else
 		{
 			Console.WriteLine("click " + path);
-			if (b != null) b.onClick.Invoke(); else t.isOn = !t.isOn;
+			((IPointerClickHandler)s).OnPointerClick(null);
 		}
 	}
 

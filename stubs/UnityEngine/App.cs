@@ -10,11 +10,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception e)
         {
             var at = (e.StackTrace ?? "").Split('\n').FirstOrDefault(l => l.Trim().Length > 0)?.Trim();
@@ -37,7 +33,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; } = -1;
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); }
     }
@@ -90,10 +85,7 @@ namespace UnityEngine
     }
 
     public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8f) { } }
     [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute

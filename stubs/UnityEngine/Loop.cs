@@ -51,7 +51,7 @@ namespace UnityEngine
             foreach (var inv in invokes.ToArray())
             {
                 if (inv.frame >= Frame || Time.time + 1e-4 < inv.at || !invokes.Contains(inv)) continue;
-                if (inv.rate > 0) inv.at += inv.rate; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Send(inv.owner, inv.method);
             }
             Broadcast("LateUpdate");
@@ -59,7 +59,7 @@ namespace UnityEngine
             endPass = true;
             RunCoroutines();
             endPass = false;
-            for (KeyValuePair<Object, double> d; (d = doomed.FirstOrDefault(x => x.Value <= Time.time + 1e-4)).Key != null;)
+            for (KeyValuePair<Object, double> d; !ReferenceEquals((d = doomed.FirstOrDefault(x => x.Value <= Time.time + 1e-4)).Key, null);)
             {
                 doomed.Remove(d);
                 DestroyNow(d.Key);
@@ -102,8 +102,6 @@ namespace UnityEngine
         {
             foreach (var mb in go.GetComponents<MonoBehaviour>()) if (!mb.destroyed && go.activeInHierarchy) Send(mb, message, arg);
         }
-
-        internal static bool HasMethod(MonoBehaviour mb, string name) { return Method(mb.GetType(), name, 1) != null; }
 
         internal static void Attach(GameObject go, Component c)
         {
@@ -212,10 +210,10 @@ namespace UnityEngine
             if (e == null) return null;
             if (!mb.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = mb, name = name, routine = e };
+            var co = new Coroutine { owner = mb, name = name };
             co.stack.Push(e);
             coroutines.Add(co);
             Advance(co);
@@ -246,7 +244,6 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.wait = y; co.frame = Frame; co.waitedAtEnd = endPass;
                 if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
-                if (y is WaitForSecondsRealtime r) co.until = Time.unscaledTime + r.seconds;
                 return;
             }
             coroutines.Remove(co);
@@ -260,7 +257,6 @@ namespace UnityEngine
             if (co.wait is AsyncOperation op) return op.isDone;
             if (co.frame >= Frame) return false;
             if (co.wait is WaitForSeconds) return Time.time + 1e-4 >= co.until;
-            if (co.wait is WaitForSecondsRealtime) return Time.unscaledTime + 1e-4 >= co.until;
             return true;
         }
 
@@ -270,13 +266,9 @@ namespace UnityEngine
         }
 
         // Invoke
-        class Invocation { public MonoBehaviour owner; public string method; public double at; public float rate; public int frame; }
-        internal static void Invoke(MonoBehaviour mb, string method, float time, float rate)
-        {
-            invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time, rate = rate, frame = Frame });
-        }
-        internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.owner == mb && (method == null || i.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => i.owner == mb && (method == null || i.method == method)); }
+        class Invocation { public MonoBehaviour owner; public string method; public double at; public int frame; }
+        internal static void Invoke(MonoBehaviour mb, string method, float time) { invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time, frame = Frame }); }
+        internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.owner == mb && i.method == method); }
 
         // Instantiate
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
@@ -318,7 +310,7 @@ namespace UnityEngine
 
         static bool Serialized(FieldInfo f, bool all)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (all || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) return true;
             return f.DeclaringType.Assembly == typeof(Engine).Assembly && f.Name.EndsWith(">k__BackingField");
         }
@@ -337,8 +329,9 @@ namespace UnityEngine
 
         static object CopyValue(object v, Dictionary<object, object> map, bool force)
         {
-            if (v == null || v is string || v is Delegate || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
             object r;
+            if (v is Delegate d) return d.Target != null && map.TryGetValue(d.Target, out r) ? Delegate.CreateDelegate(d.GetType(), r, d.Method) : v;
+            if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
             if (map.TryGetValue(v, out r)) return r;
             var type = v.GetType();
             if (v is Object && !force) return v;
@@ -356,7 +349,7 @@ namespace UnityEngine
                 foreach (var x in (IList)v) { var c = CopyValue(x, map, false); if (c != Unserializable) list.Add(c); }
                 return list;
             }
-            if (!force && (type.Assembly == typeof(object).Assembly || !type.IsSerializable && !type.IsValueType)) return Unserializable;
+            if (!force && (type.Assembly == typeof(object).Assembly || !type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType)) return Unserializable;
             var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             map[v] = copy;
@@ -376,15 +369,9 @@ namespace UnityEngine
             return Engine.StartCoroutine(this, e, methodName);
         }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.name == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-        public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, 0f); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+        public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
     }
 
     public class YieldInstruction { }
@@ -392,7 +379,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal string name;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int frame;
@@ -403,11 +389,6 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
@@ -429,7 +410,6 @@ namespace UnityEngine
         public static float time { get { return (float)now; } }
         public static float unscaledTime { get { return (float)unscaledNow; } }
         public static float timeSinceLevelLoad { get { return (float)sinceLoad; } }
-        public static int frameCount { get { return Engine.Frame; } }
         internal static void Advance(float dt)
         {
             unscaledDelta = dt; delta = dt * timeScale;

@@ -21,7 +21,6 @@ namespace UnityEngine
         public override bool Equals(object o) { return o is Object x ? this == x : o == null && destroyed; }
         public override int GetHashCode() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-        public int GetInstanceID() { return id; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, true, null, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
@@ -33,7 +32,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.persistent = true;
+            if (go != null && go.transform.parent == null) go.persistent = true;
         }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
@@ -100,7 +99,6 @@ namespace UnityEngine
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
     }
 
     public class Component : Object
@@ -124,8 +122,6 @@ namespace UnityEngine
         public bool enabled { get { return isEnabled; } set { if (isEnabled == value) return; isEnabled = value; Engine.Refresh(this); } }
         public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
     }
-
-    public enum Space { World, Self }
 
     public class Transform : Component, IEnumerable
     {
@@ -168,7 +164,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) { position += relativeTo == Space.Self ? rotation * translation : translation; }
+        public void Translate(Vector3 translation) { position += rotation * translation; }
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
@@ -192,15 +188,13 @@ namespace UnityEngine
             foreach (var part in n.Split('/')) if ((t = t.children.FirstOrDefault(c => c.name == part)) == null) return null;
             return t;
         }
-        public int GetSiblingIndex() { return parentT == null ? 0 : parentT.children.IndexOf(this); }
+
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
         }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         internal virtual void CopyFrom(Transform t) { localPosition = t.localPosition; localRotation = t.localRotation; localScale = t.localScale; }
         internal Transform Become(Transform n)

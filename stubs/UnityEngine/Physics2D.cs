@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's 2D physics: bodies move by velocity, colliders are boxes/circles (no rotation), overlaps raise trigger/collision messages.
+// Stand-in for UnityEngine's 2D physics: bodies move by velocity, colliders are axis-aligned boxes, overlaps raise trigger/collision messages.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,76 +10,48 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        Vector2 force;
         public Vector2 velocity;
         public float gravityScale = 1f, mass = 1f;
         public RigidbodyType2D bodyType;
-        public bool simulated = true;
-        public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
-        public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
-        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
+        public bool isKinematic { get { return bodyType != RigidbodyType2D.Dynamic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
+        public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
-            if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
+            if (!isKinematic) velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
         }
-        public void MovePosition(Vector2 p) { position = p; }
         public void Sleep() { }
         public void WakeUp() { }
         internal void Simulate(float dt)
         {
-            if (!simulated || bodyType == RigidbodyType2D.Static) return;
-            if (bodyType == RigidbodyType2D.Dynamic) velocity += (Physics2D.gravity * gravityScale + force / mass) * dt;
-            force = Vector2.zero;
-            position += velocity * dt;
+            if (bodyType == RigidbodyType2D.Static) return;
+            if (!isKinematic) velocity += Physics2D.gravity * gravityScale * dt;
+            transform.position += (Vector3)(velocity * dt);
         }
     }
 
-    public abstract class Collider2D : Behaviour
+    // Colliders are axis-aligned boxes (offset and size scaled by the transform; rotation ignored).
+    public class Collider2D : Behaviour
     {
         public bool isTrigger;
         public Vector2 offset;
         public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
-        internal Vector2 Center { get { return transform.TransformPoint(offset); } }
-        internal Vector2 Scale { get { var s = transform.lossyScale; return new Vector2(Mathf.Abs(s.x), Mathf.Abs(s.y)); } }
-        internal virtual float Radius { get { return -1f; } }
-        public virtual Bounds bounds { get { return new Bounds(Center, Vector3.zero); } }
+        internal virtual Vector2 Size { get { return Vector2.zero; } }
+        public Bounds bounds
+        {
+            get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(s.x * Size.x), Mathf.Abs(s.y * Size.y))); }
+        }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
-        public override Bounds bounds { get { return new Bounds(Center, Vector3.Scale(size, Scale)); } }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius = 0.5f;
-        internal override float Radius { get { return radius * Mathf.Max(Scale.x, Scale.y); } }
-        public override Bounds bounds { get { return new Bounds(Center, Vector3.one * Radius * 2); } }
-    }
-
-    public class PolygonCollider2D : Collider2D
-    {
-        public Vector2[] points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-        public override Bounds bounds
-        {
-            get
-            {
-                var ps = points.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToList();
-                Vector2 min = new Vector2(ps.Min(p => p.x), ps.Min(p => p.y)), max = new Vector2(ps.Max(p => p.x), ps.Max(p => p.y));
-                return new Bounds((min + max) / 2, max - min);
-            }
-        }
+        internal override Vector2 Size { get { return size; } }
     }
 
     public class Collision2D
     {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -88,56 +60,43 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
-    }
-
-    public struct LayerMask
-    {
-        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-        public int value;
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
-        public static int NameToLayer(string layerName)
-        {
-            if (!names.Contains(layerName)) names.Add(layerName);
-            return names.IndexOf(layerName);
-        }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
-        public static int GetMask(params string[] layerNames) { return layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n)); }
     }
 
     public static class Physics { public static Vector3 gravity = new Vector3(0, -9.81f, 0); }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2), AllLayers = ~0;
+        public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector2 gravity = new Vector2(0, -9.81f);
         static readonly Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
+        static readonly int[] ignoredLayers = new int[32];
+
+        // The project's layer collision matrix, set by the host as Unity's physics settings would.
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
 
         static List<Collider2D> Colliders(int layerMask)
         {
             return Engine.Components(true).OfType<Collider2D>().Where(c => c.enabled && (layerMask & 1 << c.gameObject.layer) != 0).ToList();
         }
 
-        static bool Touch(Vector2 ca, float ra, Vector2 ha, Vector2 cb, float rb, Vector2 hb)
-        {
-            if (ra >= 0 && rb >= 0) return (ca - cb).sqrMagnitude <= (ra + rb) * (ra + rb);
-            if (ra < 0 && rb >= 0) return Touch(cb, rb, hb, ca, ra, ha);
-            if (ra >= 0) return (new Vector2(Mathf.Clamp(ca.x, cb.x - hb.x, cb.x + hb.x), Mathf.Clamp(ca.y, cb.y - hb.y, cb.y + hb.y)) - ca).sqrMagnitude <= ra * ra;
-            return Mathf.Abs(ca.x - cb.x) <= ha.x + hb.x && Mathf.Abs(ca.y - cb.y) <= ha.y + hb.y;
-        }
-
+        // Does the collider's box touch the circle (radius 0: the point) or, with radius < 0, the box of half size "half"?
         static bool Touch(Collider2D c, Vector2 center, float radius, Vector2 half)
         {
             var b = c.bounds;
-            return Touch(b.center, c.Radius, b.extents, center, radius, half);
+            if (radius < 0) return Mathf.Abs(b.center.x - center.x) <= b.extents.x + half.x && Mathf.Abs(b.center.y - center.y) <= b.extents.y + half.y;
+            var near = new Vector2(Mathf.Clamp(center.x, b.min.x, b.max.x), Mathf.Clamp(center.y, b.min.y, b.max.y));
+            return (near - center).sqrMagnitude <= radius * radius;
         }
 
         internal static void Simulate(float dt)
         {
             foreach (var rb in Engine.Components(true).OfType<Rigidbody2D>()) rb.Simulate(dt);
-            var all = Colliders(AllLayers);
+            var all = Colliders(~0);
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
@@ -145,18 +104,13 @@ namespace UnityEngine
                     Collider2D a = all[i], b = all[j];
                     if (a.id > b.id) { a = all[j]; b = all[i]; }
                     Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == rb || !Touch(a, b.bounds.center, b.Radius, b.bounds.extents)) continue;
+                    if (ra == rb || (ignoredLayers[a.gameObject.layer] & 1 << b.gameObject.layer) != 0 || !Touch(a, b.bounds.center, -1f, b.bounds.extents)) continue;
                     now.Add((a, b));
                     if (contacts.ContainsKey((a, b))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     contacts[(a, b)] = trigger;
                     if (trigger) { Send(a, "OnTriggerEnter2D", b); Send(b, "OnTriggerEnter2D", a); }
-                    else
-                    {
-                        var v = (ra != null ? ra.velocity : Vector2.zero) - (rb != null ? rb.velocity : Vector2.zero);
-                        Send(a, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a, relativeVelocity = -v });
-                        Send(b, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b, relativeVelocity = v });
-                    }
+                    else { Send(a, "OnCollisionEnter2D", new Collision2D { collider = b }); Send(b, "OnCollisionEnter2D", new Collision2D { collider = a }); }
                 }
             foreach (var pair in contacts.Keys.Where(k => !now.Contains(k)).ToList())
             {
@@ -191,17 +145,12 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
+        // Distance along the ray to the collider's box (0 when the origin is inside), -1 on a miss.
         static float Hit(Collider2D c, Vector2 o, Vector2 d)
         {
             var b = c.bounds;
             if (Touch(c, o, 0f, Vector2.zero)) return 0f;
             if (d == Vector2.zero) return -1f;
-            if (c.Radius >= 0)
-            {
-                var m = o - (Vector2)b.center;
-                float p = Vector2.Dot(m, d), q = m.sqrMagnitude - c.Radius * c.Radius, disc = p * p - q;
-                return disc < 0 || p > 0 ? -1f : -p - Mathf.Sqrt(disc);
-            }
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             for (int i = 0; i < 2; i++)
             {

@@ -11,7 +11,7 @@ namespace UnityEngine
         public string sortingLayerName = "Default";
         Material instance;
         public Material material { get { return instance ?? (instance = new Material()); } set { instance = value; } }
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(Vector3.one, transform.lossyScale)); } }
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -33,17 +33,12 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Sprite : Object
-    {
-        public Vector2 size = Vector2.one;
-    }
+    public class Sprite : Object { }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
-        public override Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(sprite == null ? Vector2.zero : sprite.size, transform.lossyScale)); } }
     }
 
     public class AudioClip : Object
@@ -56,12 +51,10 @@ namespace UnityEngine
         float startedAt;
         bool playing;
         public AudioClip clip;
-        public bool loop, mute, playOnAwake = true;
-        public float volume = 1f, pitch = 1f;
+        public bool loop;
+        public float volume = 1f;
         public bool isPlaying { get { return playing && (loop || clip != null && Time.unscaledTime - startedAt < clip.length); } }
         public void Play() { playing = true; startedAt = Time.unscaledTime; }
         public void Stop() { playing = false; }
-        public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 }

@@ -33,6 +33,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [System.Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
@@ -46,6 +47,7 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler
     {
+        [System.Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();

@@ -582,7 +582,7 @@ public class MainChar : MonoBehaviour
             {
                 case "Shotgun":
                 case "Kamikaze Bee":
-                case "Molotov":
+                case "Moltov":
                     multikillData.Add(weapon, Position);
                     break;
             }

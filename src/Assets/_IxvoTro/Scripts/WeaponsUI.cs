@@ -610,7 +610,7 @@ public class WeaponsUI : MonoBehaviour
                 }
             }else if(currentDrag != null)
             {
-                PerformAction(currentDrag.name, currentDrag.position);
+                PerformAction(currentDrag.name, Input.mousePosition);
             }
             
             if(currentDrag != null)

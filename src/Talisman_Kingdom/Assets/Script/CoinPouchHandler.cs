@@ -140,9 +140,9 @@ public class CoinPouchHandler : MonoBehaviour
 
         var displayMessage = MessagePool.Instance.GetPooledObject();
         displayMessage.transform.position = transform.position;
-        coinAmnt = (RootUI.cleared) ? coinAmnt / GameData.Instance.ReplayCoinsDevider : coinAmnt;
         if (CoinChanged != null)
             CoinChanged(coinAmnt);
+        coinAmnt = (RootUI.cleared) ? coinAmnt / GameData.Instance.ReplayCoinsDevider : coinAmnt;
         string message = "" + coinAmnt;
         displayMessage.Tween(message);
 

@@ -94,7 +94,7 @@ public class BonusDaysData
         get
         {
             DateTime next;
-            return TryDate(Row["next_notification"], out next) ? next : DateTime.Now;
+            return TryDate(Row["next_notification"], out next) ? next : DateTime.MinValue;
         }
     }
 

@@ -1,0 +1,52 @@
+// The scenes the game loads, one builder each, registered with the SceneManager stand-in.
+using DragonBones;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		SceneManager.RegisterScene("preloader", () => Add<Preloader>(Scene("Preloader"), "makeInIndia", new Sprite { name = "makeInIndia" }));
+		SceneManager.RegisterScene("splash", () =>
+		{
+			Transform canvas = Scene("Canvas");
+			Add<Splash>(canvas, "sceneToLoad", "game", "loadingText", Add<Text>(Inspector.Make("Loading", canvas)), "debugText", Add<Text>(Inspector.Make("Debug", canvas)));
+		});
+		SceneManager.RegisterScene("game", () => { RoundScene.Build(); MenuScene.Build(); RoundScene.Link(); });
+		SceneManager.RegisterScene("story", BuildStory);
+	}
+
+	static T Add<T>(Object at, params object[] fields) where T : Component
+	{
+		return Inspector.Add<T>(at is Component c ? c.gameObject : (GameObject)at, fields);
+	}
+
+	// A scene's camera and its one root object.
+	static Transform Scene(string root)
+	{
+		GameObject cam = Inspector.Make("Main Camera");
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(0, 0, -10);
+		cam.AddComponent<Camera>();
+		return Inspector.Make(root).transform;
+	}
+
+	// The chapter after the world-one tutorial; at its end the tutorial is done and the game goes on.
+	static void BuildStory()
+	{
+		Transform t = Scene("Story");
+		Add<UnityArmatureComponent>(Inspector.Make("Armature", t));
+		Story story = Add<Story>(t, "animationStates", new[] { "chapter_1" }, "animationStatesAudio", new AudioClip[1]);
+		StoryEvent end = null;
+		end = () =>
+		{
+			Story.CHAPTER_END -= end;
+			GameData.Instance.IsWorldOneTutorialCompleted = true;
+			SceneManager.LoadScene("game");
+		};
+		Story.CHAPTER_END += end;
+		story.Activate(true);
+	}
+}

@@ -1,0 +1,80 @@
+// Test helper: starts the game as the example does (same scene builders), in a fresh save folder or an existing one.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Harness
+{
+	// The game's statics as a new process has them: restored at each start, as a restart of the app would.
+	static readonly List<KeyValuePair<FieldInfo, object>> statics = typeof(GameData).Assembly.GetTypes()
+		.Where(t => !t.IsGenericTypeDefinition)
+		.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+		.Where(f => !f.IsLiteral && !f.IsInitOnly)
+		.Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+
+	public static StringWriter Log = new StringWriter();
+
+	public static string NewFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "farmguns-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		return folder;
+	}
+
+	// Boots preloader -> splash -> game and runs until RootUI has initialised; returns the save folder.
+	public static string Start(string folder = null)
+	{
+		foreach (var s in statics) s.Key.SetValue(null, s.Value);
+		Engine.Reset();
+		Application.persistentDataPath = folder = folder ?? NewFolder();
+		Log = new StringWriter();
+		Console.SetOut(Log);
+		Scenes.Register();
+		SceneManager.LoadScene("preloader");
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "game" && (Find("Canvas/MainMenu") != null || Find("Canvas/LevelSelection") != null), 30), "boot did not reach the game scene:\n" + Log);
+		return folder;
+	}
+
+	public static void Run(float seconds) { Engine.Run(seconds); }
+
+	public static bool RunUntil(Func<bool> condition, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 1f / 30)
+		{
+			if (condition()) return true;
+			Engine.Step();
+		}
+		return condition();
+	}
+
+	public static GameObject Find(string path) { return Program.Find(path); }
+
+	public static void Click(string path)
+	{
+		GameObject go = Find(path);
+		Assert.True(go != null, path + " is not found or inactive");
+		Selectable s = go.GetComponent<Selectable>();
+		Assert.True(s != null && s.IsInteractable(), path + " is not clickable");
+		((IPointerClickHandler)s).OnPointerClick(null);
+		Engine.Run(0.1f);
+	}
+
+	public static void Tap(float x, float y)
+	{
+		Input.SetMouse(new Vector3(x, y, 0), true);
+		Engine.Step();
+		Input.SetMouse(new Vector3(x, y, 0), false);
+		Engine.Step();
+	}
+
+	public static string Text(string path) { return Find(path).GetComponent<Text>().text; }
+}
