@@ -13,6 +13,16 @@ public static class RoundScene
 	static readonly (string name, Type type)[] Secondary = { ("Penguin", typeof(Penguin)), ("Elephant", typeof(Elephant)), ("Drum", typeof(Drum)), ("Kamikaze Bee", typeof(KamikazeBee)), ("Moltov", typeof(Molotov)) };
 	static readonly string[] Npcs = { "Chicken", "Pig" };
 
+	// Project settings, layers: 8 enemies (EnemyCharacter puts a tapped one on 0 for a moment: only then the farmer's and the Pig's shots hit it),
+	// the shots, NPCs and give-aways (not stopped by shots), enemy shots (hit the farmer and NPCs only), the farmer.
+	const int EnemyLayer = 8, ShotLayer = 9, NpcLayer = 10, GiveAwayLayer = 11, EnemyShotLayer = 12, PlayerLayer = 13;
+
+	static void LayerCollisionMatrix()
+	{
+		foreach (int l in new[] { EnemyLayer, ShotLayer, NpcLayer, GiveAwayLayer, EnemyShotLayer }) Physics2D.IgnoreLayerCollision(ShotLayer, l);
+		foreach (int l in new[] { 0, EnemyLayer, GiveAwayLayer, EnemyShotLayer }) Physics2D.IgnoreLayerCollision(EnemyShotLayer, l);
+	}
+
 	static T Add<T>(GameObject go, params object[] fields) where T : Component { return Inspector.Add<T>(go, fields); }
 
 	static Component Add(GameObject go, Type type, params object[] fields)
@@ -53,6 +63,8 @@ public static class RoundScene
 	{
 		GameObject go = Thing(parent, name, tag, 1f, 1.5f, true, true);
 		go.SetActive(false);
+		go.layer = tag == "enemy" ? EnemyLayer : NpcLayer;
+		if (tag == "enemy") go.transform.position = new Vector3(11, 0); // off screen at the right: where the bosses, which keep the pool's x, come in
 		Inspector.Make("Base", go.transform).transform.localPosition = new Vector3(0, 1.2f);
 		foreach (string p in new[] { "Base", "Base/Scaler/UI" }) Add<SpriteRenderer>(Inspector.Make(p, go.transform));
 		return Add(go, type, new object[] { "_armatureComponent", go.GetComponent<UnityArmatureComponent>() }.Concat(fields).ToArray());
@@ -85,6 +97,7 @@ public static class RoundScene
 
 	public static void Build()
 	{
+		LayerCollisionMatrix();
 		GameObject camera = Inspector.Make("Main Camera");
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0, 0, -10);
@@ -108,11 +121,12 @@ public static class RoundScene
 		Component smoke = Add(Anim(fx, "Smoke"), typeof(ArmatureComponentRemoveScript)), blastFx = Add(Anim(fx, "Blast"), typeof(ArmatureComponentRemoveScript));
 		EnemyBullet enemyBullet = Add<EnemyBullet>(Thing(fx, "EnemyBullet", "Untagged", 0.3f, 0.3f));
 		Add<Rigidbody2D>(enemyBullet.gameObject, "gravityScale", 0f);
+		enemyBullet.gameObject.layer = EnemyShotLayer;
 		var pool = new (string name, Type type, Func<Component, object[]> fields)[]
 		{
 			("Walker", typeof(EnemyCharacter), null), ("Minion", typeof(MinionCharacter), null), ("HarrySmall", typeof(HarrySmall), null),
 			("Gunner", typeof(Gunner), e => new object[] { "Bullet", shot }), ("FlyChar", typeof(FlyChar), e => new object[] { "Bullet", shot }),
-			("LarvaRider", typeof(LarvaRiderCharacter), e => new object[] { "BlastAnimation", blastFx, "blastState", "Blast" }),
+			("LarvaRider", typeof(LarvaRiderCharacter), e => new object[] { "BlastAnimation", blastFx, "blastState", "Blast", "walkState", "LarvaRider_Walk", "attackState", "LarvaRider_Attack" }),
 			("FlyBomb", typeof(FlyBombCharacter), e => new object[] { "blast", blastFx }),
 			("FloatingBoss", typeof(FloatingBoss), e => new object[] { "floatState", "FloatingBoss_Float", "AppeareState", "FloatingBoss_Appear" }),
 			("Boxi", typeof(BoxiCharacter), null), ("DrillerCar", typeof(DrillerCarCharacter), null),
@@ -130,6 +144,7 @@ public static class RoundScene
 		Transform nm = Inspector.Make("NPCManager").transform;
 		Add<NPCManager>(nm.gameObject, "npcHolder", Inspector.Make("npcHolder").transform);
 		Bullet meat = (Bullet)Shot(Inspector.Make("prefabs", nm, false).transform, "Bullet", typeof(Bullet), 2f, 0f);
+		meat.gameObject.layer = ShotLayer;
 		foreach (string npc in Npcs)
 		{
 			Component c = Character(nm, npc, npc == "Pig" ? typeof(Pig) : typeof(NPCCharacter), "NPC");
@@ -139,8 +154,9 @@ public static class RoundScene
 		// Prefabs of the round: bullets, secondary weapons, weapon icons, give-aways, coin pouch, effects.
 		Transform prefabs = Inspector.Make("RoundPrefabs", null, false).transform;
 		Blast blast = (Blast)Shot(prefabs, "Blast", typeof(Blast), 1f, 0f);
-		Bullet bullet = (Bullet)Shot(prefabs, "Bullet", typeof(Bullet), 2f, 0f), sniper = (Bullet)Shot(prefabs, "SniperBullet", typeof(Bullet), 2f, 0f);
+		Bullet bullet = (Bullet)Shot(prefabs, "Bullet", typeof(Bullet), 1f, 0f), sniper = (Bullet)Shot(prefabs, "SniperBullet", typeof(Bullet), 2f, 0f);
 		Projectile grenade = (Projectile)Shot(prefabs, "Grenade", typeof(Projectile), 1f, 1f, "blast", blast);
+		foreach (Component c in new Component[] { bullet, sniper, grenade }) c.gameObject.layer = ShotLayer;
 		GameObject[] secondaries = Secondary.Select(w => Shot(prefabs, "Weapons/" + w.name, w.type, 1f, 0f, w.type == typeof(Penguin) ? new object[0] : new object[] { "blast", blast }).gameObject).ToArray();
 		List<Transform> icons = Primary.Concat(Secondary.Select(w => w.name)).Select(w =>
 		{
@@ -155,6 +171,7 @@ public static class RoundScene
 		GiveAwayWeaponHolder holder = Add<GiveAwayWeaponHolder>(Thing(prefabs, "GiveAwayHolder", "giveaway", 1.2f, 1.2f));
 		GameObject pouch = Thing(prefabs, "CoinPouch", "CoinPouch", 1f, 1f, armature: true);
 		CoinPouchHandler coinPouch = Add<CoinPouchHandler>(pouch, "coll", pouch.GetComponent<Collider2D>());
+		holder.gameObject.layer = pouch.layer = GiveAwayLayer;
 		GameObject hit = Add<SpriteRenderer>(Inspector.Make("Hit", prefabs)).gameObject;
 		GameObject multikill = Add<MultikillReleaseScript>(Anim(prefabs, "Multikill")).gameObject;
 		CallBackScript message = Add<CallBackScript>(Inspector.Make("Message", prefabs));
@@ -163,6 +180,7 @@ public static class RoundScene
 		// The farmer (a new copy each round, under the field), at the left facing right.
 		GameObject farmer = Thing(prefabs, "MainChar", "Player", 1.5f, 2.5f, true, true);
 		farmer.transform.localPosition = new Vector3(-6, -1);
+		farmer.layer = PlayerLayer;
 		MainChar mainChar = Add<MainChar>(farmer, "BulletRef", bullet, "sniperBulletRef", sniper, "BulletProjectileRef", grenade);
 		Inspector.Set(mainChar, "hand", Hand(mainChar, "hand", 1.2f, 0.5f));
 

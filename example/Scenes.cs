@@ -33,20 +33,10 @@ public static class Scenes
 		return Inspector.Make(root).transform;
 	}
 
-	// The chapter after the world-one tutorial; at its end the tutorial is done and the game goes on.
+	// The chapter after the world-one tutorial: Story plays it and, at its end, goes on to the game.
 	static void BuildStory()
 	{
 		Transform t = Scene("Story");
-		Add<UnityArmatureComponent>(Inspector.Make("Armature", t));
-		Story story = Add<Story>(t, "animationStates", new[] { "chapter_1" }, "animationStatesAudio", new AudioClip[1]);
-		StoryEvent end = null;
-		end = () =>
-		{
-			Story.CHAPTER_END -= end;
-			GameData.Instance.IsWorldOneTutorialCompleted = true;
-			SceneManager.LoadScene("game");
-		};
-		Story.CHAPTER_END += end;
-		story.Activate(true);
+		Add<Story>(t, "_armatureComponent", Add<UnityArmatureComponent>(Inspector.Make("Armature", t)), "animationStates", new[] { "chapter_1" }, "animationStatesAudio", new AudioClip[1]);
 	}
 }

@@ -33,14 +33,16 @@ public static class Harness
 	// Boots preloader -> splash -> game and runs until RootUI has initialised; returns the save folder.
 	public static string Start(string folder = null)
 	{
-		foreach (var s in statics) s.Key.SetValue(null, s.Value);
 		Engine.Reset();
+		foreach (var s in statics) s.Key.SetValue(null, s.Value);
 		Application.persistentDataPath = folder = folder ?? NewFolder();
 		Log = new StringWriter();
 		Console.SetOut(Log);
 		Scenes.Register();
 		SceneManager.LoadScene("preloader");
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "game" && (Find("Canvas/MainMenu") != null || Find("Canvas/LevelSelection") != null), 30), "boot did not reach the game scene:\n" + Log);
+		Assert.True(RunUntil(() => Log.ToString().Contains("Analytics: GameScreen"), 10));
+		Run(1.5f);
 		return folder;
 	}
 

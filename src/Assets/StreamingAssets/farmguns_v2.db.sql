@@ -50,7 +50,7 @@ INSERT INTO Enemy VALUES
   (9, 'Boxi', 35, 'False', 1.2, 1.5, 6, -4, 'False', 18, 2),
   (11, 'DrillerCar', 40, 'False', 1.5, 1.5, 8, -4, 'False', 20, 2),
   (12, 'ShieldedDrillerCar', 40, 'False', 1.2, 1.5, 8, -4, 'False', 10, 2),
-  (13, 'OctopusBoss', 300, 'False', 0.8, 2, 15, 3, 'True', 150, 5),
+  (13, 'OctopusBoss', 300, 'False', 0.8, 2, 3, 3, 'True', 150, 5),
   (14, 'RopeShooter', 30, 'False', 1.2, 2, 5, 3, 'True', 18, 2);
 
 -- data: elements one a second, comma separated; parts of an element spawn together, joined by '_'.

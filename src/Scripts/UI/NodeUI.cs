@@ -128,12 +128,9 @@ public class NodeUI : MonoBehaviour
         starPlate.gameObject.SetActive(!this.node.Locked);
         button.interactable = !node.Locked;
 
-        if(!node.Locked && node.Cleared)
-        {  
-            for(int i = 0 ; i< this.node.StarRating ; i++)
-            {
-                this.starIcon[i].GetChild(0).gameObject.SetActive(true);
-            }
+        for(int i = 0 ; i< this.starIcon.Length ; i++)
+        {
+            this.starIcon[i].GetChild(0).gameObject.SetActive(!node.Locked && node.Cleared && i < this.node.StarRating);
         }
     }
 

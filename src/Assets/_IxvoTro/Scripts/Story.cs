@@ -17,6 +17,11 @@ public class Story : MonoBehaviour
 
     public static event StoryEvent CHAPTER_END;
 
+    void Start()
+    {
+        Activate(true);
+    }
+
     public void Activate(bool active=false)
     {
         if(active)
@@ -70,6 +75,8 @@ public class Story : MonoBehaviour
                         }
 
                         RemoveEvents();
+                        GameData.Instance.IsWorldOneTutorialCompleted = true;
+                        UnityEngine.SceneManagement.SceneManager.LoadScene("game");
                     }
                 }
                 break;                        

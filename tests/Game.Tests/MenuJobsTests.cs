@@ -1,0 +1,340 @@
+// Jobs 2-8 and 28 (database upgrade, level map, settings, daily bonus, timed gift, share, story, world-one tutorial)
+// played through the scenes the example builds, then the rules they rest on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuJobsTests
+{
+	const string Map = "Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/";
+	const string Play = "Canvas/MainMenu/Play";
+
+	static SqliteDatabase Db { get { return new SqliteDatabase(GameData.DATABASE_NAME); } }
+	static string Value(string sql, SqliteDatabase db = null) { return Convert.ToString((db ?? Db).ExecuteQuery(sql).Rows[0].Values.First()); }
+	static int Penguins(SqliteDatabase db = null) { return int.Parse(Value("SELECT counts FROM Weapons WHERE name = 'Penguin'", db)); }
+
+	static bool Clickable(string path)
+	{
+		Selectable s = Harness.Find(path)?.GetComponent<Selectable>();
+		return s != null && s.IsInteractable();
+	}
+
+	static void ClickWhenReady(string path)
+	{
+		Assert.True(Harness.RunUntil(() => Clickable(path), 10), path + " never became clickable\n" + Harness.Log);
+		Harness.Click(path);
+	}
+
+	// A save past the world-one tutorial (main database from its template plus the given SQL), booted to the main menu.
+	static string Save(string sql)
+	{
+		Application.persistentDataPath = Harness.NewFolder();
+		Db.ExecuteNonQuery("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True';" + sql);
+		return Harness.Start(Application.persistentDataPath);
+	}
+
+	static string Unlocked(int level) { return "UPDATE Node SET locked = 'False' WHERE id <= " + level + ";"; }
+
+	static void ShowMap()
+	{
+		ClickWhenReady(Play);
+		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/LevelSelection") != null, 5), Harness.Log.ToString());
+		Harness.Run(1); // the popups it hid finish closing
+	}
+
+	// An old save (GameData.OLD_DATABASE_NAMES[0]) and no new one: the template with progress in every table the upgrade copies.
+	static string OldSave(out string oldFile)
+	{
+		string folder = Application.persistentDataPath = Harness.NewFolder();
+		new SqliteDatabase(GameData.OLD_DATABASE_NAMES[0]).ExecuteNonQuery(File.ReadAllText(Path.Combine(Application.streamingAssetsPath, GameData.DATABASE_NAME + ".sql")) + @"
+UPDATE GameSettings SET coins = 12345, potions = 7, is_sound_on = 'False', code_shared = 'True', is_world_one_tutorial_completed = 'True';
+UPDATE Player SET total_health = 120, current_weapon = 'Mp5', primary_weapon_2 = 'Mp5', secondary_weapon_2 = NULL;
+UPDATE BonusData SET last_login = '2020-01-01', consecutive_days = 4, next_notification = '2020-01-01T00:00:00', notification_seconds = 99;
+UPDATE Weapons SET currentLevel = 3, counts = 77 WHERE id = 3;
+UPDATE Weapons SET extra = replace(extra, '""current_level"":""0""', '""current_level"":""2""') WHERE id = 1;
+INSERT INTO Unlocked_Weapon VALUES (3, 'Mp5');
+UPDATE Npc SET level = 2, unlocked = 'True', equipped = 'True' WHERE id = 51;
+UPDATE Tutorial SET completed = 'True' WHERE step = 7;
+UPDATE Node SET locked = 'False', cleared = 'True', starRating = 3, playCount = 2 WHERE id <= 4;
+UPDATE Node SET locked = 'False' WHERE id = 5;");
+		oldFile = Path.Combine(folder, GameData.OLD_DATABASE_NAMES[0]);
+		return folder;
+	}
+
+	[Fact]
+	public void Job2_UpgradeCarriesTheOldSaveAndDeletesTheOldFile()
+	{
+		string oldFile;
+		string folder = OldSave(out oldFile);
+		Harness.Start(folder);
+		Assert.False(File.Exists(oldFile));
+		Assert.Equal(12345, GameData.Instance.Coins);
+		Assert.False(GameData.Instance.IsSoundOn);
+		ShowMap();
+		Assert.True(Clickable(Map + "Node_5"));
+		Assert.False(Clickable(Map + "Node_6"));
+		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void Job3_LevelMapShowsTheWorldsNodesAndStartsUnlockedOnes()
+	{
+		Save(Unlocked(17) + "UPDATE Node SET cleared = 'True', starRating = 2 WHERE id <= 16;");
+		ShowMap();
+		Assert.Equal("17", Harness.Text(Map + "Node_1/Level"));
+		Assert.False(Clickable(Map + "Node_2"));
+		Assert.False(Clickable("Canvas/LevelSelection/Worlds/World_3"));
+		Func<int, string> stars = n => string.Concat(Enumerable.Range(1, 3).Select(s => Harness.Find(Map + "Node_" + n + "/Stars/Star" + s + "/Fill") != null ? "*" : "."));
+		Assert.Equal("...", stars(1));
+
+		Harness.Click("Canvas/LevelSelection/Worlds/World_1");
+		Assert.Equal("1", Harness.Text(Map + "Node_1/Level"));
+		Assert.Equal("**.", stars(1));
+		Assert.NotNull(Harness.Find(Map + "Node_4/Briefcase"));
+		Assert.Equal("8", Harness.Text(Map + "Node_8/Left/Level"));
+		Harness.Click("Canvas/LevelSelection/Worlds/World_2");
+		Assert.Equal("...", stars(1));
+
+		Harness.Find(Map + "Node_2").GetComponent<Button>().onClick.Invoke(); // node 18 is locked: nothing starts
+		Harness.Run(0.5f);
+		Assert.DoesNotContain("starting round", Harness.Log.ToString());
+		Harness.Click("Canvas/LevelSelection/Worlds/World_1");
+		Harness.Click(Map + "Node_5");
+		Assert.Contains("starting round of level 5", Harness.Log.ToString());
+		Assert.Equal(5, RootUI.selectedLevel);
+		Assert.NotNull(Harness.Find("Game/Field/WeaponsUI"));
+		Assert.Null(Harness.Find("Canvas/LevelSelection"));
+	}
+
+	[Fact]
+	public void Job4_SettingsTogglesPersistAndTheSoundManagersObeyThem()
+	{
+		string folder = Save("");
+		ClickWhenReady(Play); // user level 1: node 1 starts right away
+		Assert.True(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+		ClickWhenReady("HudUI/HudPanel/Pause");
+		ClickWhenReady("Canvas/PauseUI/Settings");
+		foreach (string toggle in new[] { "Music", "Sound", "Vibrate" }) ClickWhenReady("Canvas/GameSettingsUI/" + toggle);
+		Assert.False(GameData.Instance.IsSoundOn || GameData.Instance.IsSfxOn || GameData.Instance.IsVibrationOn);
+		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+		ClickWhenReady("Canvas/GameSettingsUI/Close");
+
+		Harness.Start(folder);
+		Assert.False(GameData.Instance.IsSoundOn || GameData.Instance.IsSfxOn || GameData.Instance.IsVibrationOn);
+		ClickWhenReady(Play);
+		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+		Assert.False(Harness.Find("SFXManager").GetComponent<AudioSource>().isPlaying);
+		ClickWhenReady("HudUI/HudPanel/Pause");
+		ClickWhenReady("Canvas/PauseUI/Settings");
+		Assert.False(Harness.Find("Canvas/GameSettingsUI/Music").GetComponent<Toggle>().isOn);
+		ClickWhenReady("Canvas/GameSettingsUI/Music");
+		Assert.True(GameData.Instance.IsSoundOn);
+		Assert.True(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void Job5_DailyBonusClaimGrantsTheDaysRewards()
+	{
+		Save(Unlocked(4) + "UPDATE BonusData SET last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "', consecutive_days = 2;");
+		int penguins = Penguins();
+		ShowMap();
+		Assert.Equal("Day 3", Harness.Text("Canvas/DailyBonusUI/Panel/Day"));
+		ClickWhenReady("Canvas/DailyBonusUI/Claim");
+		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/DailyBonusUI") == null, 8));
+		Assert.Equal(2000 + 1500, GameData.Instance.Coins);
+		Assert.Equal(3 + 3, GameData.Instance.Potions);
+		Assert.Equal(penguins + 2, Penguins());
+	}
+
+	[Fact]
+	public void Job6_TimedGiftOpensGrantsTheCoinCardAndRearms()
+	{
+		Save(Unlocked(4));
+		ShowMap();
+		Harness.Click("Canvas/LevelSelection/Shop");
+		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer")?.GetComponent<Text>().text == "Open", 5), Harness.Log.ToString());
+		Func<int> notifications = () => Harness.Log.ToString().Split("your rewards are ready").Length;
+		int scheduled = notifications();
+		ClickWhenReady("Canvas/ShopUI/Equipment/BrifcaseHolder");
+		Assert.Null(Harness.Find("Canvas/NotificationGift/Card2"));
+		ClickWhenReady("Canvas/NotificationGift/Card1");
+		Assert.Equal(2300, GameData.Instance.Coins);
+		Assert.Null(Harness.Find("Canvas/NotificationGift/Card2")); // no ads, no ad card
+		Harness.Run(2.5f);
+		Assert.Null(Harness.Find("Canvas/NotificationGift"));
+		Assert.StartsWith("02:59:", Harness.Text("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer"));
+		Assert.False(Clickable("Canvas/ShopUI/Equipment/BrifcaseHolder"));
+		Assert.Equal(scheduled + 1, notifications());
+		Assert.InRange(BonusDaysData.Instance.NextNotificationTime, DateTime.Now.AddHours(2.9), DateTime.Now.AddHours(3));
+	}
+
+	[Fact]
+	public void Job7_ShareGrantsCoinsOnce()
+	{
+		Save(Unlocked(4));
+		ShowMap();
+		Harness.Click("Canvas/LevelSelection/Share/WhatsApp");
+		Assert.Equal(5000, GameData.Instance.Coins);
+		Assert.True(GameData.Instance.CodeShared);
+		Assert.Null(Harness.Find("Canvas/LevelSelection/Share"));
+	}
+
+	[Fact]
+	public void Job8_StoryPlaysItsChapterMarksTheTutorialDoneAndTheNextStartPlaysLevelOne()
+	{
+		string folder = Harness.Start();
+		SceneManager.LoadScene("story"); // as MainChar does after the tutorial's flashback
+		Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == "story", 1));
+		Assert.False(GameData.Instance.IsWorldOneTutorialCompleted);
+		Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == "game" && Clickable(Play), 15), Harness.Log.ToString());
+		Assert.Equal("True", Value("SELECT is_world_one_tutorial_completed FROM GameSettings"));
+
+		Harness.Start(folder);
+		ClickWhenReady(Play);
+		Assert.DoesNotContain("tutorial world", Harness.Log.ToString());
+		Assert.Contains("starting round of level 1", Harness.Log.ToString());
+		Harness.Run(0.5f);
+		Assert.Equal("Level 1", NodesManager.Instance.GetNodeById(1).Title); // the main database, not the tutorial's
+		Assert.Equal("2000", Harness.Text("HudUI/HudPanel/Coins"));
+	}
+
+	static void TapAt(Vector3 world) { Harness.Tap((world.x + 8.89f) * 72, (world.y + 5) * 72); }
+
+	[Fact]
+	public void Job28_FirstStartPlaysTheTutorialLevelIntoTheFlashbackAndTheStory()
+	{
+		Harness.Start();
+		ClickWhenReady(Play);
+		Assert.Contains("time to show tutorial world", Harness.Log.ToString());
+		SqliteDatabase tutorial = new SqliteDatabase(GameData.TUTORIAL_DATABASE_NAME);
+		Func<int, bool> done = id => Value("SELECT completed FROM Tutorial WHERE id = " + id, tutorial) == "True";
+		Func<int, bool> overlay = id => Harness.Find("TutorialHandler/Tutorial_" + id) != null;
+		bool[] shown = new bool[7];
+		bool dragged = false, flashBack = false, chicken = false;
+		var loaded = new List<string>();
+		SceneManager.sceneLoaded += (scene, mode) => loaded.Add(scene.name);
+		for (float t = 0; t < 90 && loaded.Count == 0; t += 0.5f)
+		{
+			foreach (int id in new[] { 1, 2, 5, 6 }) shown[id] |= overlay(id);
+			flashBack |= Harness.Find("Canvas/FlashBack").GetComponent<CanvasGroup>().alpha > 0.9f;
+			chicken |= UnityEngine.Object.FindObjectsOfType<NPCCharacter>().Any(n => n.name.StartsWith("Chicken"));
+			GiveAwayWeaponHolder gift = UnityEngine.Object.FindObjectOfType<GiveAwayWeaponHolder>();
+			CoinPouchHandler pouch = UnityEngine.Object.FindObjectOfType<CoinPouchHandler>();
+			EnemyCharacter enemy = UnityEngine.Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.position.x < 8).OrderBy(e => e.transform.position.x).FirstOrDefault();
+			if (gift != null && overlay(5)) TapAt(gift.transform.position);
+			else if (pouch != null && overlay(6)) TapAt(pouch.transform.position);
+			else if (overlay(2) && !dragged)
+			{
+				dragged = true;
+				int penguins = Penguins(tutorial);
+				foreach (var (x, y, down) in new[] { (400, 50, true), (700, 300, true), (700, 300, false) })
+				{
+					Input.SetMouse(new Vector3(x, y, 0), down);
+					Harness.Run(0.1f);
+				}
+				Assert.Equal(penguins - 1, Penguins(tutorial));
+			}
+			else if (enemy != null && !done(6)) TapAt(enemy.transform.position); // then the farmer lets them come
+			Harness.Run(0.5f);
+		}
+		Assert.Equal(new[] { "story" }, loaded);
+		Assert.True(shown[1] && shown[2] && shown[5] && shown[6] && done(1) && done(5) && done(6));
+		Assert.NotEmpty(GameData.Instance.worldOneTutorialSteps); // MainChar.TutotialCountDown deployed secondaries as the farmer got hurt
+		Assert.True(chicken);
+		Assert.True(flashBack);
+	}
+
+	// Rules
+
+	[Fact]
+	public void UpgradeCopiesEachColumnItReads()
+	{
+		string oldFile;
+		string folder = OldSave(out oldFile);
+		SqliteDatabase old = new SqliteDatabase(GameData.OLD_DATABASE_NAMES[0]);
+		var before = new[] { "GameSettings", "Player", "BonusData", "Weapons", "Unlocked_Weapon", "Npc", "Tutorial", "Node" }.ToDictionary(t => t, t => old.ExecuteQuery("SELECT * FROM " + t));
+		Harness.Start(folder);
+		Func<string, string, string, string> now = (table, column, where) => Value("SELECT " + column + " FROM " + table + " WHERE " + where);
+
+		foreach (string column in before["GameSettings"].Columns) Assert.Equal(Convert.ToString(before["GameSettings"].Rows[0][column]), now("GameSettings", column, "1"));
+		foreach (string column in before["Player"].Columns.Skip(3)) Assert.Equal(Convert.ToString(before["Player"].Rows[0][column]), now("Player", column, "1"));
+		foreach (string column in before["BonusData"].Columns.Take(3)) Assert.Equal(Convert.ToString(before["BonusData"].Rows[0][column]), now("BonusData", column, "1"));
+		Assert.Equal("10800", now("BonusData", "notification_seconds", "1"));
+		foreach (var (table, key, columns) in new[] { ("Weapons", "id", "currentLevel,counts"), ("Npc", "id", "level,unlocked,equipped"), ("Tutorial", "step", "completed"), ("Node", "id", "locked,playCount,starRating,cleared") })
+			foreach (DataRow row in before[table].Rows)
+				foreach (string column in columns.Split(','))
+					Assert.Equal(table + column + Convert.ToString(row[column]), table + column + now(table, column, key + " = " + row[key]));
+		Assert.Equal(before["Unlocked_Weapon"].Rows.Count - 1, int.Parse(now("Unlocked_Weapon", "count(*)", "1")) - 3); // all but the first row, added to the template's three
+		Assert.Contains("\"current_level\":\"2\"", now("Weapons", "extra", "id = 1"));
+	}
+
+	[Fact]
+	public void UpdateNodeUnlocksTheNextNodeOnlyWhenCleared()
+	{
+		Harness.Start();
+		NodesManager nodes = NodesManager.Instance;
+		Func<int, string> row = id => string.Join(",", Db.ExecuteQuery("SELECT locked, cleared, starRating, playCount FROM Node WHERE id = " + id).Rows[0].Values);
+		nodes.UpdateNode(1, false, 0);
+		Assert.Equal("False,False,0,1", row(1));
+		Assert.Equal("True,False,0,0", row(2));
+		nodes.UpdateNode(1, true, 2);
+		Assert.Equal("False,True,2,2", row(1));
+		Assert.Equal("False,False,0,0", row(2));
+		nodes.UpdateNode(1, false, 1); // a later loss or a worse win keeps what was earned
+		Assert.Equal("False,True,2,3", row(1));
+		nodes.UpdateNode(GameData.TOTAL_LEVELS, true, 3); // the last node has no next one
+		Assert.Equal("True,True,3,1", row(GameData.TOTAL_LEVELS));
+		Assert.Equal(2, GameData.Instance.UserLevel);
+	}
+
+	[Fact]
+	public void BonusDayCountsConsecutiveDays()
+	{
+		Harness.Start();
+		Harness.RunUntil(() => Clickable(Play), 10);
+		var raised = new List<(int days, int coins)>();
+		BonusDaysData.BonusDay += (days, rewards) => raised.Add((days, rewards["Coins"]));
+		// last login (days ago, -1: never), consecutive days -> new day?, days raised (0: none), days kept
+		foreach (var (ago, count, newDay, raisedDays, kept) in new[] { (-1, 0, true, 0, 1), (0, 3, false, 0, 3), (1, 3, true, 4, 4), (2, 3, true, 1, 1), (1, 9, true, 10, 10) })
+		{
+			raised.Clear();
+			Db.ExecuteNonQuery("UPDATE BonusData SET consecutive_days = " + count + ", last_login = " + (ago < 0 ? "NULL" : "'" + DateTime.Today.AddDays(-ago).ToString("yyyy-MM-dd") + "'"));
+			Assert.Equal(newDay, BonusDaysData.Instance.Initialize());
+			Assert.Equal(raisedDays == 0 ? new (int, int)[0] : new[] { (raisedDays, 500 * Math.Min(raisedDays, 7)) }, raised);
+			Assert.Equal(kept.ToString(), Value("SELECT consecutive_days FROM BonusData"));
+		}
+	}
+
+	[Fact]
+	public void EachRewardKeyIsOneItsReaderGrants()
+	{
+		Harness.Start();
+		Harness.RunUntil(() => Clickable(Play), 10);
+		Dictionary<string, int> daily = null;
+		BonusDaysData.BonusDay += (days, rewards) => daily = rewards;
+		Db.ExecuteNonQuery("UPDATE BonusData SET consecutive_days = 1, last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "'");
+		BonusDaysData.Instance.Initialize();
+		DailyBonusUI bonusUI = Resources.FindObjectsOfTypeAll<DailyBonusUI>().First();
+		NotificationGift gift = Resources.FindObjectsOfTypeAll<NotificationGift>().First();
+		MethodInfo giftSave = typeof(NotificationGift).GetMethod("SaveRewards", BindingFlags.Instance | BindingFlags.NonPublic);
+		Func<string, int> amount = key => key == "Coins" ? GameData.Instance.Coins : key.StartsWith("Potion") ? GameData.Instance.Potions : WeaponsManager.Instance.GetWeaponByName(key).Count;
+		var readers = new (Dictionary<string, int> rewards, Action<string, int> save)[]
+		{
+			(daily, (key, q) => bonusUI.SaveRewards(key, q)),
+			(BonusDaysData.Instance.GetNotificationRewards(), (key, q) => giftSave.Invoke(gift, new object[] { key, q })),
+		};
+		foreach (var (rewards, save) in readers)
+			foreach (var reward in rewards)
+			{
+				int before = amount(reward.Key);
+				save(reward.Key, reward.Value);
+				Assert.Equal(reward.Key + (before + reward.Value), reward.Key + amount(reward.Key));
+			}
+	}
+}

@@ -1,0 +1,177 @@
+// Jobs 18-22 (start a round, shoot, weapons, enemies attack, NPC allies), run through the scenes the example builds, and the rules they rest on.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class RoundTests
+{
+	static void Sql(string q) { new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(q); }
+	static string Q(string q) { return System.Convert.ToString(new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery(q).Rows[0].Values.First()); }
+	static MainChar Farmer { get { return Object.FindObjectOfType<MainChar>(); } }
+	static EnemyCharacter[] Enemies { get { return Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.parent != null && e.transform.parent.name == "enemies").ToArray(); } }
+	static EnemyCharacter Enemy(string name) { return Enemies.FirstOrDefault(e => e.Name == name && e.Health > 0); }
+
+	static void TapAt(Vector3 world)
+	{
+		Vector3 s = Camera.main.WorldToScreenPoint(world);
+		Harness.Tap(s.x, s.y);
+	}
+
+	// A save past the world-one tutorial (user level 1): Play starts node 1, its level data replaced by `level`.
+	static MainChar Round(string level, string sql = "")
+	{
+		string folder = Harness.Start();
+		Sql("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True'; UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;" + sql);
+		Harness.Start(folder);
+		Harness.RunUntil(() => Harness.Find("Canvas/MainMenu/Play")?.GetComponent<Selectable>().IsInteractable() == true, 12);
+		Harness.Click("Canvas/MainMenu/Play");
+		Assert.True(Harness.RunUntil(() => Farmer != null, 5), Harness.Log.ToString());
+		return Farmer;
+	}
+
+	[Fact]
+	public void Job18_StartRound_ReadsThePlayerBuildsTheBarAndEveryEnemyKindSpawnsAndMoves()
+	{
+		MainChar farmer = Round("1_2_3_4_5_6_7,9_11_12_14,8_13", "UPDATE Player SET total_health = 1000;");
+		Assert.Equal(1000, farmer.TotalHealth);
+		Assert.Equal(13, EnemyManager.Instance.TotalEnemy);
+		var first = new Dictionary<EnemyCharacter, Vector3>();
+		for (float t = 0; t < 7; t += 1f / 30)
+		{
+			foreach (EnemyCharacter e in Enemies.Where(e => !first.ContainsKey(e))) first[e] = e.transform.position;
+			Engine.Step();
+		}
+		string[] kinds = Q("SELECT group_concat(Name, ' ') FROM Enemy").Split(' ');
+		Assert.Equal(kinds.OrderBy(n => n), first.Keys.Select(e => e.Name).OrderBy(n => n));
+		Assert.All(first, p => Assert.True(p.Value.x > 7.5f && Vector3.Distance(p.Key.transform.position, p.Value) > 1, p.Key.Name + " came at " + p.Value)); // from the right
+		Assert.True(farmer.TotalHealth < 1000); // the shooters hit from afar
+		Assert.Equal("9999 3 3", string.Join(" ", new[] { "base_1/Shotgun", "secondary_base_1/Penguin", "secondary_base_2/Kamikaze Bee" }.Select(p => Harness.Text("Game/Field/WeaponsUI/" + p))));
+		Assert.Equal("2000", Harness.Text("HudUI/HudPanel/Coins"));
+	}
+
+	[Fact]
+	public void Job19_ASniperRayAndShotgunPelletsKill_CoinsKillsAndAmmoCounted_OutOfAmmoTheShotgun()
+	{
+		MainChar farmer = Round("1,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
+		Assert.True(Harness.RunUntil(() => Enemies.Length == 1 && Enemies[0].transform.position.x < 6, 5));
+		TapAt(Enemies[0].transform.position); // the ray (12 long) hits at once
+		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 1));
+		Assert.Equal("0", Q("SELECT counts FROM Weapons WHERE name = 'Sniper'"));
+		Assert.True(Harness.RunUntil(() => farmer.CurrentWeapon.Name == "Shotgun", 1));
+		Assert.Equal("Shotgun", Q("SELECT current_weapon FROM Player"));
+
+		Assert.True(Harness.RunUntil(() => Enemy("Walker") != null && Enemy("Walker").transform.position.x < 1, 10)); // near enough for the pellets
+		TapAt(Enemy("Walker").transform.position);
+		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 2, 1));
+		Harness.Run(0.5f);
+		Assert.Equal(20, farmer.RoundCoins);
+		Assert.Equal("2020", Harness.Text("HudUI/HudPanel/Coins"));
+	}
+
+	[Fact]
+	public void Job20_AnIconSwitchesTheWeapon_ADraggedDrumFallsWhereDroppedAndCountsDown()
+	{
+		MainChar farmer = Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
+		Harness.Click("Game/Field/WeaponsUI/base_2");
+		Assert.Equal("Handgun", farmer.CurrentWeapon.Name);
+		Assert.Equal("Handgun", Q("SELECT current_weapon FROM Player"));
+
+		Assert.True(Harness.RunUntil(() => Enemies.Length == 1 && Enemies[0].transform.position.x < 3, 10));
+		Vector3 drop = Camera.main.WorldToScreenPoint(Enemies[0].transform.position - new Vector3(1, 0));
+		foreach (var (x, y, held) in new[] { (600f, 50f, true), (drop.x, drop.y, true), (drop.x, drop.y, false) })
+		{
+			Input.SetMouse(new Vector3(x, y), held);
+			Engine.Step();
+		}
+		Assert.Equal(Camera.main.ScreenToWorldPoint(drop).x, Object.FindObjectOfType<Drum>().transform.position.x, 3);
+		Assert.Equal("0", Q("SELECT counts FROM Weapons WHERE name = 'Drum'"));
+		Assert.Equal("0", Harness.Text("Game/Field/WeaponsUI/secondary_base_3/Drum"));
+		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 3));
+	}
+
+	[Fact]
+	public void Job21_ContactAndShotsLowerTheFarmersHealth_TheBossShoots_TheFinalWaveBannerShows()
+	{
+		var attacks = new List<IEnemyCharacter>();
+		MainChar farmer = Round("1_14,-4,13", "UPDATE Player SET total_health = 1000;");
+		EnemyCharacter.EnemyAttack += attacks.Add;
+		Assert.True(Harness.RunUntil(() => Harness.Find("FinalWave") != null, 3));
+		Assert.True(Harness.RunUntil(() => new[] { "Walker", "RopeShooter", "OctopusBoss" }.All(n => attacks.Any(a => a.Name == n)), 16), string.Join(",", attacks.Select(a => a.Name)));
+		Harness.Run(0.5f);
+		Assert.InRange(attacks.Count(a => a.Name == "OctopusBoss"), 1, 5); // its first volley: five shotgun bullets, none hitting the others or the boss
+		Assert.Equal(1000 - attacks.Sum(a => a.Damage), farmer.TotalHealth);
+		Image bar = Harness.Find("HudUI/HudPanel/Health/Bar").GetComponent<Image>();
+		Assert.True(Harness.RunUntil(() => Mathf.Abs(bar.fillAmount - (float)farmer.TotalHealth / 1000) < 1e-4, 1), bar.fillAmount + " " + farmer.TotalHealth);
+	}
+
+	[Fact]
+	public void Job22_MilkBuysNpcs_TheChickenWalksFightsAndDies_ThePigShoots()
+	{
+		var npcHits = new List<IEnemyCharacter>();
+		var killed = new List<string>();
+		MainChar farmer = Round("3>100", "UPDATE Npc SET unlocked = 'True' WHERE name = 'Pig';");
+		NPCCharacter.Hit += (e, npc) => npcHits.Add(e);
+		NPCCharacter.Killed += npc => killed.Add(((NPCCharacter)npc).Name);
+		string chicken = "NPCHudUI/bottom-layer/CardContainer/Chicken", pig = "NPCHudUI/bottom-layer/CardContainer/Pig";
+		Assert.True(Harness.RunUntil(() => Harness.Find(chicken).GetComponent<Button>().interactable, 4));
+		Assert.Equal("3/10", Harness.Text("NPCHudUI/bottom-layer/milk/Counter"));
+		Harness.Click(chicken);
+		Transform npc = Harness.Find("npcHolder/Chicken").transform;
+		float x = npc.position.x;
+		Harness.Run(0.5f);
+		Assert.True(npc.position.x > x);
+		Assert.True(Harness.RunUntil(() => killed.Contains("Chicken"), 10));
+		Assert.Contains(npcHits, e => e.Name == "HarrySmall");
+
+		Assert.True(Harness.RunUntil(() => Harness.Find(pig).GetComponent<Button>().interactable, 6));
+		Harness.Click(pig);
+		var shots = new List<string>();
+		Bullet.Hit += (target, weapon) => shots.Add(target.name + " " + weapon.Name);
+		Assert.True(Harness.RunUntil(() => shots.Contains("HarrySmall M29"), 10), string.Join(",", shots)); // the Pig's meat is an M29 bullet
+	}
+
+	// Damage of a hit: the weapon's damage at its current level; the Molotov's spread over its burn steps.
+	[Fact]
+	public void Rule_DamageByWeaponLevel()
+	{
+		Round("1>1000");
+		EnemyCharacter walker = null;
+		Assert.True(Harness.RunUntil(() => (walker = Enemy("Walker")) != null && !walker.isImmortal, 5));
+		foreach (var (weapon, level, damage) in new[] { ("Handgun", 0, 12), ("Handgun", 6, 24), ("Sniper", 3, 55), ("Shotgun", 2, 12), ("Moltov", 0, 4), ("Moltov", 6, 7) })
+		{
+			Sql("UPDATE Weapons SET currentLevel = " + level + " WHERE name = '" + weapon + "'");
+			WeaponsManager.Instance.ParseData();
+			double health = walker.Health;
+			walker.HitEnemy(WeaponsManager.Instance.GetWeaponByName(weapon));
+			Assert.Equal(health - damage, walker.Health);
+		}
+	}
+
+	// LevelData: elements one a second; '_' spawns together; id>extraHealth>version; 0 nothing; -3|s waits s seconds;
+	// -2|id|count a give-away; -1 waits until all are dead; -4 the final wave; -5 the coin pouch.
+	[Fact]
+	public void Rule_TheWaveGrammarOfLevelData()
+	{
+		Round("1>10_2,0,-3|2,-2|-1|5,-1,6>0>2,-4,-5");
+		Assert.Equal(3, EnemyManager.Instance.TotalEnemy);
+		Assert.Equal(4, EnemyManager.Instance.Stats.Total);
+		Assert.Equal(20 + 15 + 40, EnemyManager.Instance.Stats.Health);
+		Assert.Equal(10 + 8 + 20, EnemyManager.Instance.Stats.Coins);
+		Assert.True(Harness.RunUntil(() => Enemies.Length == 2, 1));
+		Assert.Equal(new[] { 15.0, 30.0 }, Enemies.Select(e => e.Health).OrderBy(h => h));
+
+		Harness.Run(3.5f); // 0 and the 2 s wait
+		Assert.Null(Object.FindObjectOfType<GiveAwayWeaponHolder>());
+		Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<GiveAwayWeaponHolder>() != null, 1));
+		Harness.Run(3);
+		Assert.Null(Enemy("LarvaRider")); // waits until all are dead
+		foreach (EnemyCharacter e in Enemies) e.HitEnemy(WeaponsManager.Instance.GetWeaponByName("Sniper"));
+		EnemyCharacter larva = null;
+		Assert.True(Harness.RunUntil(() => (larva = Enemy("LarvaRider")) != null, 3));
+		Assert.Equal("V2_", larva.Version);
+		Assert.True(Harness.RunUntil(() => Harness.Find("FinalWave") != null, 2));
+		Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<CoinPouchHandler>() != null, 2));
+	}
+}

@@ -1,0 +1,272 @@
+// Jobs 9-17 (the shop), run through the scenes the example builds, and the Weapon rules they rest on.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+public class ShopJobsTests
+{
+	const string C = "Canvas/ShopUI/Scroll View/Viewport/Content/", P = "Canvas/ShopUI/InfoPanel/", E = "Canvas/ShopUI/Equipment/Scroll View/Viewport/Content/";
+
+	static SqliteDatabase Db { get { return new SqliteDatabase(GameData.DATABASE_NAME); } }
+	static string Q(string sql) { return System.Convert.ToString(Db.ExecuteQuery(sql).Rows[0].Values.First()); }
+	static int Coins { get { return GameData.Instance.Coins; } }
+	static Weapon W(string name) { return WeaponsManager.Instance.GetWeaponByName(name); }
+
+	// Waits until the button can be clicked, then clicks it.
+	static void Go(string path)
+	{
+		Harness.RunUntil(() => Harness.Find(path) != null && Harness.Find(path).GetComponent<Selectable>().IsInteractable(), 5);
+		Harness.Click(path);
+	}
+
+	// A save past the world-one tutorial with nodes 1..level unlocked; Play leads to the map (at level 3 to the shop tutorial).
+	static string Boot(int level = 4, string sql = "")
+	{
+		string folder = Harness.Start();
+		Db.ExecuteNonQuery("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True', coins = 20000, shop_tutorial_finished = '" + (level != 3) + "'; UPDATE Node SET locked = 'False' WHERE id <= " + level + ";" + sql);
+		Menu(folder);
+		return folder;
+	}
+
+	// Boots the save and clicks Play once RootUI has shown the main menu (1 s after it starts) and its closing of the shop is over.
+	static void Menu(string folder)
+	{
+		Harness.Start(folder);
+		Harness.RunUntil(() => Harness.Log.ToString().Contains("GameScreen"), 5);
+		Harness.Run(1.5f);
+		Go("Canvas/MainMenu/Play");
+		Harness.Run(1);
+	}
+
+	static void OpenShop(string sql = "")
+	{
+		Boot(4, sql);
+		Go("Canvas/LevelSelection/Shop");
+		Harness.Run(0.5f);
+	}
+
+	static string[] Slots(string path = C)
+	{
+		return Harness.Find(path.TrimEnd('/')).transform.Cast<Transform>().Select(t => t.name).ToArray();
+	}
+
+	[Fact]
+	public void Job09_TabsBuildTheirSlotsAndASlotFillsTheInfoPanel()
+	{
+		OpenShop();
+		Assert.Equal(new[] { "Shotgun", "Handgun", "Mp5", "M29", "GrenadeLauncher", "Sniper" }, Slots());
+		Assert.Equal("Shotgun", Harness.Text(P + "Title"));
+		Assert.Equal("Bigger Clip 200 300", Harness.Text(P + "Buy/Title") + " " + Harness.Text(P + "Buy/Cost") + " " + Harness.Text(P + "Upgrade/Cost"));
+		Harness.Click("Canvas/ShopUI/Secondary");
+		Assert.Equal(new[] { "Moltov", "Kamikaze Bee", "Penguin", "Elephant", "Drum" }, Slots());
+		Harness.Click("Canvas/ShopUI/NPC");
+		Assert.Equal(new[] { "Chicken", "Pig" }, Slots());
+		Harness.Click(C + "Pig");
+		Assert.Equal("Pig Unlock 3000 Shoots the enemies", Harness.Text(P + "Title") + " " + Harness.Text(P + "Buy/Title") + " " + Harness.Text(P + "Buy/Cost") + " " + Harness.Text(P + "Description"));
+		Harness.Click("Canvas/ShopUI/Extras");
+		Assert.Equal("Extras", Harness.Text("Canvas/ShopUI/Title"));
+		Assert.Equal("2500", Harness.Text("Canvas/ShopUI/BuyPanel/Content/Pack1/Quantity"));
+	}
+
+	[Fact]
+	public void Job10_UnlockAWeaponWithExactlyItsPrice()
+	{
+		OpenShop("UPDATE GameSettings SET coins = 500");
+		Harness.Click(C + "Handgun");
+		Assert.Equal(500, W("Handgun").BuyCost);
+		Assert.NotNull(Harness.Find(C + "Handgun/BuyIcon"));
+		Harness.Click(P + "Buy");
+		Harness.Run(0.5f);
+		Assert.Equal(0, Coins);
+		Assert.Equal("0", Harness.Text("Canvas/ShopUI/Coins"));
+		Assert.Null(Harness.Find(C + "Handgun/BuyIcon"));
+		Assert.Equal("Handgun", Q("SELECT name FROM Unlocked_Weapon WHERE id = 2"));
+		Assert.Equal("Handgun", Q("SELECT primary_weapon_2 FROM Player"));
+		Assert.Equal("Buy", Harness.Text(P + "Buy/Title"));
+	}
+
+	[Fact]
+	public void Job11_BiggerClipAndAmmo()
+	{
+		OpenShop();
+		Assert.Equal(200, W("Shotgun").RequiredCoinsForAmmoCountChange);
+		Harness.Click(P + "Buy");
+		Assert.Equal(19800, Coins);
+		Assert.Contains("\"current_level\":\"1\"", Q("SELECT extra FROM Weapons WHERE id = 1"));
+		Assert.Equal("8", Harness.Text(P + "Quantity"));
+		Harness.Click("Canvas/ShopUI/Secondary");
+		Harness.Click(C + "Penguin");
+		int price = W("Penguin").RequiredCoinsForAmmoCountChange;
+		Harness.Click(P + "Buy");
+		Assert.Equal(19800 - price, Coins);
+		Assert.Equal("4", Q("SELECT counts FROM Weapons WHERE name = 'Penguin'"));
+		Assert.Equal("4", Harness.Text(P + "Quantity"));
+	}
+
+	[Fact]
+	public void Job12_UpgradeAWeapon()
+	{
+		OpenShop();
+		int price = W("Shotgun").RequiredCoinsForLevelupgrade;
+		Harness.Click(P + "Upgrade");
+		Assert.Equal(20000 - price, Coins);
+		Assert.Equal("1", Q("SELECT currentLevel FROM Weapons WHERE id = 1"));
+		Assert.Equal("Level: 2 600", Harness.Text(P + "Level/Text") + " " + Harness.Text(P + "Upgrade/Cost"));
+	}
+
+	[Fact]
+	public void Job13_UnlockAndUpgradeAnNpc()
+	{
+		OpenShop();
+		Harness.Click("Canvas/ShopUI/NPC");
+		Harness.Click(C + "Pig");
+		NPCCharacter pig = NPCManager.Instance.GetNpcCharacterByName("Pig");
+		Harness.Click(P + "Buy");
+		Assert.Equal(20000 - 3000, Coins);
+		Assert.Equal("True", Q("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
+		Assert.True(CardFoundHandler.Instance.AnimationRunning);
+		Assert.Equal("Pig", Harness.Text("CardFoundHandler/Title"));
+		Assert.True(Harness.RunUntil(() => !CardFoundHandler.Instance.AnimationRunning, 10));
+		int price = pig.BuyCost; // from Npc.data level_0 once unlocked
+		Assert.Equal("800", Harness.Text(P + "Upgrade/Cost"));
+		Harness.Click(P + "Upgrade");
+		Assert.Equal(17000 - price, Coins);
+		Assert.Equal("1", Q("SELECT level FROM Npc WHERE name = 'Pig'"));
+		Assert.Equal("1600", Harness.Text(P + "Upgrade/Cost"));
+	}
+
+	[Fact]
+	public void Job14_NotEnoughCoinsLeadsToTheExtras()
+	{
+		OpenShop("UPDATE GameSettings SET coins = 499");
+		Harness.Click(C + "Handgun");
+		Harness.Click(P + "Buy");
+		Assert.Equal(499, Coins);
+		Assert.False(WeaponsManager.Instance.isUnlocked("Handgun"));
+		Go("Canvas/ShopUI/NotEnoughCoins/Buy");
+		Harness.Run(0.5f);
+		Assert.Equal("Extras", Harness.Text("Canvas/ShopUI/Title"));
+		Assert.Null(Harness.Find("Canvas/ShopUI/NotEnoughCoins"));
+	}
+
+	[Fact]
+	public void Job15_EquipAndUnequipBySlotAndCard()
+	{
+		OpenShop();
+		Harness.Click("Canvas/ShopUI/Secondary");
+		Assert.Equal(new[] { "Penguin", "Kamikaze Bee" }, Slots(E));
+		Harness.Click(C + "Penguin");
+		Go(C + "Penguin/UnEquip");
+		Assert.Equal("", Q("SELECT ifnull(secondary_weapon_1, '') FROM Player"));
+		Harness.Click(E + "Kamikaze Bee");
+		Assert.Equal("", Q("SELECT ifnull(secondary_weapon_2, '') FROM Player"));
+		Assert.Empty(Slots(E));
+		Go(C + "Penguin/Equip");
+		Assert.Equal("Penguin", Q("SELECT secondary_weapon_1 FROM Player"));
+		Assert.Equal(new[] { "Penguin" }, Slots(E));
+	}
+
+	[Fact]
+	public void Job16_ExtrasPurchaseFailsUnpaidAndCreditsWhenPaid()
+	{
+		OpenShop();
+		Harness.Click("Canvas/ShopUI/Extras");
+		string[] buys = { "Content/Pack1", "Content/Pack4", "DoubleUp" };
+		for (int i = 0; i < 6; i++)
+		{
+			Billing.TestPaysNextPurchase = i >= 3;
+			Go("Canvas/ShopUI/BuyPanel/" + buys[i % 3]);
+			Assert.Equal(i >= 3 ? "Success" : "Failed", Harness.Text("Canvas/ShopUI/PurchaseConfirm/Title"));
+			Go("Canvas/ShopUI/PurchaseConfirm/Okay");
+			Harness.Run(0.5f);
+		}
+		Assert.Equal(22500, Coins);
+		Assert.Equal(13, GameData.Instance.Potions);
+		Assert.True(GameData.Instance.Mode2X);
+		Assert.False(Harness.Find("Canvas/ShopUI/BuyPanel/DoubleUp").GetComponent<Button>().IsInteractable());
+	}
+
+	[Fact]
+	public void Job16_ContinueMiniShopFailsUnpaidAndCreditsWhenPaid()
+	{
+		Boot(4, "UPDATE GameSettings SET potions = 0; UPDATE Player SET total_health = 5");
+		Go("Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/Node_1");
+		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/ContinueUI/Buy") != null, 20), Harness.Log.ToString());
+		Go("Canvas/ContinueUI/Buy");
+		for (int i = 0; i < 2; i++)
+		{
+			Billing.TestPaysNextPurchase = i == 1;
+			Go("Canvas/MiniShop/Pack1");
+			Assert.Equal(i == 1 ? "Success" : "Failed", Harness.Text("Canvas/PotionPurchaseConfirm/Title"));
+			Assert.Equal(i * 9, GameData.Instance.Potions);
+			Go("Canvas/PotionPurchaseConfirm/Okay");
+			Harness.Run(0.5f);
+		}
+		Assert.Null(Harness.Find("Canvas/MiniShop"));
+		Assert.Null(Harness.Find("Canvas/GameLose"));
+	}
+
+	[Fact]
+	public void Job17_ShopTutorialAtUserLevelThree()
+	{
+		string folder = Boot(3);
+		Assert.Equal(3, GameData.Instance.UserLevel);
+		Go("Canvas/ShopUI/Tutorial/Upgrade");
+		Assert.Null(Harness.Find("Canvas/ShopUI/Tutorial"));
+		Assert.NotNull(Harness.Find(P + "Upgrade"));
+		Assert.Equal("1", Q("SELECT currentLevel FROM Weapons WHERE id = 1"));
+		Menu(folder);
+		Assert.True(GameData.Instance.ShopTutorialFinished);
+		Assert.Null(Harness.Find("Canvas/ShopUI"));
+		Assert.NotNull(Harness.Find("Canvas/LevelSelection"));
+	}
+
+	static Weapon Make(int id, int count, int level, string extra = "{}")
+	{
+		return new Weapon(id, "W", true, "", "", count, level, 0, 0, 0, 0, 0, 0, 0, 100, 200, 300, 400, 500, 600,
+			0, "{\"0\":4,\"1\":5}", 200, 10, false, 6, 700, extra);
+	}
+
+	[Theory]
+	[InlineData(2, 30, 0, 40, true, 100, true)]
+	[InlineData(2, 190, 1, 50, true, 200, true)]
+	[InlineData(2, 191, 2, 10, false, 300, true)]
+	[InlineData(2, 0, 5, 10, true, 600, true)]
+	[InlineData(2, 0, 6, 10, true, 0, false)]
+	public void WeaponPricesAndLimits(int id, int count, int level, int ammoPrice, bool canCount, int upgradePrice, bool canLevel)
+	{
+		Weapon w = Make(id, count, level);
+		Assert.Equal(new object[] { ammoPrice, canCount, upgradePrice, canLevel, 700 },
+			new object[] { w.RequiredCoinsForAmmoCountChange, w.CanUpgradeCount, w.RequiredCoinsForLevelupgrade, w.CanUpgradeLevel, w.BuyCost });
+	}
+
+	[Theory]
+	[InlineData(0, 200, true)]
+	[InlineData(2, 800, true)]
+	[InlineData(3, 0, false)]
+	public void ShotgunClipPricesEndAtTheLastPrice(int clipLevel, int price, bool canCount)
+	{
+		Weapon w = Make(1, 9999, 0, "{\"secondary_weapon\":{\"current_level\":\"" + clipLevel + "\",\"prices\":\"200,400,800\"}}");
+		Assert.Equal(price, w.RequiredCoinsForAmmoCountChange);
+		Assert.Equal(canCount, w.CanUpgradeCount);
+	}
+
+	[Fact]
+	public void SettingCountUnlocksAWeaponAndSlotsItWhileASlotIsFree()
+	{
+		Harness.Start();
+		string player = "SELECT primary_weapon_1 || ',' || ifnull(primary_weapon_2, '-') || ',' || secondary_weapon_1 || ',' || secondary_weapon_2 || ',' || ifnull(secondary_weapon_3, '-') FROM Player";
+		W("Handgun").Count = 5;
+		W("Mp5").Count = 5;
+		W("Elephant").Count = 2;
+		W("Drum").Count = 1;
+		W("Penguin").Count = 7;
+		Assert.Equal("Shotgun,Handgun,Penguin,Kamikaze Bee,Elephant", Q(player));
+		Assert.Equal("Shotgun,Penguin,Kamikaze Bee,Handgun,Mp5,Elephant,Drum", string.Join(",", Db.ExecuteQuery("SELECT name FROM Unlocked_Weapon").Rows.Select(r => r["name"])));
+		Assert.Equal("5,5,2,1,7", string.Join(",", Db.ExecuteQuery("SELECT counts FROM Weapons WHERE id IN (2, 3, 8, 9, 7) ORDER BY id IN (7), id").Rows.Select(r => r["counts"])));
+		W("Shotgun").Count = 3;
+		Assert.Equal("9999", Q("SELECT counts FROM Weapons WHERE id = 1"));
+	}
+}
