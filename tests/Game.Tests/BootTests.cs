@@ -13,7 +13,7 @@ public class BootTests
 		Assert.Contains("Analytics: GameScreen", Harness.Log.ToString());
 
 		// skipMainMenu (the developer's switch, read when RootUI initialises): a save past level 1 opens the game scene on the level map
-		new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True'; UPDATE Node SET locked = 'False' WHERE id <= 4");
+		Harness.Sql("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True'; UPDATE Node SET locked = 'False' WHERE id <= 4");
 		GameData.Instance.skipMainMenu = true;
 		UnityEngine.SceneManagement.SceneManager.LoadScene("game");
 		Harness.Run(3);

@@ -79,4 +79,52 @@ public static class Harness
 	}
 
 	public static string Text(string path) { return Find(path).GetComponent<Text>().text; }
+
+	public static bool Clickable(string path)
+	{
+		Selectable s = Find(path)?.GetComponent<Selectable>();
+		return s != null && s.IsInteractable();
+	}
+
+	public static void ClickWhenReady(string path, float seconds = 10)
+	{
+		Assert.True(RunUntil(() => Clickable(path), seconds), path + " never became clickable\n" + Log);
+		Click(path);
+	}
+
+	public static void TapAt(Vector3 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		Tap(screen.x, screen.y);
+	}
+
+	public static MainChar Farmer { get { return UnityEngine.Object.FindObjectOfType<MainChar>(); } }
+
+	// The enemies of the round (children of "enemies").
+	public static EnemyCharacter[] Enemies { get { return UnityEngine.Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.parent != null && e.transform.parent.name == "enemies").ToArray(); } }
+
+	// Clicks Play on the main menu (at user level 1 it starts node 1) and returns the farmer once the round has one.
+	public static MainChar PlayRound()
+	{
+		ClickWhenReady("Canvas/MainMenu/Play", 12);
+		Assert.True(RunUntil(() => Farmer != null, 5), Log.ToString());
+		return Farmer;
+	}
+
+	// The save's database (GameData.DATABASE_NAME in the current folder).
+	public static SqliteDatabase Database { get { return new SqliteDatabase(GameData.DATABASE_NAME); } }
+
+	public static void Sql(string sql) { Database.ExecuteNonQuery(sql); }
+
+	// The first value of the first row, as text; from the save's database unless another is given.
+	public static string Query(string sql, SqliteDatabase database = null) { return Convert.ToString((database ?? Database).ExecuteQuery(sql).Rows[0].Values.First()); }
+
+	// A save past the world-one tutorial: a new folder booted once (bootedOnce false: only its database, made from the template),
+	// the tutorial marked completed plus `sql`, then booted to the main menu; returns the folder.
+	public static string SaveAfterTutorial(string sql, bool bootedOnce = true)
+	{
+		string folder = bootedOnce ? Start() : Application.persistentDataPath = NewFolder();
+		Sql("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True';" + sql);
+		return Start(folder);
+	}
 }

@@ -15,35 +15,13 @@ public class MenuJobsTests
 	const string Map = "Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/";
 	const string Play = "Canvas/MainMenu/Play";
 
-	static SqliteDatabase Db { get { return new SqliteDatabase(GameData.DATABASE_NAME); } }
-	static string Value(string sql, SqliteDatabase db = null) { return Convert.ToString((db ?? Db).ExecuteQuery(sql).Rows[0].Values.First()); }
-	static int Penguins(SqliteDatabase db = null) { return int.Parse(Value("SELECT counts FROM Weapons WHERE name = 'Penguin'", db)); }
-
-	static bool Clickable(string path)
-	{
-		Selectable s = Harness.Find(path)?.GetComponent<Selectable>();
-		return s != null && s.IsInteractable();
-	}
-
-	static void ClickWhenReady(string path)
-	{
-		Assert.True(Harness.RunUntil(() => Clickable(path), 10), path + " never became clickable\n" + Harness.Log);
-		Harness.Click(path);
-	}
-
-	// A save past the world-one tutorial (main database from its template plus the given SQL), booted to the main menu.
-	static string Save(string sql)
-	{
-		Application.persistentDataPath = Harness.NewFolder();
-		Db.ExecuteNonQuery("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True';" + sql);
-		return Harness.Start(Application.persistentDataPath);
-	}
+	static int Penguins(SqliteDatabase database = null) { return int.Parse(Harness.Query("SELECT counts FROM Weapons WHERE name = 'Penguin'", database)); }
 
 	static string Unlocked(int level) { return "UPDATE Node SET locked = 'False' WHERE id <= " + level + ";"; }
 
 	static void ShowMap()
 	{
-		ClickWhenReady(Play);
+		Harness.ClickWhenReady(Play);
 		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/LevelSelection") != null, 5), Harness.Log.ToString());
 		Harness.Run(1); // the popups it hid finish closing
 	}
@@ -77,19 +55,19 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 		Assert.Equal(12345, GameData.Instance.Coins);
 		Assert.False(GameData.Instance.IsSoundOn);
 		ShowMap();
-		Assert.True(Clickable(Map + "Node_5"));
-		Assert.False(Clickable(Map + "Node_6"));
+		Assert.True(Harness.Clickable(Map + "Node_5"));
+		Assert.False(Harness.Clickable(Map + "Node_6"));
 		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]
 	public void Job3_LevelMapShowsTheWorldsNodesAndStartsUnlockedOnes()
 	{
-		Save(Unlocked(17) + "UPDATE Node SET cleared = 'True', starRating = 2 WHERE id <= 16;");
+		Harness.SaveAfterTutorial(Unlocked(17) + "UPDATE Node SET cleared = 'True', starRating = 2 WHERE id <= 16;", bootedOnce: false);
 		ShowMap();
 		Assert.Equal("17", Harness.Text(Map + "Node_1/Level"));
-		Assert.False(Clickable(Map + "Node_2"));
-		Assert.False(Clickable("Canvas/LevelSelection/Worlds/World_3"));
+		Assert.False(Harness.Clickable(Map + "Node_2"));
+		Assert.False(Harness.Clickable("Canvas/LevelSelection/Worlds/World_3"));
 		Func<int, string> stars = n => string.Concat(Enumerable.Range(1, 3).Select(s => Harness.Find(Map + "Node_" + n + "/Stars/Star" + s + "/Fill") != null ? "*" : "."));
 		Assert.Equal("...", stars(1));
 
@@ -115,25 +93,25 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	[Fact]
 	public void Job4_SettingsTogglesPersistAndTheSoundManagersObeyThem()
 	{
-		string folder = Save("");
-		ClickWhenReady(Play); // user level 1: node 1 starts right away
+		string folder = Harness.SaveAfterTutorial("", bootedOnce: false);
+		Harness.ClickWhenReady(Play); // user level 1: node 1 starts right away
 		Assert.True(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
-		ClickWhenReady("HudUI/HudPanel/Pause");
-		ClickWhenReady("Canvas/PauseUI/Settings");
-		foreach (string toggle in new[] { "Music", "Sound", "Vibrate" }) ClickWhenReady("Canvas/GameSettingsUI/" + toggle);
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause");
+		Harness.ClickWhenReady("Canvas/PauseUI/Settings");
+		foreach (string toggle in new[] { "Music", "Sound", "Vibrate" }) Harness.ClickWhenReady("Canvas/GameSettingsUI/" + toggle);
 		Assert.False(GameData.Instance.IsSoundOn || GameData.Instance.IsSfxOn || GameData.Instance.IsVibrationOn);
 		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
-		ClickWhenReady("Canvas/GameSettingsUI/Close");
+		Harness.ClickWhenReady("Canvas/GameSettingsUI/Close");
 
 		Harness.Start(folder);
 		Assert.False(GameData.Instance.IsSoundOn || GameData.Instance.IsSfxOn || GameData.Instance.IsVibrationOn);
-		ClickWhenReady(Play);
+		Harness.ClickWhenReady(Play);
 		Assert.False(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
 		Assert.False(Harness.Find("SFXManager").GetComponent<AudioSource>().isPlaying);
-		ClickWhenReady("HudUI/HudPanel/Pause");
-		ClickWhenReady("Canvas/PauseUI/Settings");
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause");
+		Harness.ClickWhenReady("Canvas/PauseUI/Settings");
 		Assert.False(Harness.Find("Canvas/GameSettingsUI/Music").GetComponent<Toggle>().isOn);
-		ClickWhenReady("Canvas/GameSettingsUI/Music");
+		Harness.ClickWhenReady("Canvas/GameSettingsUI/Music");
 		Assert.True(GameData.Instance.IsSoundOn);
 		Assert.True(Harness.Find("SoundManager").GetComponent<AudioSource>().isPlaying);
 	}
@@ -141,11 +119,11 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	[Fact]
 	public void Job5_DailyBonusClaimGrantsTheDaysRewards()
 	{
-		Save(Unlocked(4) + "UPDATE BonusData SET last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "', consecutive_days = 2;");
+		Harness.SaveAfterTutorial(Unlocked(4) + "UPDATE BonusData SET last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "', consecutive_days = 2;", bootedOnce: false);
 		int penguins = Penguins();
 		ShowMap();
 		Assert.Equal("Day 3", Harness.Text("Canvas/DailyBonusUI/Panel/Day"));
-		ClickWhenReady("Canvas/DailyBonusUI/Claim");
+		Harness.ClickWhenReady("Canvas/DailyBonusUI/Claim");
 		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/DailyBonusUI") == null, 8));
 		Assert.Equal(2000 + 1500, GameData.Instance.Coins);
 		Assert.Equal(3 + 3, GameData.Instance.Potions);
@@ -155,21 +133,21 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	[Fact]
 	public void Job6_TimedGiftOpensGrantsTheCoinCardAndRearms()
 	{
-		Save(Unlocked(4));
+		Harness.SaveAfterTutorial(Unlocked(4), bootedOnce: false);
 		ShowMap();
 		Harness.Click("Canvas/LevelSelection/Shop");
 		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer")?.GetComponent<Text>().text == "Open", 5), Harness.Log.ToString());
 		Func<int> notifications = () => Harness.Log.ToString().Split("your rewards are ready").Length;
 		int scheduled = notifications();
-		ClickWhenReady("Canvas/ShopUI/Equipment/BrifcaseHolder");
+		Harness.ClickWhenReady("Canvas/ShopUI/Equipment/BrifcaseHolder");
 		Assert.Null(Harness.Find("Canvas/NotificationGift/Card2"));
-		ClickWhenReady("Canvas/NotificationGift/Card1");
+		Harness.ClickWhenReady("Canvas/NotificationGift/Card1");
 		Assert.Equal(2300, GameData.Instance.Coins);
 		Assert.Null(Harness.Find("Canvas/NotificationGift/Card2")); // no ads, no ad card
 		Harness.Run(2.5f);
 		Assert.Null(Harness.Find("Canvas/NotificationGift"));
 		Assert.StartsWith("02:59:", Harness.Text("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer"));
-		Assert.False(Clickable("Canvas/ShopUI/Equipment/BrifcaseHolder"));
+		Assert.False(Harness.Clickable("Canvas/ShopUI/Equipment/BrifcaseHolder"));
 		Assert.Equal(scheduled + 1, notifications());
 		Assert.InRange(BonusDaysData.Instance.NextNotificationTime, DateTime.Now.AddHours(2.9), DateTime.Now.AddHours(3));
 	}
@@ -177,7 +155,7 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	[Fact]
 	public void Job7_ShareGrantsCoinsOnce()
 	{
-		Save(Unlocked(4));
+		Harness.SaveAfterTutorial(Unlocked(4), bootedOnce: false);
 		ShowMap();
 		Harness.Click("Canvas/LevelSelection/Share/WhatsApp");
 		Assert.Equal(5000, GameData.Instance.Coins);
@@ -192,11 +170,11 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 		SceneManager.LoadScene("story"); // as MainChar does after the tutorial's flashback
 		Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == "story", 1));
 		Assert.False(GameData.Instance.IsWorldOneTutorialCompleted);
-		Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == "game" && Clickable(Play), 15), Harness.Log.ToString());
-		Assert.Equal("True", Value("SELECT is_world_one_tutorial_completed FROM GameSettings"));
+		Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == "game" && Harness.Clickable(Play), 15), Harness.Log.ToString());
+		Assert.Equal("True", Harness.Query("SELECT is_world_one_tutorial_completed FROM GameSettings"));
 
 		Harness.Start(folder);
-		ClickWhenReady(Play);
+		Harness.ClickWhenReady(Play);
 		Assert.DoesNotContain("tutorial world", Harness.Log.ToString());
 		Assert.Contains("starting round of level 1", Harness.Log.ToString());
 		Harness.Run(0.5f);
@@ -204,16 +182,14 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 		Assert.Equal("2000", Harness.Text("HudUI/HudPanel/Coins"));
 	}
 
-	static void TapAt(Vector3 world) { Harness.Tap((world.x + 8.89f) * 72, (world.y + 5) * 72); }
-
 	[Fact]
 	public void Job28_FirstStartPlaysTheTutorialLevelIntoTheFlashbackAndTheStory()
 	{
 		Harness.Start();
-		ClickWhenReady(Play);
+		Harness.ClickWhenReady(Play);
 		Assert.Contains("time to show tutorial world", Harness.Log.ToString());
 		SqliteDatabase tutorial = new SqliteDatabase(GameData.TUTORIAL_DATABASE_NAME);
-		Func<int, bool> done = id => Value("SELECT completed FROM Tutorial WHERE id = " + id, tutorial) == "True";
+		Func<int, bool> done = id => Harness.Query("SELECT completed FROM Tutorial WHERE id = " + id, tutorial) == "True";
 		Func<int, bool> overlay = id => Harness.Find("TutorialHandler/Tutorial_" + id) != null;
 		bool[] shown = new bool[7];
 		bool dragged = false, flashBack = false, chicken = false;
@@ -227,8 +203,8 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 			GiveAwayWeaponHolder gift = UnityEngine.Object.FindObjectOfType<GiveAwayWeaponHolder>();
 			CoinPouchHandler pouch = UnityEngine.Object.FindObjectOfType<CoinPouchHandler>();
 			EnemyCharacter enemy = UnityEngine.Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.position.x < 8).OrderBy(e => e.transform.position.x).FirstOrDefault();
-			if (gift != null && overlay(5)) TapAt(gift.transform.position);
-			else if (pouch != null && overlay(6)) TapAt(pouch.transform.position);
+			if (gift != null && overlay(5)) Harness.TapAt(gift.transform.position);
+			else if (pouch != null && overlay(6)) Harness.TapAt(pouch.transform.position);
 			else if (overlay(2) && !dragged)
 			{
 				dragged = true;
@@ -240,7 +216,7 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 				}
 				Assert.Equal(penguins - 1, Penguins(tutorial));
 			}
-			else if (enemy != null && !done(6)) TapAt(enemy.transform.position); // then the farmer lets them come
+			else if (enemy != null && !done(6)) Harness.TapAt(enemy.transform.position); // then the farmer lets them come
 			Harness.Run(0.5f);
 		}
 		Assert.Equal(new[] { "story" }, loaded);
@@ -260,7 +236,7 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 		SqliteDatabase old = new SqliteDatabase(GameData.OLD_DATABASE_NAMES[0]);
 		var before = new[] { "GameSettings", "Player", "BonusData", "Weapons", "Unlocked_Weapon", "Npc", "Tutorial", "Node" }.ToDictionary(t => t, t => old.ExecuteQuery("SELECT * FROM " + t));
 		Harness.Start(folder);
-		Func<string, string, string, string> now = (table, column, where) => Value("SELECT " + column + " FROM " + table + " WHERE " + where);
+		Func<string, string, string, string> now = (table, column, where) => Harness.Query("SELECT " + column + " FROM " + table + " WHERE " + where);
 
 		foreach (string column in before["GameSettings"].Columns) Assert.Equal(Convert.ToString(before["GameSettings"].Rows[0][column]), now("GameSettings", column, "1"));
 		foreach (string column in before["Player"].Columns.Skip(3)) Assert.Equal(Convert.ToString(before["Player"].Rows[0][column]), now("Player", column, "1"));
@@ -279,7 +255,7 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	{
 		Harness.Start();
 		NodesManager nodes = NodesManager.Instance;
-		Func<int, string> row = id => string.Join(",", Db.ExecuteQuery("SELECT locked, cleared, starRating, playCount FROM Node WHERE id = " + id).Rows[0].Values);
+		Func<int, string> row = id => string.Join(",", Harness.Database.ExecuteQuery("SELECT locked, cleared, starRating, playCount FROM Node WHERE id = " + id).Rows[0].Values);
 		nodes.UpdateNode(1, false, 0);
 		Assert.Equal("False,False,0,1", row(1));
 		Assert.Equal("True,False,0,0", row(2));
@@ -297,17 +273,17 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	public void BonusDayCountsConsecutiveDays()
 	{
 		Harness.Start();
-		Harness.RunUntil(() => Clickable(Play), 10);
+		Harness.RunUntil(() => Harness.Clickable(Play), 10);
 		var raised = new List<(int days, int coins)>();
 		BonusDaysData.BonusDay += (days, rewards) => raised.Add((days, rewards["Coins"]));
 		// last login (days ago, -1: never), consecutive days -> new day?, days raised (0: none), days kept
 		foreach (var (ago, count, newDay, raisedDays, kept) in new[] { (-1, 0, true, 0, 1), (0, 3, false, 0, 3), (1, 3, true, 4, 4), (2, 3, true, 1, 1), (1, 9, true, 10, 10) })
 		{
 			raised.Clear();
-			Db.ExecuteNonQuery("UPDATE BonusData SET consecutive_days = " + count + ", last_login = " + (ago < 0 ? "NULL" : "'" + DateTime.Today.AddDays(-ago).ToString("yyyy-MM-dd") + "'"));
+			Harness.Sql("UPDATE BonusData SET consecutive_days = " + count + ", last_login = " + (ago < 0 ? "NULL" : "'" + DateTime.Today.AddDays(-ago).ToString("yyyy-MM-dd") + "'"));
 			Assert.Equal(newDay, BonusDaysData.Instance.Initialize());
 			Assert.Equal(raisedDays == 0 ? new (int, int)[0] : new[] { (raisedDays, 500 * Math.Min(raisedDays, 7)) }, raised);
-			Assert.Equal(kept.ToString(), Value("SELECT consecutive_days FROM BonusData"));
+			Assert.Equal(kept.ToString(), Harness.Query("SELECT consecutive_days FROM BonusData"));
 		}
 	}
 
@@ -315,10 +291,10 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	public void EachRewardKeyIsOneItsReaderGrants()
 	{
 		Harness.Start();
-		Harness.RunUntil(() => Clickable(Play), 10);
+		Harness.RunUntil(() => Harness.Clickable(Play), 10);
 		Dictionary<string, int> daily = null;
 		BonusDaysData.BonusDay += (days, rewards) => daily = rewards;
-		Db.ExecuteNonQuery("UPDATE BonusData SET consecutive_days = 1, last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "'");
+		Harness.Sql("UPDATE BonusData SET consecutive_days = 1, last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "'");
 		BonusDaysData.Instance.Initialize();
 		DailyBonusUI bonusUI = Resources.FindObjectsOfTypeAll<DailyBonusUI>().First();
 		NotificationGift gift = Resources.FindObjectsOfTypeAll<NotificationGift>().First();

@@ -3,52 +3,29 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class RoundEndTests
 {
-	static void Sql(string q) { new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(q); }
-	static string Q(string q) { return System.Convert.ToString(new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery(q).Rows[0].Values.First()); }
-	static MainChar Farmer { get { return Object.FindObjectOfType<MainChar>(); } }
-	static EnemyCharacter[] Enemies { get { return Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.parent != null && e.transform.parent.name == "enemies").ToArray(); } }
 	static int Count(string logLine) { return Regex.Matches(Harness.Log.ToString(), Regex.Escape(logLine)).Count; }
-
-	static bool Ready(string path) { return Harness.Find(path) != null && Harness.Find(path).GetComponent<Selectable>().IsInteractable(); }
-
-	static void Go(string path)
-	{
-		Harness.RunUntil(() => Ready(path), 12);
-		Harness.Click(path);
-	}
-
-	static void TapAt(Vector3 world)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		Harness.Tap(s.x, s.y);
-	}
 
 	// A save past the world-one tutorial (user level 1): Play starts node 1, its level data replaced by `level`.
 	// afterStory: the game scene is loaded again first, as at the end of the story that follows the tutorial.
 	static MainChar Round(string level = null, string sql = "", bool afterStory = false)
 	{
-		string folder = Harness.Start();
-		Sql("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True';" + sql + (level == null ? "" : "UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;"));
-		Harness.Start(folder);
+		Harness.SaveAfterTutorial(sql + (level == null ? "" : "UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;"));
 		if (afterStory)
 		{
 			SceneManager.LoadScene("story");
 			foreach (string scene in new[] { "story", "game" }) Assert.True(Harness.RunUntil(() => SceneManager.GetActiveScene().name == scene, 20));
 		}
-		Go("Canvas/MainMenu/Play");
-		Assert.True(Harness.RunUntil(() => Farmer != null, 5), Harness.Log.ToString());
-		return Farmer;
+		return Harness.PlayRound();
 	}
 
 	// Health 0 -> after the farmer's fall, the continue popup.
 	static void WaitForContinue()
 	{
-		Assert.True(Harness.RunUntil(() => Ready("Canvas/ContinueUI/Buy"), 20), Harness.Log.ToString());
+		Assert.True(Harness.RunUntil(() => Harness.Clickable("Canvas/ContinueUI/Buy"), 20), Harness.Log.ToString());
 	}
 
 	[Fact]
@@ -60,19 +37,19 @@ public class RoundEndTests
 		{
 			GiveAwayWeaponHolder holder = null;
 			Assert.True(Harness.RunUntil(() => (holder = Object.FindObjectOfType<GiveAwayWeaponHolder>()) != null, 5), gift);
-			TapAt(holder.transform.position);
+			Harness.TapAt(holder.transform.position);
 			Assert.Contains("give away collected: " + gift, Harness.Log.ToString());
 		}
-		Assert.Equal("50", Q("SELECT counts FROM Weapons WHERE name = 'Handgun'"));
+		Assert.Equal("50", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Handgun'"));
 		Assert.Equal(105, farmer.TotalHealth);
 		Assert.Equal(2, GameData.Instance.Potions);
-		Assert.Equal("True", Q("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
+		Assert.Equal("True", Harness.Query("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
 		Assert.Equal("Pig", Harness.Text("CardFoundHandler/Title"));
 
 		CoinPouchHandler pouch = null;
 		Assert.True(Harness.RunUntil(() => (pouch = Object.FindObjectOfType<CoinPouchHandler>()) != null, 15));
 		Harness.Run(2.5f); // it flies in from the right
-		TapAt(pouch.transform.position);
+		Harness.TapAt(pouch.transform.position);
 		Assert.InRange(farmer.BonusEarned, 2, 9); // node 1: (10 + (-5..9)) / 2
 		Assert.Equal(farmer.BonusEarned, farmer.RoundCoins);
 		Assert.Equal(farmer.BonusEarned.ToString(), Object.FindObjectOfType<MessagePool>().GetComponentInChildren<TextMesh>().text);
@@ -82,7 +59,7 @@ public class RoundEndTests
 	public void Job24_AMolotovKillingThreeEnemiesAtOnceGivesTheMultikillBonus()
 	{
 		MainChar farmer = Round("1_1_1", "UPDATE Player SET secondary_weapon_3 = 'Moltov', total_health = 1000; UPDATE Weapons SET counts = 1 WHERE name = 'Moltov';");
-		Assert.True(Harness.RunUntil(() => Enemies.Length == 3 && Enemies.All(e => e.transform.position.x < -4.4f), 20)); // bunched up at the farmer
+		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 3 && Harness.Enemies.All(e => e.transform.position.x < -4.4f), 20)); // bunched up at the farmer
 		Vector3 drop = Camera.main.WorldToScreenPoint(new Vector3(-4.8f, -1));
 		foreach (var (x, y, held) in new[] { (600f, 50f, true), (drop.x, drop.y, true), (drop.x, drop.y, false) })
 		{
@@ -92,35 +69,35 @@ public class RoundEndTests
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 3, 6)); // it burns them down together
 		Assert.Equal(GameData.Instance.Multikill, farmer.BonusEarned);
 		Assert.Equal(30 + 50, farmer.RoundCoins);
-		Assert.Equal("0", Q("SELECT counts FROM Weapons WHERE name = 'Moltov'"));
+		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Moltov'"));
 	}
 
 	[Fact]
 	public void Job25_PauseStopsTheGame_ResumeSettingsReplayAndMainMenu()
 	{
 		MainChar farmer = Round(null, "UPDATE Node SET cleared = 'True' WHERE id = 1;");
-		Assert.True(Harness.RunUntil(() => Enemies.Length > 0 && Enemies[0].transform.position.x < 7, 10));
-		Transform walker = Enemies[0].transform;
-		Go("HudUI/HudPanel/Pause");
-		Go("Canvas/PauseUI/Settings");
-		Go("Canvas/GameSettingsUI/Close");
+		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length > 0 && Harness.Enemies[0].transform.position.x < 7, 10));
+		Transform walker = Harness.Enemies[0].transform;
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause", 12);
+		Harness.ClickWhenReady("Canvas/PauseUI/Settings", 12);
+		Harness.ClickWhenReady("Canvas/GameSettingsUI/Close", 12);
 		float x = walker.position.x;
 		Harness.Run(2);
 		Assert.Equal(x, walker.position.x);
-		Go("Canvas/PauseUI/Resume");
+		Harness.ClickWhenReady("Canvas/PauseUI/Resume", 12);
 		Harness.Run(1);
 		Assert.True(walker.position.x < x - 1);
 
-		Go("HudUI/HudPanel/Pause");
-		Go("Canvas/PauseUI/Replay");
-		Assert.True(Harness.RunUntil(() => Farmer != null && Farmer != farmer, 3));
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause", 12);
+		Harness.ClickWhenReady("Canvas/PauseUI/Replay", 12);
+		Assert.True(Harness.RunUntil(() => Harness.Farmer != null && Harness.Farmer != farmer, 3));
 		Assert.Equal(2, Count("starting round of level 1"));
 		Assert.True(walker == null);
 		Harness.Run(1);
 
-		Go("HudUI/HudPanel/Pause");
-		Go("Canvas/PauseUI/Menu");
-		Assert.True(Harness.RunUntil(() => Ready("Canvas/MainMenu/Play"), 3));
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause", 12);
+		Harness.ClickWhenReady("Canvas/PauseUI/Menu", 12);
+		Assert.True(Harness.RunUntil(() => Harness.Clickable("Canvas/MainMenu/Play"), 3));
 		Assert.Null(Harness.Find("Game/Field"));
 	}
 
@@ -130,7 +107,7 @@ public class RoundEndTests
 		Round(afterStory: true); // node 1: three walkers, 30 coins
 		for (float t = 0; t < 30 && Harness.Find("Canvas/GameWin") == null; t += 0.3f)
 		{
-			if (Enemies.Length > 0 && Enemies[0].transform.position.x < 8.5f) TapAt(Enemies[0].transform.position);
+			if (Harness.Enemies.Length > 0 && Harness.Enemies[0].transform.position.x < 8.5f) Harness.TapAt(Harness.Enemies[0].transform.position);
 			Harness.Run(0.3f);
 		}
 		Assert.True(Harness.RunUntil(() => Count("got stars") == 1, 5));
@@ -140,7 +117,7 @@ public class RoundEndTests
 		Harness.Run(1);
 		Assert.Equal(1, Count("got stars"));
 		Assert.Equal(2000 + 30 + 150, GameData.Instance.Coins);
-		Assert.Equal("True 3 False", Q("SELECT cleared || ' ' || starRating FROM Node WHERE id = 1") + " " + Q("SELECT locked FROM Node WHERE id = 2"));
+		Assert.Equal("True 3 False", Harness.Query("SELECT cleared || ' ' || starRating FROM Node WHERE id = 1") + " " + Harness.Query("SELECT locked FROM Node WHERE id = 2"));
 		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/Node_2") != null, 5));
 	}
 
@@ -160,13 +137,13 @@ public class RoundEndTests
 		WaitForContinue();
 		Assert.Equal("3", Harness.Text("Canvas/ContinueUI/Buy/Cost"));
 		Harness.Click("Canvas/ContinueUI/Buy");
-		Go("Canvas/MiniShop/Close");
+		Harness.ClickWhenReady("Canvas/MiniShop/Close", 12);
 		Assert.True(Harness.RunUntil(() => Count("gameLose level=1") == 1, 8));
 		Harness.Click("Canvas/GameLose/Replay");
 		Assert.Equal(1, Count("gameLose level=1"));
 		Assert.Equal(0, GameData.Instance.Potions);
 		Assert.Equal(1, Time.timeScale);
-		Assert.True(Harness.RunUntil(() => Farmer != null && Farmer != farmer, 3));
+		Assert.True(Harness.RunUntil(() => Harness.Farmer != null && Harness.Farmer != farmer, 3));
 	}
 
 	[Theory]

@@ -7,28 +7,13 @@ using Xunit;
 
 public class RoundTests
 {
-	static void Sql(string q) { new SqliteDatabase(GameData.DATABASE_NAME).ExecuteNonQuery(q); }
-	static string Q(string q) { return System.Convert.ToString(new SqliteDatabase(GameData.DATABASE_NAME).ExecuteQuery(q).Rows[0].Values.First()); }
-	static MainChar Farmer { get { return Object.FindObjectOfType<MainChar>(); } }
-	static EnemyCharacter[] Enemies { get { return Object.FindObjectsOfType<EnemyCharacter>().Where(e => e.transform.parent != null && e.transform.parent.name == "enemies").ToArray(); } }
-	static EnemyCharacter Enemy(string name) { return Enemies.FirstOrDefault(e => e.Name == name && e.Health > 0); }
-
-	static void TapAt(Vector3 world)
-	{
-		Vector3 s = Camera.main.WorldToScreenPoint(world);
-		Harness.Tap(s.x, s.y);
-	}
+	static EnemyCharacter Enemy(string name) { return Harness.Enemies.FirstOrDefault(e => e.Name == name && e.Health > 0); }
 
 	// A save past the world-one tutorial (user level 1): Play starts node 1, its level data replaced by `level`.
 	static MainChar Round(string level, string sql = "")
 	{
-		string folder = Harness.Start();
-		Sql("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True'; UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;" + sql);
-		Harness.Start(folder);
-		Harness.RunUntil(() => Harness.Find("Canvas/MainMenu/Play")?.GetComponent<Selectable>().IsInteractable() == true, 12);
-		Harness.Click("Canvas/MainMenu/Play");
-		Assert.True(Harness.RunUntil(() => Farmer != null, 5), Harness.Log.ToString());
-		return Farmer;
+		Harness.SaveAfterTutorial("UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;" + sql);
+		return Harness.PlayRound();
 	}
 
 	[Fact]
@@ -40,10 +25,10 @@ public class RoundTests
 		var first = new Dictionary<EnemyCharacter, Vector3>();
 		for (float t = 0; t < 7; t += 1f / 30)
 		{
-			foreach (EnemyCharacter e in Enemies.Where(e => !first.ContainsKey(e))) first[e] = e.transform.position;
+			foreach (EnemyCharacter e in Harness.Enemies.Where(e => !first.ContainsKey(e))) first[e] = e.transform.position;
 			Engine.Step();
 		}
-		string[] kinds = Q("SELECT group_concat(Name, ' ') FROM Enemy").Split(' ');
+		string[] kinds = Harness.Query("SELECT group_concat(Name, ' ') FROM Enemy").Split(' ');
 		Assert.Equal(kinds.OrderBy(n => n), first.Keys.Select(e => e.Name).OrderBy(n => n));
 		Assert.All(first, p => Assert.True(p.Value.x > 7.5f && Vector3.Distance(p.Key.transform.position, p.Value) > 1, p.Key.Name + " came at " + p.Value)); // from the right
 		Assert.True(farmer.TotalHealth < 1000); // the shooters hit from afar
@@ -55,15 +40,15 @@ public class RoundTests
 	public void Job19_ASniperRayAndShotgunPelletsKill_CoinsKillsAndAmmoCounted_OutOfAmmoTheShotgun()
 	{
 		MainChar farmer = Round("1,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
-		Assert.True(Harness.RunUntil(() => Enemies.Length == 1 && Enemies[0].transform.position.x < 6, 5));
-		TapAt(Enemies[0].transform.position); // the ray (12 long) hits at once
+		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 1 && Harness.Enemies[0].transform.position.x < 6, 5));
+		Harness.TapAt(Harness.Enemies[0].transform.position); // the ray (12 long) hits at once
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 1));
-		Assert.Equal("0", Q("SELECT counts FROM Weapons WHERE name = 'Sniper'"));
+		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Sniper'"));
 		Assert.True(Harness.RunUntil(() => farmer.CurrentWeapon.Name == "Shotgun", 1));
-		Assert.Equal("Shotgun", Q("SELECT current_weapon FROM Player"));
+		Assert.Equal("Shotgun", Harness.Query("SELECT current_weapon FROM Player"));
 
 		Assert.True(Harness.RunUntil(() => Enemy("Walker") != null && Enemy("Walker").transform.position.x < 1, 10)); // near enough for the pellets
-		TapAt(Enemy("Walker").transform.position);
+		Harness.TapAt(Enemy("Walker").transform.position);
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 2, 1));
 		Harness.Run(0.5f);
 		Assert.Equal(20, farmer.RoundCoins);
@@ -76,17 +61,17 @@ public class RoundTests
 		MainChar farmer = Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
 		Harness.Click("Game/Field/WeaponsUI/base_2");
 		Assert.Equal("Handgun", farmer.CurrentWeapon.Name);
-		Assert.Equal("Handgun", Q("SELECT current_weapon FROM Player"));
+		Assert.Equal("Handgun", Harness.Query("SELECT current_weapon FROM Player"));
 
-		Assert.True(Harness.RunUntil(() => Enemies.Length == 1 && Enemies[0].transform.position.x < 3, 10));
-		Vector3 drop = Camera.main.WorldToScreenPoint(Enemies[0].transform.position - new Vector3(1, 0));
+		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 1 && Harness.Enemies[0].transform.position.x < 3, 10));
+		Vector3 drop = Camera.main.WorldToScreenPoint(Harness.Enemies[0].transform.position - new Vector3(1, 0));
 		foreach (var (x, y, held) in new[] { (600f, 50f, true), (drop.x, drop.y, true), (drop.x, drop.y, false) })
 		{
 			Input.SetMouse(new Vector3(x, y), held);
 			Engine.Step();
 		}
 		Assert.Equal(Camera.main.ScreenToWorldPoint(drop).x, Object.FindObjectOfType<Drum>().transform.position.x, 3);
-		Assert.Equal("0", Q("SELECT counts FROM Weapons WHERE name = 'Drum'"));
+		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Drum'"));
 		Assert.Equal("0", Harness.Text("Game/Field/WeaponsUI/secondary_base_3/Drum"));
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 3));
 	}
@@ -141,7 +126,7 @@ public class RoundTests
 		Assert.True(Harness.RunUntil(() => (walker = Enemy("Walker")) != null && !walker.isImmortal, 5));
 		foreach (var (weapon, level, damage) in new[] { ("Handgun", 0, 12), ("Handgun", 6, 24), ("Sniper", 3, 55), ("Shotgun", 2, 12), ("Moltov", 0, 4), ("Moltov", 6, 7) })
 		{
-			Sql("UPDATE Weapons SET currentLevel = " + level + " WHERE name = '" + weapon + "'");
+			Harness.Sql("UPDATE Weapons SET currentLevel = " + level + " WHERE name = '" + weapon + "'");
 			WeaponsManager.Instance.ParseData();
 			double health = walker.Health;
 			walker.HitEnemy(WeaponsManager.Instance.GetWeaponByName(weapon));
@@ -159,15 +144,15 @@ public class RoundTests
 		Assert.Equal(4, EnemyManager.Instance.Stats.Total);
 		Assert.Equal(20 + 15 + 40, EnemyManager.Instance.Stats.Health);
 		Assert.Equal(10 + 8 + 20, EnemyManager.Instance.Stats.Coins);
-		Assert.True(Harness.RunUntil(() => Enemies.Length == 2, 1));
-		Assert.Equal(new[] { 15.0, 30.0 }, Enemies.Select(e => e.Health).OrderBy(h => h));
+		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 2, 1));
+		Assert.Equal(new[] { 15.0, 30.0 }, Harness.Enemies.Select(e => e.Health).OrderBy(h => h));
 
 		Harness.Run(3.5f); // 0 and the 2 s wait
 		Assert.Null(Object.FindObjectOfType<GiveAwayWeaponHolder>());
 		Assert.True(Harness.RunUntil(() => Object.FindObjectOfType<GiveAwayWeaponHolder>() != null, 1));
 		Harness.Run(3);
 		Assert.Null(Enemy("LarvaRider")); // waits until all are dead
-		foreach (EnemyCharacter e in Enemies) e.HitEnemy(WeaponsManager.Instance.GetWeaponByName("Sniper"));
+		foreach (EnemyCharacter e in Harness.Enemies) e.HitEnemy(WeaponsManager.Instance.GetWeaponByName("Sniper"));
 		EnemyCharacter larva = null;
 		Assert.True(Harness.RunUntil(() => (larva = Enemy("LarvaRider")) != null, 3));
 		Assert.Equal("V2_", larva.Version);

@@ -9,41 +9,29 @@ public class ShopJobsTests
 {
 	const string C = "Canvas/ShopUI/Scroll View/Viewport/Content/", P = "Canvas/ShopUI/InfoPanel/", E = "Canvas/ShopUI/Equipment/Scroll View/Viewport/Content/";
 
-	static SqliteDatabase Db { get { return new SqliteDatabase(GameData.DATABASE_NAME); } }
-	static string Q(string sql) { return System.Convert.ToString(Db.ExecuteQuery(sql).Rows[0].Values.First()); }
 	static int Coins { get { return GameData.Instance.Coins; } }
 	static Weapon W(string name) { return WeaponsManager.Instance.GetWeaponByName(name); }
-
-	// Waits until the button can be clicked, then clicks it.
-	static void Go(string path)
-	{
-		Harness.RunUntil(() => Harness.Find(path) != null && Harness.Find(path).GetComponent<Selectable>().IsInteractable(), 5);
-		Harness.Click(path);
-	}
 
 	// A save past the world-one tutorial with nodes 1..level unlocked; Play leads to the map (at level 3 to the shop tutorial).
 	static string Boot(int level = 4, string sql = "")
 	{
-		string folder = Harness.Start();
-		Db.ExecuteNonQuery("UPDATE GameSettings SET is_world_one_tutorial_completed = 'True', coins = 20000, shop_tutorial_finished = '" + (level != 3) + "'; UPDATE Node SET locked = 'False' WHERE id <= " + level + ";" + sql);
-		Menu(folder);
+		string folder = Harness.SaveAfterTutorial("UPDATE GameSettings SET coins = 20000, shop_tutorial_finished = '" + (level != 3) + "'; UPDATE Node SET locked = 'False' WHERE id <= " + level + ";" + sql);
+		ClickPlay();
 		return folder;
 	}
 
-	// Boots the save and clicks Play once RootUI has shown the main menu (1 s after it starts) and its closing of the shop is over.
-	static void Menu(string folder)
+	// Clicks Play once RootUI has shown the main menu (1 s after it starts) and its closing of the shop is over.
+	static void ClickPlay()
 	{
-		Harness.Start(folder);
-		Harness.RunUntil(() => Harness.Log.ToString().Contains("GameScreen"), 5);
 		Harness.Run(1.5f);
-		Go("Canvas/MainMenu/Play");
+		Harness.ClickWhenReady("Canvas/MainMenu/Play", 5);
 		Harness.Run(1);
 	}
 
 	static void OpenShop(string sql = "")
 	{
 		Boot(4, sql);
-		Go("Canvas/LevelSelection/Shop");
+		Harness.ClickWhenReady("Canvas/LevelSelection/Shop", 5);
 		Harness.Run(0.5f);
 	}
 
@@ -82,8 +70,8 @@ public class ShopJobsTests
 		Assert.Equal(0, Coins);
 		Assert.Equal("0", Harness.Text("Canvas/ShopUI/Coins"));
 		Assert.Null(Harness.Find(C + "Handgun/BuyIcon"));
-		Assert.Equal("Handgun", Q("SELECT name FROM Unlocked_Weapon WHERE id = 2"));
-		Assert.Equal("Handgun", Q("SELECT primary_weapon_2 FROM Player"));
+		Assert.Equal("Handgun", Harness.Query("SELECT name FROM Unlocked_Weapon WHERE id = 2"));
+		Assert.Equal("Handgun", Harness.Query("SELECT primary_weapon_2 FROM Player"));
 		Assert.Equal("Buy", Harness.Text(P + "Buy/Title"));
 	}
 
@@ -94,14 +82,14 @@ public class ShopJobsTests
 		Assert.Equal(200, W("Shotgun").RequiredCoinsForAmmoCountChange);
 		Harness.Click(P + "Buy");
 		Assert.Equal(19800, Coins);
-		Assert.Contains("\"current_level\":\"1\"", Q("SELECT extra FROM Weapons WHERE id = 1"));
+		Assert.Contains("\"current_level\":\"1\"", Harness.Query("SELECT extra FROM Weapons WHERE id = 1"));
 		Assert.Equal("8", Harness.Text(P + "Quantity"));
 		Harness.Click("Canvas/ShopUI/Secondary");
 		Harness.Click(C + "Penguin");
 		int price = W("Penguin").RequiredCoinsForAmmoCountChange;
 		Harness.Click(P + "Buy");
 		Assert.Equal(19800 - price, Coins);
-		Assert.Equal("4", Q("SELECT counts FROM Weapons WHERE name = 'Penguin'"));
+		Assert.Equal("4", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Penguin'"));
 		Assert.Equal("4", Harness.Text(P + "Quantity"));
 	}
 
@@ -112,7 +100,7 @@ public class ShopJobsTests
 		int price = W("Shotgun").RequiredCoinsForLevelupgrade;
 		Harness.Click(P + "Upgrade");
 		Assert.Equal(20000 - price, Coins);
-		Assert.Equal("1", Q("SELECT currentLevel FROM Weapons WHERE id = 1"));
+		Assert.Equal("1", Harness.Query("SELECT currentLevel FROM Weapons WHERE id = 1"));
 		Assert.Equal("Level: 2 600", Harness.Text(P + "Level/Text") + " " + Harness.Text(P + "Upgrade/Cost"));
 	}
 
@@ -125,7 +113,7 @@ public class ShopJobsTests
 		NPCCharacter pig = NPCManager.Instance.GetNpcCharacterByName("Pig");
 		Harness.Click(P + "Buy");
 		Assert.Equal(20000 - 3000, Coins);
-		Assert.Equal("True", Q("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
+		Assert.Equal("True", Harness.Query("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
 		Assert.True(CardFoundHandler.Instance.AnimationRunning);
 		Assert.Equal("Pig", Harness.Text("CardFoundHandler/Title"));
 		Assert.True(Harness.RunUntil(() => !CardFoundHandler.Instance.AnimationRunning, 10));
@@ -133,7 +121,7 @@ public class ShopJobsTests
 		Assert.Equal("800", Harness.Text(P + "Upgrade/Cost"));
 		Harness.Click(P + "Upgrade");
 		Assert.Equal(17000 - price, Coins);
-		Assert.Equal("1", Q("SELECT level FROM Npc WHERE name = 'Pig'"));
+		Assert.Equal("1", Harness.Query("SELECT level FROM Npc WHERE name = 'Pig'"));
 		Assert.Equal("1600", Harness.Text(P + "Upgrade/Cost"));
 	}
 
@@ -145,7 +133,7 @@ public class ShopJobsTests
 		Harness.Click(P + "Buy");
 		Assert.Equal(499, Coins);
 		Assert.False(WeaponsManager.Instance.isUnlocked("Handgun"));
-		Go("Canvas/ShopUI/NotEnoughCoins/Buy");
+		Harness.ClickWhenReady("Canvas/ShopUI/NotEnoughCoins/Buy", 5);
 		Harness.Run(0.5f);
 		Assert.Equal("Extras", Harness.Text("Canvas/ShopUI/Title"));
 		Assert.Null(Harness.Find("Canvas/ShopUI/NotEnoughCoins"));
@@ -158,13 +146,13 @@ public class ShopJobsTests
 		Harness.Click("Canvas/ShopUI/Secondary");
 		Assert.Equal(new[] { "Penguin", "Kamikaze Bee" }, Slots(E));
 		Harness.Click(C + "Penguin");
-		Go(C + "Penguin/UnEquip");
-		Assert.Equal("", Q("SELECT ifnull(secondary_weapon_1, '') FROM Player"));
+		Harness.ClickWhenReady(C + "Penguin/UnEquip", 5);
+		Assert.Equal("", Harness.Query("SELECT ifnull(secondary_weapon_1, '') FROM Player"));
 		Harness.Click(E + "Kamikaze Bee");
-		Assert.Equal("", Q("SELECT ifnull(secondary_weapon_2, '') FROM Player"));
+		Assert.Equal("", Harness.Query("SELECT ifnull(secondary_weapon_2, '') FROM Player"));
 		Assert.Empty(Slots(E));
-		Go(C + "Penguin/Equip");
-		Assert.Equal("Penguin", Q("SELECT secondary_weapon_1 FROM Player"));
+		Harness.ClickWhenReady(C + "Penguin/Equip", 5);
+		Assert.Equal("Penguin", Harness.Query("SELECT secondary_weapon_1 FROM Player"));
 		Assert.Equal(new[] { "Penguin" }, Slots(E));
 	}
 
@@ -177,9 +165,9 @@ public class ShopJobsTests
 		for (int i = 0; i < 6; i++)
 		{
 			Billing.TestPaysNextPurchase = i >= 3;
-			Go("Canvas/ShopUI/BuyPanel/" + buys[i % 3]);
+			Harness.ClickWhenReady("Canvas/ShopUI/BuyPanel/" + buys[i % 3], 5);
 			Assert.Equal(i >= 3 ? "Success" : "Failed", Harness.Text("Canvas/ShopUI/PurchaseConfirm/Title"));
-			Go("Canvas/ShopUI/PurchaseConfirm/Okay");
+			Harness.ClickWhenReady("Canvas/ShopUI/PurchaseConfirm/Okay", 5);
 			Harness.Run(0.5f);
 		}
 		Assert.Equal(22500, Coins);
@@ -192,16 +180,16 @@ public class ShopJobsTests
 	public void Job16_ContinueMiniShopFailsUnpaidAndCreditsWhenPaid()
 	{
 		Boot(4, "UPDATE GameSettings SET potions = 0; UPDATE Player SET total_health = 5");
-		Go("Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/Node_1");
+		Harness.ClickWhenReady("Canvas/LevelSelection/Scroll View/Viewport/Content/LevelContainer/Node_1", 5);
 		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/ContinueUI/Buy") != null, 20), Harness.Log.ToString());
-		Go("Canvas/ContinueUI/Buy");
+		Harness.ClickWhenReady("Canvas/ContinueUI/Buy", 5);
 		for (int i = 0; i < 2; i++)
 		{
 			Billing.TestPaysNextPurchase = i == 1;
-			Go("Canvas/MiniShop/Pack1");
+			Harness.ClickWhenReady("Canvas/MiniShop/Pack1", 5);
 			Assert.Equal(i == 1 ? "Success" : "Failed", Harness.Text("Canvas/PotionPurchaseConfirm/Title"));
 			Assert.Equal(i * 9, GameData.Instance.Potions);
-			Go("Canvas/PotionPurchaseConfirm/Okay");
+			Harness.ClickWhenReady("Canvas/PotionPurchaseConfirm/Okay", 5);
 			Harness.Run(0.5f);
 		}
 		Assert.Null(Harness.Find("Canvas/MiniShop"));
@@ -213,11 +201,12 @@ public class ShopJobsTests
 	{
 		string folder = Boot(3);
 		Assert.Equal(3, GameData.Instance.UserLevel);
-		Go("Canvas/ShopUI/Tutorial/Upgrade");
+		Harness.ClickWhenReady("Canvas/ShopUI/Tutorial/Upgrade", 5);
 		Assert.Null(Harness.Find("Canvas/ShopUI/Tutorial"));
 		Assert.NotNull(Harness.Find(P + "Upgrade"));
-		Assert.Equal("1", Q("SELECT currentLevel FROM Weapons WHERE id = 1"));
-		Menu(folder);
+		Assert.Equal("1", Harness.Query("SELECT currentLevel FROM Weapons WHERE id = 1"));
+		Harness.Start(folder);
+		ClickPlay();
 		Assert.True(GameData.Instance.ShopTutorialFinished);
 		Assert.Null(Harness.Find("Canvas/ShopUI"));
 		Assert.NotNull(Harness.Find("Canvas/LevelSelection"));
@@ -263,10 +252,10 @@ public class ShopJobsTests
 		W("Elephant").Count = 2;
 		W("Drum").Count = 1;
 		W("Penguin").Count = 7;
-		Assert.Equal("Shotgun,Handgun,Penguin,Kamikaze Bee,Elephant", Q(player));
-		Assert.Equal("Shotgun,Penguin,Kamikaze Bee,Handgun,Mp5,Elephant,Drum", string.Join(",", Db.ExecuteQuery("SELECT name FROM Unlocked_Weapon").Rows.Select(r => r["name"])));
-		Assert.Equal("5,5,2,1,7", string.Join(",", Db.ExecuteQuery("SELECT counts FROM Weapons WHERE id IN (2, 3, 8, 9, 7) ORDER BY id IN (7), id").Rows.Select(r => r["counts"])));
+		Assert.Equal("Shotgun,Handgun,Penguin,Kamikaze Bee,Elephant", Harness.Query(player));
+		Assert.Equal("Shotgun,Penguin,Kamikaze Bee,Handgun,Mp5,Elephant,Drum", string.Join(",", Harness.Database.ExecuteQuery("SELECT name FROM Unlocked_Weapon").Rows.Select(r => r["name"])));
+		Assert.Equal("5,5,2,1,7", string.Join(",", Harness.Database.ExecuteQuery("SELECT counts FROM Weapons WHERE id IN (2, 3, 8, 9, 7) ORDER BY id IN (7), id").Rows.Select(r => r["counts"])));
 		W("Shotgun").Count = 3;
-		Assert.Equal("9999", Q("SELECT counts FROM Weapons WHERE id = 1"));
+		Assert.Equal("9999", Harness.Query("SELECT counts FROM Weapons WHERE id = 1"));
 	}
 }
