@@ -5,28 +5,10 @@ using DragonBones;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Inspector;
 
 public static class MenuScene
 {
-	static GameObject Ui(Transform parent, string path, bool active = true)
-	{
-		GameObject go = Inspector.Make(path, parent, active);
-		if (!(go.transform is RectTransform)) go.AddComponent<RectTransform>();
-		return go;
-	}
-
-	static T Ui<T>(Transform parent, string path, params object[] fields) where T : Component
-	{
-		return Inspector.Add<T>(Ui(parent, path), fields);
-	}
-
-	static Text Txt(Transform parent, string path, string text = "0")
-	{
-		Text t = Ui<Text>(parent, path);
-		t.text = text;
-		return t;
-	}
-
 	static Button Btn(Transform parent, string path, UnityAction click = null)
 	{
 		Ui<Image>(parent, path);
@@ -46,6 +28,14 @@ public static class MenuScene
 		Ui<Image>(parent, name);
 		T p = Ui<T>(parent, name);
 		if (armature) Inspector.Set(p, "_armatureComponent", Arm(p.transform));
+		return p;
+	}
+
+	// A purchase answer: Okay, title and description.
+	static T Confirm<T>(Transform parent, string name) where T : PurchaseConfirmPopup
+	{
+		T p = Popup<T>(parent, name);
+		Inspector.Fill(p, "okay", Btn(p.transform, "Okay"), "title", Txt(p.transform, "Title", ""), "description", Txt(p.transform, "Description", ""));
 		return p;
 	}
 
@@ -153,8 +143,7 @@ public static class MenuScene
 		NotEnoughCoinsPopup poor = Popup<NotEnoughCoinsPopup>(st, "NotEnoughCoins");
 		Txt(poor.transform, "Title", "Not enough coins");
 		Inspector.Fill(poor, "okay", Btn(poor.transform, "Okay"), "buy", Btn(poor.transform, "Buy"), "shopUI", shop);
-		PurchaseConfirmPopup confirm = Popup<PurchaseConfirmPopup>(st, "PurchaseConfirm");
-		Inspector.Fill(confirm, "okay", Btn(confirm.transform, "Okay"), "title", Txt(confirm.transform, "Title", ""), "description", Txt(confirm.transform, "Description", ""));
+		PurchaseConfirmPopup confirm = Confirm<PurchaseConfirmPopup>(st, "PurchaseConfirm");
 
 		Transform slot = Btn(prefabs, "Slot").transform;
 		slot.gameObject.AddComponent<Animator>();
@@ -211,9 +200,9 @@ public static class MenuScene
 		MiniShopUI mini = Popup<MiniShopUI>(canvas, "MiniShop");
 		Inspector.Fill(mini, "slots", Each(3, i => Slot(mini.transform, "Pack" + i)));
 		Btn(mini.transform, "Close", mini.Closepopup);
-		PotionPurchaseConfirmPopup potionConfirm = Popup<PotionPurchaseConfirmPopup>(canvas, "PotionPurchaseConfirm");
-		Inspector.Fill(potionConfirm, "okay", Btn(potionConfirm.transform, "Okay"), "title", Txt(potionConfirm.transform, "Title", ""), "description", Txt(potionConfirm.transform, "Description", ""));
+		PotionPurchaseConfirmPopup potionConfirm = Confirm<PotionPurchaseConfirmPopup>(canvas, "PotionPurchaseConfirm");
 
 		Inspector.Fill(root, "shopUI", shop, "miniShopUI", mini, "potionPurchaseConfirmPopup", potionConfirm, "game", game);
+		Inspector.Set(game, "rootUI", root); // the round's side, built first, refers to the UI
 	}
 }

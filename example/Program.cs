@@ -44,7 +44,7 @@ public static class Program
 			case "down": case "move": Mouse(p, true); return true;
 			case "up": Mouse(p, false); return true;
 		}
-		return cmd.StartsWith("#");
+		return false;
 	}
 
 	static void Mouse(string[] p, bool held)

@@ -5,7 +5,7 @@ using System.Linq;
 using DragonBones;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
+using static Inspector;
 
 public static class RoundScene
 {
@@ -21,15 +21,6 @@ public static class RoundScene
 	{
 		foreach (int l in new[] { EnemyLayer, ShotLayer, NpcLayer, GiveAwayLayer, EnemyShotLayer }) Physics2D.IgnoreLayerCollision(ShotLayer, l);
 		foreach (int l in new[] { 0, EnemyLayer, GiveAwayLayer, EnemyShotLayer }) Physics2D.IgnoreLayerCollision(EnemyShotLayer, l);
-	}
-
-	static T Add<T>(GameObject go, params object[] fields) where T : Component { return Inspector.Add<T>(go, fields); }
-
-	static Component Add(GameObject go, Type type, params object[] fields)
-	{
-		Component c = go.AddComponent(type);
-		Inspector.Fill(c, fields);
-		return c;
 	}
 
 	// A world object: tag, trigger box, a kinematic body when it moves itself, an armature when it animates.
@@ -67,7 +58,9 @@ public static class RoundScene
 		if (tag == "enemy") go.transform.position = new Vector3(11, 0); // off screen at the right: where the bosses, which keep the pool's x, come in
 		Inspector.Make("Base", go.transform).transform.localPosition = new Vector3(0, 1.2f);
 		foreach (string p in new[] { "Base", "Base/Scaler/UI" }) Add<SpriteRenderer>(Inspector.Make(p, go.transform));
-		return Add(go, type, new object[] { "_armatureComponent", go.GetComponent<UnityArmatureComponent>() }.Concat(fields).ToArray());
+		Component c = Add(go, type, fields);
+		Inspector.Set(c, "_armatureComponent", go.GetComponent<UnityArmatureComponent>());
+		return c;
 	}
 
 	static Transform Hand(Component c, string name, float x, float y)
@@ -77,31 +70,12 @@ public static class RoundScene
 		return t;
 	}
 
-	static GameObject Ui(Transform parent, string path)
-	{
-		GameObject go = Inspector.Make(path, parent);
-		if (!(go.transform is RectTransform)) go.AddComponent<RectTransform>();
-		return go;
-	}
-
-	static T Ui<T>(Transform parent, string path) where T : Component { return Add<T>(Ui(parent, path)); }
-
-	static Text Txt(Transform parent, string path, string text = "0")
-	{
-		Text t = Ui<Text>(parent, path);
-		t.text = text;
-		return t;
-	}
-
 	static object[] Clips(params string[] fields) { return fields.SelectMany(f => new object[] { f, new AudioClip { name = f } }).ToArray(); }
 
 	public static void Build()
 	{
 		LayerCollisionMatrix();
-		GameObject camera = Inspector.Make("Main Camera");
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0, 0, -10);
-		Camera cam = Add<Camera>(camera, "orthographic", true, "orthographicSize", 5f);
+		Camera cam = Scenes.MainCamera();
 
 		Transform bounds = Inspector.Make("Bounds").transform;
 		foreach (var (n, x, y, w, h) in new[] { ("Ground", 0f, -6f, 40f, 1f), ("Top", 0f, 7f, 40f, 1f), ("Right", 13f, 0f, 1f, 20f) })
@@ -245,11 +219,5 @@ public static class RoundScene
 		foreach (string npc in Npcs)
 			Add<NPCCard>(Ui<Image>(t, "bottom-layer/CardContainer/" + npc).gameObject, "fillImage", Ui<Image>(t, "bottom-layer/CardContainer/" + npc + "/Fill"));
 		Add<NPCHudUI>(t.gameObject, "HudPanel", Ui<RectTransform>(t, "bottom-layer"), "counterText", Txt(t, "bottom-layer/milk/Counter"), "cardIcons", new List<NPCCard>());
-	}
-
-	// References from the round's objects to the UI side.
-	public static void Link()
-	{
-		Inspector.Set(Object.FindObjectOfType<GameInit>(), "rootUI", Object.FindObjectOfType<RootUI>());
 	}
 }

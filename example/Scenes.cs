@@ -14,7 +14,7 @@ public static class Scenes
 			Transform canvas = Scene("Canvas");
 			Add<Splash>(canvas, "sceneToLoad", "game", "loadingText", Add<Text>(Inspector.Make("Loading", canvas)), "debugText", Add<Text>(Inspector.Make("Debug", canvas)));
 		});
-		SceneManager.RegisterScene("game", () => { RoundScene.Build(); MenuScene.Build(); RoundScene.Link(); });
+		SceneManager.RegisterScene("game", () => { RoundScene.Build(); MenuScene.Build(); });
 		SceneManager.RegisterScene("story", BuildStory);
 	}
 
@@ -26,11 +26,17 @@ public static class Scenes
 	// A scene's camera and its one root object.
 	static Transform Scene(string root)
 	{
+		MainCamera();
+		return Inspector.Make(root).transform;
+	}
+
+	// The orthographic camera every scene has: 10 units high, at z -10.
+	public static Camera MainCamera()
+	{
 		GameObject cam = Inspector.Make("Main Camera");
 		cam.tag = "MainCamera";
 		cam.transform.position = new Vector3(0, 0, -10);
-		cam.AddComponent<Camera>();
-		return Inspector.Make(root).transform;
+		return Inspector.Add<Camera>(cam, "orthographic", true, "orthographicSize", 5f);
 	}
 
 	// The chapter after the world-one tutorial: Story plays it and, at its end, goes on to the game.

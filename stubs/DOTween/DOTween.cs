@@ -78,10 +78,8 @@ namespace DG.Tweening
     // The hidden object whose Update advances every tween; made again when it was destroyed (e.g. by Engine.Reset).
     class DOTweenComponent : MonoBehaviour
     {
-        static DOTweenComponent instance;
+        internal static DOTweenComponent instance;
         internal readonly List<Tween> tweens = new List<Tween>();
-
-        internal static DOTweenComponent Existing { get { return instance != null ? instance : null; } }
 
         internal static DOTweenComponent Get()
         {
@@ -110,7 +108,7 @@ namespace DG.Tweening
 
         internal static int ForTarget(object target, Action<Tween> action)
         {
-            var runner = DOTweenComponent.Existing;
+            var runner = DOTweenComponent.instance;
             if (runner == null || target == null) return 0;
             var go = target as GameObject;
             var hits = runner.tweens.FindAll(t => !t.killed && (ReferenceEquals(t.target, target) || go != null && t.target is Component c && ReferenceEquals(c.gameObject, go)));
@@ -134,7 +132,7 @@ namespace DG.Tweening
 
     public static class DOVirtual
     {
-        public static Tween DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
+        public static Tween DelayedCall(float delay, TweenCallback callback)
         {
             return DOTween.Add(null, delay, null, null).OnComplete(callback);
         }
@@ -150,9 +148,9 @@ namespace DG.Tweening
         static Color C(Color a, Color b, float p) { return new Color(F(a.r, b.r, p), F(a.g, b.g, p), F(a.b, b.b, p), F(a.a, b.a, p)); }
         static Color Alpha(Color c, float a) { c.a = a; return c; }
 
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.position, v => t.position = v, endValue, V); }
-        public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.position.x, x => t.position = new Vector3(x, t.position.y, t.position.z), endValue, F); }
-        public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.position.y, y => t.position = new Vector3(t.position.x, y, t.position.z), endValue, F); }
+        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration) { return DOTween.To(t, duration, () => t.position, v => t.position = v, endValue, V); }
+        public static Tweener DOMoveX(this Transform t, float endValue, float duration) { return DOTween.To(t, duration, () => t.position.x, x => t.position = new Vector3(x, t.position.y, t.position.z), endValue, F); }
+        public static Tweener DOMoveY(this Transform t, float endValue, float duration) { return DOTween.To(t, duration, () => t.position.y, y => t.position = new Vector3(t.position.x, y, t.position.z), endValue, F); }
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.localPosition, v => t.localPosition = v, endValue, V); }
         public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.localPosition.y, y => t.localPosition = new Vector3(t.localPosition.x, y, t.localPosition.z), endValue, F); }
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) { return DOTween.To(t, duration, () => t.localScale, v => t.localScale = v, endValue, V); }
@@ -165,10 +163,10 @@ namespace DG.Tweening
             return DOTween.Add(t, duration, () => start = t.localScale, p => t.localScale = start + punch * ((1f - p) * Mathf.Sin(p * Mathf.PI * vibrato))).SetEase(Ease.Linear);
         }
 
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.anchoredPosition, v => t.anchoredPosition = v, endValue, V2); }
-        public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), endValue, F); }
-        public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y), endValue, F); }
-        public static Tweener DOSizeDelta(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) { return DOTween.To(t, duration, () => t.sizeDelta, v => t.sizeDelta = v, endValue, V2); }
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration) { return DOTween.To(t, duration, () => t.anchoredPosition, v => t.anchoredPosition = v, endValue, V2); }
+        public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration) { return DOTween.To(t, duration, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y), endValue, F); }
+        public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration) { return DOTween.To(t, duration, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y), endValue, F); }
+        public static Tweener DOSizeDelta(this RectTransform t, Vector2 endValue, float duration) { return DOTween.To(t, duration, () => t.sizeDelta, v => t.sizeDelta = v, endValue, V2); }
 
         public static Tweener DOFade(this Graphic g, float endValue, float duration) { return DOTween.To(g, duration, () => g.color.a, a => g.color = Alpha(g.color, a), endValue, F); }
         public static Tweener DOFade(this SpriteRenderer r, float endValue, float duration) { return DOTween.To(r, duration, () => r.color.a, a => r.color = Alpha(r.color, a), endValue, F); }
@@ -177,7 +175,7 @@ namespace DG.Tweening
         public static Tweener DOColor(this Material m, Color endValue, float duration) { return DOTween.To(m, duration, () => m.color, c => m.color = c, endValue, C); }
 
         // Types the text in; the part not yet shown is scrambled with characters of the mode.
-        public static Tweener DOText(this Text text, string endValue, float duration, bool richTextEnabled = true, ScrambleMode scrambleMode = ScrambleMode.None, string scrambleChars = null)
+        public static Tweener DOText(this Text text, string endValue, float duration, bool richTextEnabled, ScrambleMode scrambleMode)
         {
             return DOTween.Add(text, duration, null, p =>
             {

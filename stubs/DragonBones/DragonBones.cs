@@ -11,7 +11,6 @@ namespace DragonBones
         public const string LOOP_COMPLETE = "loopComplete";
         public const string COMPLETE = "complete";
 
-        public string type;
         public AnimationState animationState;
     }
 
@@ -38,7 +37,6 @@ namespace DragonBones
 
         public float timeScale = 1f;
         public string lastAnimationName { get { return state == null ? null : state.name; } }
-        public bool isPlaying { get { return playing; } }
 
         internal Animation(UnityArmatureComponent owner) { this.owner = owner; }
 
@@ -108,7 +106,7 @@ namespace DragonBones
         internal void Dispatch(string type, AnimationState state)
         {
             ListenerDelegate<EventObject> current;
-            if (listeners.TryGetValue(type, out current) && current != null) current(type, new EventObject { type = type, animationState = state });
+            if (listeners.TryGetValue(type, out current) && current != null) current(type, new EventObject { animationState = state });
         }
 
         void Update() { animation.Advance(Time.unscaledDeltaTime); }

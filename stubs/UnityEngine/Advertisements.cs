@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public class ShowOptions
     {
@@ -13,16 +13,14 @@ namespace UnityEngine.Advertisements
     public static class Advertisement
     {
         public static bool isInitialized { get; private set; }
-        public static bool isSupported { get { return true; } }
 
-        public static void Initialize(string gameId, bool testMode = false) { isInitialized = true; }
+        public static void Initialize(string gameId) { isInitialized = true; }
 
-        public static bool IsReady(string placementId = null) { return false; }
+        public static bool IsReady() { return false; }
 
-        public static void Show(string placementId = null, ShowOptions showOptions = null)
+        public static void Show(string placementId, ShowOptions showOptions)
         {
-            if (showOptions != null && showOptions.resultCallback != null)
-                showOptions.resultCallback(ShowResult.Failed);
+            showOptions.resultCallback(ShowResult.Failed);
         }
     }
 }

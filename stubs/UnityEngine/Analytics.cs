@@ -6,16 +6,12 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok }
-
     public static class Analytics
     {
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData = null)
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            string data = eventData == null ? "" : " " + string.Join(", ",
-                eventData.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture)));
-            Console.WriteLine("Analytics: " + customEventName + data);
-            return AnalyticsResult.Ok;
+            Console.WriteLine("Analytics: " + customEventName + " " + string.Join(", ",
+                eventData.Select(p => p.Key + "=" + Convert.ToString(p.Value, CultureInfo.InvariantCulture))));
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
         static bool held, wasHeld;
         public static Vector3 mousePosition { get; private set; }
         public static void SetMouse(Vector3 screenPosition, bool buttonHeld) { mousePosition = screenPosition; held = buttonHeld; }
-        public static bool GetMouseButton(int button) { return button == 0 && held; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && held && !wasHeld; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && !held && wasHeld; }
         internal static void EndFrame() { wasHeld = held; }
@@ -25,8 +24,7 @@ namespace UnityEngine
         {
             get { return Engine.objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); }
         }
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
-        Vector3 HalfView { get { return new Vector3(orthographicSize * aspect, orthographicSize); } }
+        Vector3 HalfView { get { return new Vector3(orthographicSize * Screen.width / Screen.height, orthographicSize); } }
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             var c = transform.position; var h = HalfView;
@@ -51,7 +49,7 @@ namespace UnityEngine
                 bool seen = view.Intersects(r != null ? r.bounds : new Bounds(go.transform.position, Vector3.one));
                 if (seen == go.visible) continue;
                 go.visible = seen;
-                foreach (var mb in go.GetComponents<MonoBehaviour>()) Engine.Send(mb, seen ? "OnBecameVisible" : "OnBecameInvisible");
+                if (seen) foreach (var mb in go.GetComponents<MonoBehaviour>()) Engine.Send(mb, "OnBecameVisible");
             }
         }
     }

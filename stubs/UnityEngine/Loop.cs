@@ -10,7 +10,6 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public static int Frame { get; private set; }
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -19,7 +18,7 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> waking = new List<MonoBehaviour>();
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly object Unserializable = new object();
-        static int deferring;
+        static int frameCount, deferring;
         static bool endPass;
         static double fixedTime;
 
@@ -27,16 +26,16 @@ namespace UnityEngine
         {
             foreach (var g in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); doomed.Clear(); waking.Clear();
-            deferring = 0; Frame = 0; fixedTime = 0;
+            deferring = 0; frameCount = 0; fixedTime = 0;
             Time.Reset(); Input.Reset(); Physics2D.Reset(); SceneManager.Reset();
         }
 
         public static void Run(float seconds) { for (int i = 0, n = (int)Math.Round(seconds * 30); i < n; i++) Step(); }
 
-        public static void Step(float dt = 1f / 30)
+        public static void Step()
         {
-            Frame++;
-            Time.Advance(dt);
+            frameCount++;
+            Time.Advance(1f / 30);
             SceneManager.LoadPending();
             foreach (var mb in behaviours.ToArray()) if (mb.enabledState && !mb.started && !mb.destroyed) { mb.started = true; Send(mb, "Start"); }
             for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime - 1e-6; fixedTime -= Time.fixedDeltaTime)
@@ -50,7 +49,7 @@ namespace UnityEngine
             RunCoroutines();
             foreach (var inv in invokes.ToArray())
             {
-                if (inv.frame >= Frame || Time.time + 1e-4 < inv.at || !invokes.Contains(inv)) continue;
+                if (inv.frame >= frameCount || Time.time + 1e-4 < inv.at || !invokes.Contains(inv)) continue;
                 invokes.Remove(inv);
                 Send(inv.owner, inv.method);
             }
@@ -242,7 +241,7 @@ namespace UnityEngine
                 }
                 var y = top.Current;
                 if (y is IEnumerator nested) { co.stack.Push(nested); continue; }
-                co.wait = y; co.frame = Frame; co.waitedAtEnd = endPass;
+                co.wait = y; co.frame = frameCount; co.waitedAtEnd = endPass;
                 if (y is WaitForSeconds w) co.until = Time.time + w.seconds;
                 return;
             }
@@ -251,11 +250,11 @@ namespace UnityEngine
 
         static bool Ready(Coroutine co)
         {
-            if (co.wait is WaitForEndOfFrame) return endPass && (co.frame < Frame || !co.waitedAtEnd);
+            if (co.wait is WaitForEndOfFrame) return endPass && (co.frame < frameCount || !co.waitedAtEnd);
             if (endPass) return false;
             if (co.wait is Coroutine c) return c.done;
             if (co.wait is AsyncOperation op) return op.isDone;
-            if (co.frame >= Frame) return false;
+            if (co.frame >= frameCount) return false;
             if (co.wait is WaitForSeconds) return Time.time + 1e-4 >= co.until;
             return true;
         }
@@ -267,7 +266,7 @@ namespace UnityEngine
 
         // Invoke
         class Invocation { public MonoBehaviour owner; public string method; public double at; public int frame; }
-        internal static void Invoke(MonoBehaviour mb, string method, float time) { invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time, frame = Frame }); }
+        internal static void Invoke(MonoBehaviour mb, string method, float time) { invokes.Add(new Invocation { owner = mb, method = method, at = Time.time + time, frame = frameCount }); }
         internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.owner == mb && i.method == method); }
 
         // Instantiate
@@ -275,7 +274,7 @@ namespace UnityEngine
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo == null) return original == null ? null : (Object)CopyValue(original, map, true);
+            if (srcGo == null) return null;
             GameObject root = null;
             Build(() =>
             {
@@ -322,34 +321,34 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (!Serialized(f, all)) continue;
-                    var v = CopyValue(f.GetValue(src), map, false);
+                    var v = CopyValue(f.GetValue(src), map);
                     if (v != Unserializable) f.SetValue(dst, v);
                 }
         }
 
-        static object CopyValue(object v, Dictionary<object, object> map, bool force)
+        static object CopyValue(object v, Dictionary<object, object> map)
         {
             object r;
             if (v is Delegate d) return d.Target != null && map.TryGetValue(d.Target, out r) ? Delegate.CreateDelegate(d.GetType(), r, d.Method) : v;
             if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
             if (map.TryGetValue(v, out r)) return r;
+            if (v is Object) return v;
             var type = v.GetType();
-            if (v is Object && !force) return v;
             if (v is Array a)
             {
                 var arr = Array.CreateInstance(type.GetElementType(), a.Length);
                 map[v] = arr;
-                for (int i = 0; i < a.Length; i++) { var c = CopyValue(a.GetValue(i), map, false); if (c != Unserializable) arr.SetValue(c, i); }
+                for (int i = 0; i < a.Length; i++) { var c = CopyValue(a.GetValue(i), map); if (c != Unserializable) arr.SetValue(c, i); }
                 return arr;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(type);
                 map[v] = list;
-                foreach (var x in (IList)v) { var c = CopyValue(x, map, false); if (c != Unserializable) list.Add(c); }
+                foreach (var x in (IList)v) { var c = CopyValue(x, map); if (c != Unserializable) list.Add(c); }
                 return list;
             }
-            if (!force && (type.Assembly == typeof(object).Assembly || !type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType)) return Unserializable;
+            if (type.Assembly == typeof(object).Assembly || !type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType) return Unserializable;
             var copy = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
                 ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             map[v] = copy;
@@ -394,8 +393,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time
@@ -404,7 +401,7 @@ namespace UnityEngine
         static float delta, unscaledDelta;
         internal static bool inFixedStep;
         public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
+        internal const float fixedDeltaTime = 0.02f;
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : delta; } }
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
         public static float time { get { return (float)now; } }

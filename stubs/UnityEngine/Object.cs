@@ -28,15 +28,13 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, null, true, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Clone(original, parent, true, position, rotation); }
         public static void Destroy(Object obj, float t = 0f) { Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null && go.transform.parent == null) go.persistent = true;
         }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
+        public static Object FindObjectOfType(Type type) { return Engine.Components(true).FirstOrDefault(type.IsInstanceOfType); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object[] FindObjectsOfType(Type type) { return Engine.Components(true).Where(type.IsInstanceOfType).ToArray(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Components(true).OfType<T>().ToArray(); }
     }
 
@@ -49,15 +47,11 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("New Game Object") { }
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
-            var t = components.Any(typeof(RectTransform).IsAssignableFrom) ? new RectTransform() : new Transform();
-            t.gameObject = this;
-            this.components.Add(t);
+            components.Add(new Transform { gameObject = this });
             Engine.objects.Add(this);
-            foreach (var type in components) AddComponent(type);
         }
 
         public bool activeSelf { get { return active; } }
@@ -68,7 +62,6 @@ namespace UnityEngine
             active = value;
             Engine.ActiveChanged(this);
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -84,13 +77,8 @@ namespace UnityEngine
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return Engine.Walk(this, includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+        public T[] GetComponentsInChildren<T>() { return Engine.Walk(this, false).SelectMany(g => g.GetComponents<T>()).ToArray(); }
 
         public static GameObject Find(string name)
         {
@@ -98,7 +86,6 @@ namespace UnityEngine
             return Engine.objects.FirstOrDefault(g => g.activeInHierarchy && Engine.Matches(g.transform, path));
         }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray(); }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
     }
 
     public class Component : Object
@@ -106,14 +93,11 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
+        public string tag { get { return gameObject.tag; } }
         public bool CompareTag(string t) { return gameObject.tag == t; }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
+        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
 
     public class Behaviour : Component
@@ -132,7 +116,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return parentT; } set { SetParent(value); } }
-        public Transform root { get { return parentT == null ? this : parentT.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
@@ -148,10 +131,8 @@ namespace UnityEngine
             set { localRotation = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
         }
         public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { set { rotation = Quaternion.Euler(value); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -213,13 +194,12 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
         internal override void CopyFrom(Transform t)
         {
             base.CopyFrom(t);
             var r = t as RectTransform;
-            if (r != null) { sizeDelta = r.sizeDelta; anchorMin = r.anchorMin; anchorMax = r.anchorMax; pivot = r.pivot; }
+            if (r != null) sizeDelta = r.sizeDelta;
         }
     }
 }

@@ -5,8 +5,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
-    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum ForceMode2D { Impulse }
+    public enum RigidbodyType2D { Dynamic, Kinematic }
 
     public class Rigidbody2D : Component
     {
@@ -16,28 +16,34 @@ namespace UnityEngine
         public bool isKinematic { get { return bodyType != RigidbodyType2D.Dynamic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
         public void AddForce(Vector2 force, ForceMode2D mode)
         {
-            if (!isKinematic) velocity += mode == ForceMode2D.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
+            if (!isKinematic) velocity += force / mass;
         }
         public void Sleep() { }
         public void WakeUp() { }
         internal void Simulate(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static) return;
             if (!isKinematic) velocity += Physics2D.gravity * gravityScale * dt;
             transform.position += (Vector3)(velocity * dt);
         }
     }
 
-    // Colliders are axis-aligned boxes (offset and size scaled by the transform; rotation ignored).
+    // Colliders are axis-aligned boxes (size scaled by the transform; rotation ignored).
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
-        public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
         internal virtual Vector2 Size { get { return Vector2.zero; } }
-        public Bounds bounds
+        internal Bounds bounds
         {
-            get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(s.x * Size.x), Mathf.Abs(s.y * Size.y))); }
+            get { var s = transform.lossyScale; return new Bounds(transform.position, new Vector3(Mathf.Abs(s.x * Size.x), Mathf.Abs(s.y * Size.y))); }
+        }
+        // The body that moves the collider: on its object or a parent.
+        internal Rigidbody2D Body
+        {
+            get
+            {
+                for (var t = transform; t != null; t = t.parent) { var rb = t.GetComponent<Rigidbody2D>(); if (rb != null) return rb; }
+                return null;
+            }
         }
     }
 
@@ -49,34 +55,29 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        public Collider2D collider { get; internal set; }
+        internal Collider2D collider;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
+        internal float distance;
     }
 
     public static class Physics { public static Vector3 gravity = new Vector3(0, -9.81f, 0); }
 
     public static class Physics2D
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
+        const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector2 gravity = new Vector2(0, -9.81f);
         static readonly Dictionary<(Collider2D, Collider2D), bool> contacts = new Dictionary<(Collider2D, Collider2D), bool>();
         static readonly int[] ignoredLayers = new int[32];
 
         // The project's layer collision matrix, set by the host as Unity's physics settings would.
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
-            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+            ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1;
         }
 
         static List<Collider2D> Colliders(int layerMask)
@@ -103,7 +104,7 @@ namespace UnityEngine
                 {
                     Collider2D a = all[i], b = all[j];
                     if (a.id > b.id) { a = all[j]; b = all[i]; }
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody2D ra = a.Body, rb = b.Body;
                     if (ra == rb || (ignoredLayers[a.gameObject.layer] & 1 << b.gameObject.layer) != 0 || !Touch(a, b.bounds.center, -1f, b.bounds.extents)) continue;
                     now.Add((a, b));
                     if (contacts.ContainsKey((a, b))) continue;
@@ -128,19 +129,19 @@ namespace UnityEngine
 
         internal static void Reset() { contacts.Clear(); }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+            return RaycastAll(origin, direction).FirstOrDefault();
         }
 
-        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity)
         {
             var d = direction.normalized;
             var hits = new List<RaycastHit2D>();
-            foreach (var c in Colliders(layerMask))
+            foreach (var c in Colliders(DefaultRaycastLayers))
             {
                 float t = Hit(c, origin, d);
-                if (t >= 0 && t <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t, point = origin + d * t });
+                if (t >= 0 && t <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t });
             }
             return hits.OrderBy(h => h.distance).ToArray();
         }
@@ -162,9 +163,9 @@ namespace UnityEngine
             return tmin <= tmax && tmin >= 0 ? tmin : -1f;
         }
 
-        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
-            return Colliders(layerMask).Where(c => Touch(c, point, radius, Vector2.zero)).ToArray();
+            return Colliders(DefaultRaycastLayers).Where(c => Touch(c, point, radius, Vector2.zero)).ToArray();
         }
     }
 }

@@ -10,8 +10,8 @@ namespace UnityEngine
         public int sortingOrder;
         public string sortingLayerName = "Default";
         Material instance;
-        public Material material { get { return instance ?? (instance = new Material()); } set { instance = value; } }
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+        public Material material { get { return instance ?? (instance = new Material()); } }
+        internal Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { }
+        public void Play(string stateName) { }
         public void SetInteger(string name, int value) { }
     }
 
@@ -43,7 +43,7 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; set; } = 1f;
+        public float length { get; } = 1f;
     }
 
     public class AudioSource : Behaviour

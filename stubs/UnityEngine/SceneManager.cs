@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
         internal static void LoadPending()
         {
             if (pending == null) return;
-            if (pendingOperation != null && !pendingOperation.allowSceneActivation) { pendingOperation.progress = 0.9f; return; }
             var name = pending; var operation = pendingOperation;
             pending = null; pendingOperation = null;
             Action builder;
@@ -40,7 +39,7 @@ namespace UnityEngine.SceneManagement
             Time.LevelLoaded();
             active = new Scene { name = name };
             Engine.Build(builder);
-            if (operation != null) { operation.progress = 1f; operation.isDone = true; }
+            if (operation != null) operation.isDone = true;
             foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
                 try { handler(active, LoadSceneMode.Single); } catch (Exception e) { Debug.LogException(e); }
         }

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace VoxelBusters.NativePlugins
 {
     public enum eBillingTransactionState { PURCHASED, FAILED }
-    public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS, FAILED }
+    public enum eBillingTransactionVerificationState { SUCCESS, FAILED }
     public enum eShareResult { CLOSED }
     public enum eNotificationRepeatInterval { NONE }
 

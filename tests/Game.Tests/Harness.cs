@@ -98,6 +98,16 @@ public static class Harness
 		Tap(screen.x, screen.y);
 	}
 
+	// A finger's drag from a screen point to another: down, moved there, up, a frame each.
+	public static void Drag(float x, float y, Vector3 to)
+	{
+		foreach (var (px, py, held) in new[] { (x, y, true), (to.x, to.y, true), (to.x, to.y, false) })
+		{
+			Input.SetMouse(new Vector3(px, py), held);
+			Engine.Step();
+		}
+	}
+
 	public static MainChar Farmer { get { return UnityEngine.Object.FindObjectOfType<MainChar>(); } }
 
 	// The enemies of the round (children of "enemies").
@@ -109,6 +119,13 @@ public static class Harness
 		ClickWhenReady("Canvas/MainMenu/Play", 12);
 		Assert.True(RunUntil(() => Farmer != null, 5), Log.ToString());
 		return Farmer;
+	}
+
+	// A save past the world-one tutorial (user level 1) plus `sql`: Play starts node 1, its level data replaced by `level` unless null.
+	public static MainChar Round(string level = null, string sql = "")
+	{
+		SaveAfterTutorial((level == null ? "" : "UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;") + sql);
+		return PlayRound();
 	}
 
 	// The save's database (GameData.DATABASE_NAME in the current folder).

@@ -209,11 +209,7 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 			{
 				dragged = true;
 				int penguins = Penguins(tutorial);
-				foreach (var (x, y, down) in new[] { (400, 50, true), (700, 300, true), (700, 300, false) })
-				{
-					Input.SetMouse(new Vector3(x, y, 0), down);
-					Harness.Run(0.1f);
-				}
+				Harness.Drag(400, 50, new Vector3(700, 300));
 				Assert.Equal(penguins - 1, Penguins(tutorial));
 			}
 			else if (enemy != null && !done(6)) Harness.TapAt(enemy.transform.position); // then the farmer lets them come
@@ -273,7 +269,6 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	public void BonusDayCountsConsecutiveDays()
 	{
 		Harness.Start();
-		Harness.RunUntil(() => Harness.Clickable(Play), 10);
 		var raised = new List<(int days, int coins)>();
 		BonusDaysData.BonusDay += (days, rewards) => raised.Add((days, rewards["Coins"]));
 		// last login (days ago, -1: never), consecutive days -> new day?, days raised (0: none), days kept
@@ -291,7 +286,6 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	public void EachRewardKeyIsOneItsReaderGrants()
 	{
 		Harness.Start();
-		Harness.RunUntil(() => Harness.Clickable(Play), 10);
 		Dictionary<string, int> daily = null;
 		BonusDaysData.BonusDay += (days, rewards) => daily = rewards;
 		Harness.Sql("UPDATE BonusData SET consecutive_days = 1, last_login = '" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "'");

@@ -9,17 +9,10 @@ public class RoundTests
 {
 	static EnemyCharacter Enemy(string name) { return Harness.Enemies.FirstOrDefault(e => e.Name == name && e.Health > 0); }
 
-	// A save past the world-one tutorial (user level 1): Play starts node 1, its level data replaced by `level`.
-	static MainChar Round(string level, string sql = "")
-	{
-		Harness.SaveAfterTutorial("UPDATE LevelData SET data = '" + level + "' WHERE node_id = 1;" + sql);
-		return Harness.PlayRound();
-	}
-
 	[Fact]
 	public void Job18_StartRound_ReadsThePlayerBuildsTheBarAndEveryEnemyKindSpawnsAndMoves()
 	{
-		MainChar farmer = Round("1_2_3_4_5_6_7,9_11_12_14,8_13", "UPDATE Player SET total_health = 1000;");
+		MainChar farmer = Harness.Round("1_2_3_4_5_6_7,9_11_12_14,8_13", "UPDATE Player SET total_health = 1000;");
 		Assert.Equal(1000, farmer.TotalHealth);
 		Assert.Equal(13, EnemyManager.Instance.TotalEnemy);
 		var first = new Dictionary<EnemyCharacter, Vector3>();
@@ -39,7 +32,7 @@ public class RoundTests
 	[Fact]
 	public void Job19_ASniperRayAndShotgunPelletsKill_CoinsKillsAndAmmoCounted_OutOfAmmoTheShotgun()
 	{
-		MainChar farmer = Round("1,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
+		MainChar farmer = Harness.Round("1,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
 		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 1 && Harness.Enemies[0].transform.position.x < 6, 5));
 		Harness.TapAt(Harness.Enemies[0].transform.position); // the ray (12 long) hits at once
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 1));
@@ -58,18 +51,14 @@ public class RoundTests
 	[Fact]
 	public void Job20_AnIconSwitchesTheWeapon_ADraggedDrumFallsWhereDroppedAndCountsDown()
 	{
-		MainChar farmer = Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
+		MainChar farmer = Harness.Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
 		Harness.Click("Game/Field/WeaponsUI/base_2");
 		Assert.Equal("Handgun", farmer.CurrentWeapon.Name);
 		Assert.Equal("Handgun", Harness.Query("SELECT current_weapon FROM Player"));
 
 		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 1 && Harness.Enemies[0].transform.position.x < 3, 10));
 		Vector3 drop = Camera.main.WorldToScreenPoint(Harness.Enemies[0].transform.position - new Vector3(1, 0));
-		foreach (var (x, y, held) in new[] { (600f, 50f, true), (drop.x, drop.y, true), (drop.x, drop.y, false) })
-		{
-			Input.SetMouse(new Vector3(x, y), held);
-			Engine.Step();
-		}
+		Harness.Drag(600, 50, drop);
 		Assert.Equal(Camera.main.ScreenToWorldPoint(drop).x, Object.FindObjectOfType<Drum>().transform.position.x, 3);
 		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Drum'"));
 		Assert.Equal("0", Harness.Text("Game/Field/WeaponsUI/secondary_base_3/Drum"));
@@ -80,7 +69,7 @@ public class RoundTests
 	public void Job21_ContactAndShotsLowerTheFarmersHealth_TheBossShoots_TheFinalWaveBannerShows()
 	{
 		var attacks = new List<IEnemyCharacter>();
-		MainChar farmer = Round("1_14,-4,13", "UPDATE Player SET total_health = 1000;");
+		MainChar farmer = Harness.Round("1_14,-4,13", "UPDATE Player SET total_health = 1000;");
 		EnemyCharacter.EnemyAttack += attacks.Add;
 		Assert.True(Harness.RunUntil(() => Harness.Find("FinalWave") != null, 3));
 		Assert.True(Harness.RunUntil(() => new[] { "Walker", "RopeShooter", "OctopusBoss" }.All(n => attacks.Any(a => a.Name == n)), 16), string.Join(",", attacks.Select(a => a.Name)));
@@ -96,7 +85,7 @@ public class RoundTests
 	{
 		var npcHits = new List<IEnemyCharacter>();
 		var killed = new List<string>();
-		MainChar farmer = Round("3>100", "UPDATE Npc SET unlocked = 'True' WHERE name = 'Pig';");
+		MainChar farmer = Harness.Round("3>100", "UPDATE Npc SET unlocked = 'True' WHERE name = 'Pig';");
 		NPCCharacter.Hit += (e, npc) => npcHits.Add(e);
 		NPCCharacter.Killed += npc => killed.Add(((NPCCharacter)npc).Name);
 		string chicken = "NPCHudUI/bottom-layer/CardContainer/Chicken", pig = "NPCHudUI/bottom-layer/CardContainer/Pig";
@@ -121,7 +110,7 @@ public class RoundTests
 	[Fact]
 	public void Rule_DamageByWeaponLevel()
 	{
-		Round("1>1000");
+		Harness.Round("1>1000");
 		EnemyCharacter walker = null;
 		Assert.True(Harness.RunUntil(() => (walker = Enemy("Walker")) != null && !walker.isImmortal, 5));
 		foreach (var (weapon, level, damage) in new[] { ("Handgun", 0, 12), ("Handgun", 6, 24), ("Sniper", 3, 55), ("Shotgun", 2, 12), ("Moltov", 0, 4), ("Moltov", 6, 7) })
@@ -139,7 +128,7 @@ public class RoundTests
 	[Fact]
 	public void Rule_TheWaveGrammarOfLevelData()
 	{
-		Round("1>10_2,0,-3|2,-2|-1|5,-1,6>0>2,-4,-5");
+		Harness.Round("1>10_2,0,-3|2,-2|-1|5,-1,6>0>2,-4,-5");
 		Assert.Equal(3, EnemyManager.Instance.TotalEnemy);
 		Assert.Equal(4, EnemyManager.Instance.Stats.Total);
 		Assert.Equal(20 + 15 + 40, EnemyManager.Instance.Stats.Health);

@@ -20,10 +20,9 @@ public class ShopJobsTests
 		return folder;
 	}
 
-	// Clicks Play once RootUI has shown the main menu (1 s after it starts) and its closing of the shop is over.
+	// Clicks Play on the main menu that Harness.Start waited for, then lets what it opens finish opening.
 	static void ClickPlay()
 	{
-		Harness.Run(1.5f);
 		Harness.ClickWhenReady("Canvas/MainMenu/Play", 5);
 		Harness.Run(1);
 	}
@@ -219,14 +218,14 @@ public class ShopJobsTests
 	}
 
 	[Theory]
-	[InlineData(2, 30, 0, 40, true, 100, true)]
-	[InlineData(2, 190, 1, 50, true, 200, true)]
-	[InlineData(2, 191, 2, 10, false, 300, true)]
-	[InlineData(2, 0, 5, 10, true, 600, true)]
-	[InlineData(2, 0, 6, 10, true, 0, false)]
-	public void WeaponPricesAndLimits(int id, int count, int level, int ammoPrice, bool canCount, int upgradePrice, bool canLevel)
+	[InlineData(30, 0, 40, true, 100, true)]
+	[InlineData(190, 1, 50, true, 200, true)]
+	[InlineData(191, 2, 10, false, 300, true)]
+	[InlineData(0, 5, 10, true, 600, true)]
+	[InlineData(0, 6, 10, true, 0, false)]
+	public void WeaponPricesAndLimits(int count, int level, int ammoPrice, bool canCount, int upgradePrice, bool canLevel)
 	{
-		Weapon w = Make(id, count, level);
+		Weapon w = Make(2, count, level);
 		Assert.Equal(new object[] { ammoPrice, canCount, upgradePrice, canLevel, 700 },
 			new object[] { w.RequiredCoinsForAmmoCountChange, w.CanUpgradeCount, w.RequiredCoinsForLevelupgrade, w.CanUpgradeLevel, w.BuyCost });
 	}

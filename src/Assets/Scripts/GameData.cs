@@ -36,7 +36,6 @@ public class GameData
     private static GameData _instance;
     private SqliteDatabase database;
     private string databaseName;
-    private string databasePath;
 
     public static GameData Instance
     {
@@ -50,19 +49,13 @@ public class GameData
     {
         database = new SqliteDatabase(name);
         databaseName = name;
-        databasePath = Application.persistentDataPath;
-    }
-
-    private bool IsOpen
-    {
-        get { return database != null && databasePath == Application.persistentDataPath; }
     }
 
     public SqliteDatabase Database
     {
         get
         {
-            if (!IsOpen)
+            if (database == null)
             {
                 CreateDatabase(DATABASE_NAME);
             }
@@ -125,8 +118,7 @@ public class GameData
 
     private object GetSetting(string column, SqliteDatabase db = null)
     {
-        List<DataRow> rows = (db ?? Database).ExecuteQuery("SELECT " + column + " FROM GameSettings").Rows;
-        return rows.Count > 0 ? rows[0][column] : null;
+        return (db ?? Database).ExecuteQuery("SELECT " + column + " FROM GameSettings").Rows[0][column];
     }
 
     private void SetSetting(string column, object value, SqliteDatabase db = null)
@@ -142,7 +134,7 @@ public class GameData
     {
         get
         {
-            if (!IsOpen && !File.Exists(Path.Combine(Application.persistentDataPath, DATABASE_NAME)))
+            if (database == null && !File.Exists(Path.Combine(Application.persistentDataPath, DATABASE_NAME)))
             {
                 return 1;
             }

@@ -28,10 +28,6 @@ public class SFXManager : MonoBehaviour
         }
         Instance = this;
         DontDestroyOnLoad(gameObject);
-        if (audioSource == null)
-        {
-            audioSource = GetComponent<AudioSource>();
-        }
     }
 
     public void PlaySound(AudioClip clip, bool isLooping = false, bool skipIfPlaying = false)

@@ -30,10 +30,6 @@ public class SoundManager : MonoBehaviour
         }
         Instance = this;
         DontDestroyOnLoad(gameObject);
-        if (audioSource == null)
-        {
-            audioSource = GetComponent<AudioSource>();
-        }
     }
 
     public void PlayState(State state)
@@ -42,7 +38,7 @@ public class SoundManager : MonoBehaviour
         {
             case State.Menu: Play(menu, true); break;
             case State.Normal:
-                Play(normal != null && normal.Length > 0 ? normal[GameData.Instance.soundLoopCounter % normal.Length] : null, true);
+                Play(normal[GameData.Instance.soundLoopCounter % normal.Length], true);
                 break;
             case State.Intense: Play(intense, true); break;
             case State.Breaks: Play(breaks, true); break;

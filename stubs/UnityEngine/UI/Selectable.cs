@@ -61,7 +61,7 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value)
                     return;
-                if (!value && m_Group != null && !m_Group.allowSwitchOff && !m_Group.ActiveToggles().Any(t => t != this))
+                if (!value && m_Group != null && !m_Group.ActiveToggles().Any(t => t != this))
                     return;
                 m_IsOn = value;
                 if (value && m_Group != null)

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
     public class ToggleGroup : MonoBehaviour
     {
-        public bool allowSwitchOff;
         private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }

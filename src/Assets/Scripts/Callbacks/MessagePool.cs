@@ -17,7 +17,7 @@ public class MessagePool : MonoBehaviour
 
     public CallBackScript GetPooledObject()
     {
-        CallBackScript obj = pooledObjects.Find(o => o != null && !o.gameObject.activeSelf);
+        CallBackScript obj = pooledObjects.Find(o => !o.gameObject.activeSelf);
         if (obj == null)
         {
             obj = Instantiate(pooledObject, transform);

@@ -22,7 +22,7 @@ public class TapObjectPool : MonoBehaviour
 
     public GameObject GetPooledObject()
     {
-        GameObject obj = pooledObjects.Find(o => o != null && !o.activeSelf);
+        GameObject obj = pooledObjects.Find(o => !o.activeSelf);
         if (obj == null)
         {
             obj = Instantiate(pooledObject, transform);
@@ -41,9 +41,6 @@ public class TapObjectPool : MonoBehaviour
 
     public void DestroyPooledObject(GameObject obj)
     {
-        if (obj != null)
-        {
-            obj.SetActive(false);
-        }
+        obj.SetActive(false);
     }
 }

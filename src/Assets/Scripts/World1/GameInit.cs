@@ -14,14 +14,6 @@ public class GameInit : MonoBehaviour
     [SerializeField]
     private RootUI rootUI;
 
-    void Start()
-    {
-        if (rootUI == null)
-        {
-            rootUI = FindObjectOfType(typeof(RootUI)) as RootUI;
-        }
-    }
-
     public void StartRound()
     {
         int level = RootUI.selectedLevel;

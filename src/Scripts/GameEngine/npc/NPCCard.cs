@@ -49,8 +49,7 @@ public class NPCCard : MonoBehaviour
 
     public void Reset()
     {
-        activate = false;
-        Fill(0);
+        Activate = false;
     }
 
     void OnClick()

@@ -18,10 +18,7 @@ public class CoinsDoubleUpUI : PopupBase
 
     private void ShowPopup(int coins)
     {
-        if (coinsText != null)
-        {
-            coinsText.text = (coins * 2).ToString();
-        }
+        coinsText.text = (coins * 2).ToString();
         Show();
 
         if (DOUBELED_UP_COINS != null)
