@@ -136,7 +136,8 @@ public static class RoundScene
 		{
 			GameObject icon = Inspector.Make("Icons/" + w, prefabs);
 			Add<SpriteRenderer>(icon);
-			Add<Button>(icon);
+			CallBackScript callBack = Add<CallBackScript>(icon);
+			Add<Button>(icon).onClick.AddListener(() => callBack.OnWeaponIconClick(w));
 			if (w == "Shotgun") Inspector.Make("infinite", icon.transform);
 			return icon.transform;
 		}).ToList();
@@ -171,11 +172,6 @@ public static class RoundScene
 			GameObject slot = Thing(weapons.transform, bases[i], "slots", 1.2f, 1.2f);
 			slot.transform.position = cam.ScreenToWorldPoint(new Vector3(new[] { 100, 200, 400, 500, 600 }[i], 50, 10));
 			Add<Animator>(slot);
-			if (i < 2)
-			{
-				CallBackScript callBack = Add<CallBackScript>(slot);
-				Add<Button>(slot).onClick.AddListener(() => callBack.OnWeaponIconClick(slot.transform.GetChild(slot.transform.childCount - 1).name));
-			}
 			Inspector.Fill(weapons, bases[i], slot.transform, (i < 2 ? "primary_" : "") + bases[i] + "_text", Txt(slot.transform, "Text"));
 		}
 

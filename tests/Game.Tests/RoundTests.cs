@@ -52,7 +52,7 @@ public class RoundTests
 	public void Job20_AnIconSwitchesTheWeapon_ADraggedDrumFallsWhereDroppedAndCountsDown()
 	{
 		MainChar farmer = Harness.Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
-		Harness.Click("Game/Field/WeaponsUI/base_2");
+		Harness.Tap(200, 50);
 		Assert.Equal("Handgun", farmer.CurrentWeapon.Name);
 		Assert.Equal("Handgun", Harness.Query("SELECT current_weapon FROM Player"));
 
