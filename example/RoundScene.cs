@@ -136,6 +136,7 @@ public static class RoundScene
 		{
 			GameObject icon = Inspector.Make("Icons/" + w, prefabs);
 			Add<SpriteRenderer>(icon);
+			Add<IconDisabledState>(icon);
 			CallBackScript callBack = Add<CallBackScript>(icon);
 			Add<Button>(icon).onClick.AddListener(() => callBack.OnWeaponIconClick(w));
 			if (w == "Shotgun") Inspector.Make("infinite", icon.transform);
@@ -215,5 +216,14 @@ public static class RoundScene
 		foreach (string npc in Npcs)
 			Add<NPCCard>(Ui<Image>(t, "bottom-layer/CardContainer/" + npc).gameObject, "fillImage", Ui<Image>(t, "bottom-layer/CardContainer/" + npc + "/Fill"));
 		Add<NPCHudUI>(t.gameObject, "HudPanel", Ui<RectTransform>(t, "bottom-layer"), "counterText", Txt(t, "bottom-layer/milk/Counter"), "cardIcons", new List<NPCCard>());
+	}
+}
+
+// The weapon icon prefab's disabled state: its sprite is see-through while its Button is not interactable (WeaponsUI drags only opaque icons).
+public class IconDisabledState : MonoBehaviour
+{
+	void LateUpdate()
+	{
+		GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, GetComponent<Button>().interactable ? 1f : 0.5f);
 	}
 }

@@ -123,7 +123,7 @@ public class WeaponsManager
     }
 
     /// <summary>
-    /// Name of a give-away of the level data: -1 health, -2 potions, 50 and up an NPC (Npc id), else a weapon (Weapons id).
+    /// Name of a give-away of the level data: -1 health, -2 potions, -3 coins, 50 and up an NPC (Npc id), else a weapon (Weapons id).
     /// </summary>
     public string GetGiveAwayWeaponName(int id)
     {
@@ -133,6 +133,8 @@ public class WeaponsManager
                 return "Health";
             case -2:
                 return "Potions";
+            case -3:
+                return "Coin";
         }
 
         if (id >= 50)

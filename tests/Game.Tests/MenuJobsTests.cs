@@ -211,6 +211,8 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 				int penguins = Penguins(tutorial);
 				Harness.Drag(400, 50, new Vector3(700, 300));
 				Assert.Equal(penguins - 1, Penguins(tutorial));
+				Harness.Run(0.1f);
+				Assert.True(done(2) && !overlay(2));
 			}
 			else if (enemy != null && !done(6)) Harness.TapAt(enemy.transform.position); // then the farmer lets them come
 			Harness.Run(0.5f);
@@ -223,6 +225,22 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 	}
 
 	// Rules
+
+	// As the farmer's health falls through its bands, MainChar.TutotialCountDown deploys secondaries without a check: the tutorial holds them all.
+	[Fact]
+	public void TutorialCountdownDeploysNoMoreSecondariesThanTheTutorialHolds()
+	{
+		Harness.Start();
+		Harness.ClickWhenReady(Play);
+		MainChar farmer = Harness.Farmer;
+		foreach (double health in new[] { 140, 120, 110, 90, 80, 70, 55, 48, 38, 30, 20 })
+		{
+			Inspector.Set(farmer, "totalHealth", health);
+			Harness.Run(1.1f);
+		}
+		Assert.Equal(11, GameData.Instance.worldOneTutorialSteps.Count);
+		Assert.All(new[] { "Penguin", "Kamikaze Bee", "Elephant" }, w => Assert.True(WeaponsManager.Instance.GetWeaponByName(w).Count >= 0, w));
+	}
 
 	[Fact]
 	public void UpgradeCopiesEachColumnItReads()

@@ -19,8 +19,8 @@ public class RoundEndTests
 	public void Job23_TappedGiveAwaysAndThePouchHandOverAmmoHealthPotionsAnNpcCardAndCoins()
 	{
 		// a replayed node (cleared): the pouch's coins are halved, once
-		MainChar farmer = Harness.Round("-2|2|20,-2|-1|5,-2|-2|2,-2|51|1,-5", "UPDATE GameSettings SET potions = 0; UPDATE Node SET cleared = 'True' WHERE id = 1;");
-		foreach (string gift in new[] { "Handgun", "Health", "Potions", "Pig" })
+		MainChar farmer = Harness.Round("-2|2|20,-2|-1|5,-2|-2|2,-2|-3|50,-2|51|1,-5", "UPDATE GameSettings SET potions = 0; UPDATE Node SET cleared = 'True' WHERE id = 1;");
+		foreach (string gift in new[] { "Handgun", "Health", "Potions", "Coin", "Pig" })
 		{
 			GiveAwayWeaponHolder holder = null;
 			Assert.True(Harness.RunUntil(() => (holder = Object.FindObjectOfType<GiveAwayWeaponHolder>()) != null, 5), gift);
@@ -30,6 +30,7 @@ public class RoundEndTests
 		Assert.Equal("50", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Handgun'"));
 		Assert.Equal(105, farmer.TotalHealth);
 		Assert.Equal(2, GameData.Instance.Potions);
+		Assert.Equal(25, farmer.RoundCoins);
 		Assert.Equal("True", Harness.Query("SELECT unlocked FROM Npc WHERE name = 'Pig'"));
 		Assert.Equal("Pig", Harness.Text("CardFoundHandler/Title"));
 
@@ -37,9 +38,20 @@ public class RoundEndTests
 		Assert.True(Harness.RunUntil(() => (pouch = Object.FindObjectOfType<CoinPouchHandler>()) != null, 15));
 		Harness.Run(2.5f); // it flies in from the right
 		Harness.TapAt(pouch.transform.position);
-		Assert.InRange(farmer.BonusEarned, 2, 9); // node 1: (10 + (-5..9)) / 2
+		Assert.InRange(farmer.BonusEarned, 25 + 2, 25 + 9); // node 1: (10 + (-5..9)) / 2
 		Assert.Equal(farmer.BonusEarned, farmer.RoundCoins);
-		Assert.Equal(farmer.BonusEarned.ToString(), Object.FindObjectOfType<MessagePool>().GetComponentInChildren<TextMesh>().text);
+		Assert.Equal((farmer.BonusEarned - 25).ToString(), Object.FindObjectOfType<MessagePool>().GetComponentInChildren<TextMesh>().text);
+	}
+
+	// On a node played before, a weapon gift is drawn from the unlocked weapons; a coin gift stays coins.
+	[Fact]
+	public void Rule_AReplayKeepsACoinGift()
+	{
+		MainChar farmer = Harness.Round("-2|-3|50,1", "UPDATE Node SET cleared = 'True', playCount = 1 WHERE id = 1;");
+		GiveAwayWeaponHolder holder = null;
+		Assert.True(Harness.RunUntil(() => (holder = Object.FindObjectOfType<GiveAwayWeaponHolder>()) != null, 5));
+		Harness.TapAt(holder.transform.position);
+		Assert.Equal(25, farmer.RoundCoins);
 	}
 
 	[Fact]

@@ -32,13 +32,16 @@ public class RoundTests
 	[Fact]
 	public void Job19_ASniperRayAndShotgunPelletsKill_CoinsKillsAndAmmoCounted_OutOfAmmoTheShotgun()
 	{
-		MainChar farmer = Harness.Round("1,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
+		MainChar farmer = Harness.Round("1>0|-2|2,-3|2,1", "UPDATE Player SET primary_weapon_2 = 'Sniper', current_weapon = 'Sniper'; UPDATE Weapons SET counts = 1 WHERE name = 'Sniper';");
 		Assert.True(Harness.RunUntil(() => Harness.Enemies.Length == 1 && Harness.Enemies[0].transform.position.x < 6, 5));
 		Harness.TapAt(Harness.Enemies[0].transform.position); // the ray (12 long) hits at once
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 1));
 		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Sniper'"));
 		Assert.True(Harness.RunUntil(() => farmer.CurrentWeapon.Name == "Shotgun", 1));
 		Assert.Equal("Shotgun", Harness.Query("SELECT current_weapon FROM Player"));
+		GiveAwayWeaponHolder holder = Object.FindObjectOfType<GiveAwayWeaponHolder>(); // the first Walker carried Potions x2
+		Harness.TapAt(holder.transform.position);
+		Assert.Equal(3 + 2, GameData.Instance.Potions);
 
 		Assert.True(Harness.RunUntil(() => Enemy("Walker") != null && Enemy("Walker").transform.position.x < 1, 10)); // near enough for the pellets
 		Harness.TapAt(Enemy("Walker").transform.position);
@@ -51,7 +54,7 @@ public class RoundTests
 	[Fact]
 	public void Job20_AnIconSwitchesTheWeapon_ADraggedDrumFallsWhereDroppedAndCountsDown()
 	{
-		MainChar farmer = Harness.Round("1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
+		MainChar farmer = Harness.Round("1,-3|9,1", "UPDATE Player SET primary_weapon_2 = 'Handgun', secondary_weapon_3 = 'Drum'; UPDATE Weapons SET counts = 1 WHERE name = 'Drum';");
 		Harness.Tap(200, 50);
 		Assert.Equal("Handgun", farmer.CurrentWeapon.Name);
 		Assert.Equal("Handgun", Harness.Query("SELECT current_weapon FROM Player"));
@@ -63,6 +66,9 @@ public class RoundTests
 		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Drum'"));
 		Assert.Equal("0", Harness.Text("Game/Field/WeaponsUI/secondary_base_3/Drum"));
 		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 3));
+		Harness.Drag(600, 50, drop); // an empty one stays in its slot
+		Assert.Equal("0", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Drum'"));
+		Assert.Null(Object.FindObjectOfType<Drum>());
 	}
 
 	[Fact]
@@ -85,17 +91,26 @@ public class RoundTests
 	{
 		var npcHits = new List<IEnemyCharacter>();
 		var killed = new List<string>();
-		MainChar farmer = Harness.Round("3>100", "UPDATE Npc SET unlocked = 'True' WHERE name = 'Pig';");
+		MainChar farmer = Harness.Round("3>100,-2|51|1");
 		NPCCharacter.Hit += (e, npc) => npcHits.Add(e);
 		NPCCharacter.Killed += npc => killed.Add(((NPCCharacter)npc).Name);
 		string chicken = "NPCHudUI/bottom-layer/CardContainer/Chicken", pig = "NPCHudUI/bottom-layer/CardContainer/Pig";
+		System.Func<int> milk = () => int.Parse(Harness.Text("NPCHudUI/bottom-layer/milk/Counter").Split('/')[0]);
+		Harness.ClickWhenReady("HudUI/HudPanel/Pause", 12); // a pause, then the Pig's card found: the milk still comes one a second
+		Harness.ClickWhenReady("Canvas/PauseUI/Resume", 12);
+		GiveAwayWeaponHolder card = null;
+		Assert.True(Harness.RunUntil(() => (card = Object.FindObjectOfType<GiveAwayWeaponHolder>()) != null, 5));
+		Harness.TapAt(card.transform.position);
+		Assert.True(Harness.RunUntil(() => !CardFoundHandler.Instance.AnimationRunning, 10));
 		Assert.True(Harness.RunUntil(() => Harness.Find(chicken).GetComponent<Button>().interactable, 4));
-		Assert.Equal("3/10", Harness.Text("NPCHudUI/bottom-layer/milk/Counter"));
 		Harness.Click(chicken);
+		int left = milk();
 		Transform npc = Harness.Find("npcHolder/Chicken").transform;
 		float x = npc.position.x;
 		Harness.Run(0.5f);
 		Assert.True(npc.position.x > x);
+		Harness.Run(2.5f);
+		Assert.Equal(left + 3, milk());
 		Assert.True(Harness.RunUntil(() => killed.Contains("Chicken"), 10));
 		Assert.Contains(npcHits, e => e.Name == "HarrySmall");
 

@@ -90,6 +90,8 @@ public class ShopJobsTests
 		Assert.Equal(19800 - price, Coins);
 		Assert.Equal("4", Harness.Query("SELECT counts FROM Weapons WHERE name = 'Penguin'"));
 		Assert.Equal("4", Harness.Text(P + "Quantity"));
+		Harness.Click(P + "Upgrade"); // ammo is priced by the weapon's level
+		Assert.Equal("42", Harness.Text(P + "Buy/Cost"));
 	}
 
 	[Fact]

@@ -320,6 +320,10 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         {
             Enemykilled(this, this._lastHitWeapon, transform.position);
         }
+        if (weaponUi != null)
+        {
+            weaponUi.GenerateGiveAwayWeaponHolder(_deadWeaponGiveAwayName, _deadWeaponGiveAwayCount);
+        }
     }
     
     protected virtual void Remove()
@@ -366,7 +370,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
         if (DeadWeaponGivAwayCount > 0)
         {
-            WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
+            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
             weaponUi = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
         }
         this.version = version;

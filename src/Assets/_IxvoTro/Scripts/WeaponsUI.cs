@@ -611,6 +611,10 @@ public class WeaponsUI : MonoBehaviour
             }else if(currentDrag != null)
             {
                 PerformAction(currentDrag.name, Input.mousePosition);
+                if (tutorial != null)
+                {
+                    TutorialHandler.Instance.Complete(2);
+                }
             }
             
             if(currentDrag != null)

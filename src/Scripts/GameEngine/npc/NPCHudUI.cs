@@ -207,7 +207,7 @@ public class NPCHudUI : MonoBehaviour
     private void OnGameUnPausedHandler()
     {        
         StartCoroutine("FillBar");
-        _coroutineStarted = false;
+        _coroutineStarted = true;
     }
 
     private void RemoveEvents()

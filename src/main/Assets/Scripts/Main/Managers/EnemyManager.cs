@@ -500,7 +500,7 @@ public class EnemyManager : MonoBehaviour
                             {
                                 if(wave > 0)
                                 {
-                                    if(secondParameter == -1 || secondParameter == -2)
+                                    if(secondParameter < 0)
                                     {
                                         ui.GenerateGiveAwayWeaponHolder(weaponName, levelParameter, secondNumber);
                                     }
