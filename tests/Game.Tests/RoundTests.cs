@@ -95,7 +95,6 @@ public class RoundTests
 		NPCCharacter.Hit += (e, npc) => npcHits.Add(e);
 		NPCCharacter.Killed += npc => killed.Add(((NPCCharacter)npc).Name);
 		string chicken = "NPCHudUI/bottom-layer/CardContainer/Chicken", pig = "NPCHudUI/bottom-layer/CardContainer/Pig";
-		System.Func<int> milk = () => int.Parse(Harness.Text("NPCHudUI/bottom-layer/milk/Counter").Split('/')[0]);
 		Harness.ClickWhenReady("HudUI/HudPanel/Pause", 12); // a pause, then the Pig's card found: the milk still comes one a second
 		Harness.ClickWhenReady("Canvas/PauseUI/Resume", 12);
 		GiveAwayWeaponHolder card = null;
@@ -103,14 +102,14 @@ public class RoundTests
 		Harness.TapAt(card.transform.position);
 		Assert.True(Harness.RunUntil(() => !CardFoundHandler.Instance.AnimationRunning, 10));
 		Assert.True(Harness.RunUntil(() => Harness.Find(chicken).GetComponent<Button>().interactable, 4));
+		Assert.Equal("3/10", Harness.Text("NPCHudUI/bottom-layer/milk/Counter"));
 		Harness.Click(chicken);
-		int left = milk();
 		Transform npc = Harness.Find("npcHolder/Chicken").transform;
 		float x = npc.position.x;
 		Harness.Run(0.5f);
 		Assert.True(npc.position.x > x);
 		Harness.Run(2.5f);
-		Assert.Equal(left + 3, milk());
+		Assert.Equal("3/10", Harness.Text("NPCHudUI/bottom-layer/milk/Counter")); // 0 after the Chicken, then one a second
 		Assert.True(Harness.RunUntil(() => killed.Contains("Chicken"), 10));
 		Assert.Contains(npcHits, e => e.Name == "HarrySmall");
 
