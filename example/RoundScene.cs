@@ -70,7 +70,10 @@ public static class RoundScene
 		return t;
 	}
 
-	static object[] Clips(params string[] fields) { return fields.SelectMany(f => new object[] { f, new AudioClip { name = f } }).ToArray(); }
+	// A clip of one second (the stand-in plays no sound).
+	static AudioClip Clip(string name) { return AudioClip.Create(name, 44100, 1, 44100, false); }
+
+	static object[] Clips(params string[] fields) { return fields.SelectMany(f => new object[] { f, Clip(f) }).ToArray(); }
 
 	public static void Build()
 	{
@@ -86,7 +89,7 @@ public static class RoundScene
 		Add<SFXManager>(sfx, Clips("Shotgun", "Shotgun2", "ShotgunReload", "Handgun", "M29", "M29Reload", "Mp5", "SniperFire", "GranedLauncherFire", "tapSound")
 			.Concat(new object[] { "audioSource", Add<AudioSource>(sfx) }).ToArray());
 		Add<SoundManager>(sound, Clips("menu", "intense", "breaks", "end", "gameOver")
-			.Concat(new object[] { "normal", new[] { new AudioClip { name = "normal_1" }, new AudioClip { name = "normal_2" } }, "audioSource", Add<AudioSource>(sound) }).ToArray());
+			.Concat(new object[] { "normal", new[] { Clip("normal_1"), Clip("normal_2") }, "audioSource", Add<AudioSource>(sound) }).ToArray());
 
 		// Enemies: the pool named as the Enemy rows, their shots and effects in "prefabs", the spawned ones under "enemies".
 		Transform em = Inspector.Make("EnemyManager").transform, fx = Inspector.Make("prefabs", em, false).transform;
@@ -184,7 +187,7 @@ public static class RoundScene
 		foreach (int id in new[] { 1, 2, 5, 6, 7, 8 }) Inspector.Make("Tutorial_" + id, tutorials.transform, false);
 		Transform card = Ui(null, "CardFoundHandler").transform;
 		Add<CardFoundHandler>(card.gameObject, "panel", Add<CanvasGroup>(card.gameObject), "titleText", Txt(card, "Title", ""),
-			"_armatureComponent", Ui<UnityArmatureComponent>(card, "Card"), "cardFoundClip", new AudioClip { name = "cardFound" });
+			"_armatureComponent", Ui<UnityArmatureComponent>(card, "Card"), "cardFoundClip", Clip("cardFound"));
 	}
 
 	// HudUI: health, coins, potions, pause, the enemy progress bar, one quiver (6 shells) per primary weapon.

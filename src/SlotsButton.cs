@@ -243,4 +243,10 @@ public class SlotsButton : MonoBehaviour {
 
         Destroy(gameObject);
     }
+
+    private void OnDestroy() {
+        SlotsButton.Selected -= OnSlotSelected;
+        CardEquipButton.UnEquip -= CardEquipButton_UnEquip;
+        GameData.CoinsChanged -= OnCoinsChanged;
+    }
 }

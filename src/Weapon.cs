@@ -120,7 +120,7 @@ public class Weapon {
                     prices = Convert.ToString(data["prices"]).Split(',');
                 }
 
-                if (level < prices.Length) {
+                if (prices != null && level < prices.Length) {
                     return Convert.ToInt32(prices[level]);
                 }
                 
@@ -249,7 +249,7 @@ public class Weapon {
                     prices = Convert.ToString(data["prices"]).Split(',');
                 }
 
-                return level < prices.Length;
+                return prices != null && level < prices.Length;
             }
             return count + buy_multiplier <= max_weapon;
         }
@@ -433,7 +433,7 @@ public class Weapon {
         get {
             int quiverUpgradeStep = 0;
             int currentQuiverUpgare = 0;
-            if (extraData.ContainsKey("secondary_weapon") && extraData["secondary_weapon"] != null) {
+            if (extraData != null && extraData.ContainsKey("secondary_weapon") && extraData["secondary_weapon"] != null) {
                 Dictionary<string, object> data = (Dictionary<string, object>)extraData["secondary_weapon"];
                 if (data.ContainsKey("current_level")) {
                     quiverUpgradeStep = Convert.ToInt32(data["current_level"]);

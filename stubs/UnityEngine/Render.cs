@@ -43,7 +43,12 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; } = 1f;
+        AudioClip() { }
+        public float length { get; private set; }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        }
     }
 
     public class AudioSource : Behaviour

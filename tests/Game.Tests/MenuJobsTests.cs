@@ -136,7 +136,13 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 		Harness.SaveAfterTutorial(Unlocked(4), bootedOnce: false);
 		ShowMap();
 		Harness.Click("Canvas/LevelSelection/Shop");
-		Assert.True(Harness.RunUntil(() => Harness.Find("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer")?.GetComponent<Text>().text == "Open", 5), Harness.Log.ToString());
+		Func<bool> open = () => Harness.Find("Canvas/ShopUI/Equipment/BrifcaseHolder/Timer")?.GetComponent<Text>().text == "Open";
+		Assert.True(Harness.RunUntil(open, 5), Harness.Log.ToString());
+		Harness.ClickWhenReady("Canvas/ShopUI/Equipment/BrifcaseHolder"); // closed before its card is taken, then opened again
+		Assert.True(Harness.RunUntil(() => Harness.Clickable("Canvas/NotificationGift/Card1"), 2));
+		Harness.Click("Canvas/NotificationGift/Close");
+		Harness.Sql("UPDATE BonusData SET next_notification = NULL");
+		Assert.True(Harness.RunUntil(open, 2));
 		Func<int> notifications = () => Harness.Log.ToString().Split("your rewards are ready").Length;
 		int scheduled = notifications();
 		Harness.ClickWhenReady("Canvas/ShopUI/Equipment/BrifcaseHolder");
@@ -208,6 +214,8 @@ UPDATE Node SET locked = 'False' WHERE id = 5;");
 			else if (overlay(2) && !dragged)
 			{
 				dragged = true;
+				Vector3 icon = Harness.Find("Game/Field/WeaponsUI/secondary_base_1/Penguin").transform.position;
+				Assert.True(Vector3.Distance(new Vector3(icon.x + 0.5f, icon.y - 1, -1), Harness.Find("TutorialHandler/Tutorial_2").transform.position) < 0.01f); // it points at the icon
 				int penguins = Penguins(tutorial);
 				Harness.Drag(400, 50, new Vector3(700, 300));
 				Assert.Equal(penguins - 1, Penguins(tutorial));

@@ -124,12 +124,16 @@ public class ShopJobsTests
 		Assert.Equal(17000 - price, Coins);
 		Assert.Equal("1", Harness.Query("SELECT level FROM Npc WHERE name = 'Pig'"));
 		Assert.Equal("1600", Harness.Text(P + "Upgrade/Cost"));
+		Harness.Run(0.5f);
+		Assert.Equal(new Vector2(0, -15), Harness.Find(P + "Level").GetComponent<RectTransform>().anchoredPosition); // an NPC's level bars stay in its place
 	}
 
 	[Fact]
 	public void Job14_NotEnoughCoinsLeadsToTheExtras()
 	{
-		OpenShop("UPDATE GameSettings SET coins = 499");
+		OpenShop("UPDATE GameSettings SET coins = 499; INSERT INTO Unlocked_Weapon VALUES (3, 'Mp5'); UPDATE Weapons SET counts = 300 WHERE id = 3");
+		Harness.Click(C + "Mp5");
+		Assert.False(Harness.Clickable(P + "Buy")); // it holds the most ammo it can
 		Harness.Click(C + "Handgun");
 		Harness.Click(P + "Buy");
 		Assert.Equal(499, Coins);
@@ -241,6 +245,15 @@ public class ShopJobsTests
 		Weapon w = Make(1, 9999, 0, "{\"secondary_weapon\":{\"current_level\":\"" + clipLevel + "\",\"prices\":\"200,400,800\"}}");
 		Assert.Equal(price, w.RequiredCoinsForAmmoCountChange);
 		Assert.Equal(canCount, w.CanUpgradeCount);
+	}
+
+	[Fact]
+	public void AShotgunWithoutClipPricesOrExtraDataOffersNoClip()
+	{
+		Weapon w = Make(1, 9999, 0, "{\"secondary_weapon\":{\"current_level\":\"0\"}}");
+		Assert.Equal(0, w.RequiredCoinsForAmmoCountChange);
+		Assert.False(w.CanUpgradeCount);
+		Assert.Equal(6, Make(1, 9999, 0, null).TotalQuever);
 	}
 
 	[Fact]

@@ -552,7 +552,7 @@ public class ShopInfoPanel : MonoBehaviour
 			character.Level++;
 			PlayEffectUpgrade();			
 			NPCManager.Instance.ParseData(1);
-			ShowInfo(_categorie, _itemName, character.SubTitle, "∞", character.Level, character.Description);
+			ShowInfo(_categorie, _itemName, character.SubTitle, "NPC", character.Level, character.Description);
 
 			if (character.Level < 6)
 			{
@@ -589,6 +589,7 @@ public class ShopInfoPanel : MonoBehaviour
 		{
 			buyCostText.gameObject.SetActive(true);
 			maxText.text = string.Empty;
+			buyButton.interactable = true;
 		}
 
 		switch (buttonState)

@@ -158,7 +158,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         }
 
         if (string.IsNullOrEmpty(deathState)) {
-            deathState = this.version + deathState;
+            deathState = this.version + this.name + "_Death";
         }
 
         if(_armatureComponent != null)
@@ -366,7 +366,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
 
         this.walkState = version + walkState;
         this.attackState = version + attackState;
-        this.deathState = version + deathState;
+        this.deathState = string.IsNullOrEmpty(deathState) ? deathState : version + deathState;
         _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
         if (DeadWeaponGivAwayCount > 0)
         {

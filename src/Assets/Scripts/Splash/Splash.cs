@@ -185,11 +185,11 @@ public class Splash : MonoBehaviour {
 		loadingText.text = "Collecting Node Data";
 		loadingString = loadingText.text;
 
-		//Delete old file
-		File.Delete(fileWithPath);
 		yield return new WaitForSeconds(0.2f);
 
 		UpdateTables(queries);
+		//Delete old file
+		File.Delete(fileWithPath);
 
 		loadingText.text = "Upgrading Game Data";
 		loadingString = loadingText.text;
@@ -400,7 +400,7 @@ public class Splash : MonoBehaviour {
 		Debug.Log("loading scene");
 		var eventName = "Splash";
 		Dictionary<string, object> eventParams = new Dictionary<string, object>();
-		eventParams.Add("coins", GameData.Instance.UserLevel);
+		eventParams.Add("coins", GameData.Instance.Coins);
 		eventParams.Add("version", Application.version);
 		Analytics.CustomEvent(eventName, eventParams);
 		yield return new WaitForSeconds(1f);

@@ -232,6 +232,8 @@ public class HudUI : MonoBehaviour
         PauseUI.SHOW_MAIN_MENU -= OnShowMainMenuHandler;
         EnemyManager.Generated -= OnEnemyGenerateHandler;
         GiveAwayWeapon.Collect -= OnGiveAwayWeaponCollect;
+        TutorialHandler.TUTORIAL_START -= OnTutorialStart;
+        TutorialHandler.TUTORIAL_END -= OnTutorialEnd;
     }
     public int MaxQuiver
     {

@@ -1169,7 +1169,7 @@ public class MainChar : MonoBehaviour
         SoundManager.Instance.StopSound(null);
         print("loading scene");
         Analytics.CustomEvent("Splash", new Dictionary<string, object> {
-            { "coins", GameData.Instance.UserLevel },{ "version", Application.version}
+            { "coins", GameData.Instance.Coins },{ "version", Application.version}
                     });
 
         yield return new WaitForSeconds(1f);

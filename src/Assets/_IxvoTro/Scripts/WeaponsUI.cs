@@ -42,7 +42,7 @@ public class WeaponsUI : MonoBehaviour
     [SerializeField]
     private List<Transform> secondaryBases;
 
-    [SerializeField]
+    [field: SerializeField]
     public Transform currentDrag { get; private set; }
 
     [SerializeField]
@@ -130,7 +130,7 @@ public class WeaponsUI : MonoBehaviour
                 }
             }
 
-            Vector2 secondaryPosition = Camera.main.ScreenToWorldPoint(position);
+            Vector2 secondaryPosition = position;
             if (param == "Moltov" || param == "Kamikaze Bee" || param == "Penguin" || param == "Elephant" || param == "Drum")
             {
                 tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(2);

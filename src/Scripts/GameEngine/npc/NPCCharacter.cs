@@ -420,7 +420,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
             }
         }
 
-        if (enemyColliders != null && enemyColliders.Count > 0)
+        if (enemyColliders != null && enemyColliders.Count == 0)
         {
             canMove = true;
             if (coll.enabled)
@@ -518,6 +518,8 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     {
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
+        EnemyCharacter.EnemyAttackNPC -= OnEnemyAttackHandler;
+        EnemyCharacter.Enemykilled -= OnEnemyKilledHandler;
         _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
     }
 

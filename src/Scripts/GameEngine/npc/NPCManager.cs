@@ -149,6 +149,7 @@ public class NPCManager : MonoBehaviour
             SqliteDatabase _database = new SqliteDatabase(GameData.DATABASE_NAME);
             var query = "UPDATE Npc Set unlocked = '" + true + "' where name = '" + (npcName ?? string.Empty).Replace("'", "''") + "'";
             _database.ExecuteQuery(query);
+            unlockedNpcList.Add(npcName);
             CardFoundHandler.Instance.ShowAnimation(npcName,fromShop);
             return true;
         }

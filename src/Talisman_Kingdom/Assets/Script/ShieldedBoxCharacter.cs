@@ -22,18 +22,18 @@ public class DrillerCarShieldedCharacter : DrillerCarCharacter
                 ArmatureComponentRemoveScript smoke = (ArmatureComponentRemoveScript)Instantiate(SmokeAnimation, transform.position, Quaternion.identity);
                 if (smoke != null)
                     smoke.Initialize("Metal_Shatter");
+            }
 
-                //
-                // Death animation...
-                //
-                if (animator != null && !string.IsNullOrEmpty(deathState))
+            //
+            // Death animation...
+            //
+            if (animator != null && !string.IsNullOrEmpty(deathState))
+            {
+                if (deathSound != null)
                 {
-                    if (deathSound != null)
-                    {
-                        SFXManager.Instance.PlaySound(deathSound);
-                    }
-                    animator.Play(deathState, 1);
+                    SFXManager.Instance.PlaySound(deathSound);
                 }
+                animator.Play(deathState, 1);
             }
         }
     }

@@ -325,8 +325,8 @@ public class DailyBonusUI : PopupBase
         if (_briefCaseComponent == null)
         {
             _briefCaseComponent = rewardsFadeBg.transform.Find("BriefCase").GetComponent<UnityArmatureComponent>();
-            _briefCaseAnimator = _briefCaseComponent.armature.animation;
         }
+        _briefCaseAnimator = _briefCaseComponent.armature.animation;
 
         rewardsFadeBg.DOFade(0f, 0f);
         rewardsFadeBg.gameObject.SetActive(false);

@@ -204,6 +204,11 @@ public class EquipmentHandler : MonoBehaviour
                 {
                     equipedItems.Add(itemName);
                 }
+                if (equipedItems.Count == 0)
+                {
+                    query = null;
+                    break;
+                }
 
                 query += " current_weapon = '" + EscapeSql(equipedItems[0]) + "'";
 
@@ -299,6 +304,11 @@ public class EquipmentHandler : MonoBehaviour
                         equipedItems.Remove(itemName);
                     }
 
+                    if (columnName == null)
+                    {
+                        query = null;
+                        break;
+                    }
                     query += " " + columnName + " = (null)";
                 }
 
@@ -314,6 +324,10 @@ public class EquipmentHandler : MonoBehaviour
                 if (isEquip)
                 {
                     equipedItems.Add(itemName);
+                }
+                else
+                {
+                    equipedItems.Remove(itemName);
                 }
                 NPCCharacter npc = null;
                 if (equipedItems.Count > 0)

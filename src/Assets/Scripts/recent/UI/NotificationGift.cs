@@ -127,6 +127,8 @@ public class NotificationGift : MonoBehaviour
         rt.DOAnchorPos(target, moveTime).OnComplete(() =>
         {
             button.interactable = true;
+            closeButton.interactable = true;
+            button.onClick.RemoveAllListeners();
             button.onClick.AddListener(OnButtonClickHandler);
         });
     }
@@ -158,6 +160,7 @@ public class NotificationGift : MonoBehaviour
 
                     if (GameData.Instance.IsAdsAvailable && rewardData.Keys.Count > 1)
                     {
+                        closeButton.interactable = false;
                         RectTransform rt = button.GetComponent<RectTransform>();
 
                         rt.DOAnchorPosX(-300, 0.25f).SetDelay(0.75f).OnComplete(() =>

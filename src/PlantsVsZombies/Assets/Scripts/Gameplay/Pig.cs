@@ -87,7 +87,7 @@ public class Pig : NPCCharacter
                 enemy.EnableForHit();
                 bullets--;
             }
-            else
+            else if (bullets <= 0)
             {
                 canMove = false;
                 PlayState(reload);
@@ -97,6 +97,10 @@ public class Pig : NPCCharacter
                     SFXManager.Instance.PlaySound(reloadSound);
                 }
 
+            }
+            else
+            {
+                NextAction();
             }
         }
         else

@@ -93,7 +93,7 @@ public class RopeShooter : EnemyCharacter
 		bullet.name = "EnemyBullet";
 
 		Vector2 posToShoot = mainCharPos;
-		posToShoot.y += Random.Range(-0.5f, -.5f);
+		posToShoot.y += Random.Range(-0.5f, .5f);
 
 		bullet.transform.DOMove(posToShoot, .15f)
 			.SetEase(Ease.InSine)

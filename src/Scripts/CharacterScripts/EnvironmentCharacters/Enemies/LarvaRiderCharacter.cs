@@ -42,7 +42,7 @@ public class LarvaRiderCharacter : EnemyCharacter
 			}
 			if (string.IsNullOrEmpty(deathState))
 			{
-				deathState = version + deathState;
+				deathState = version + name + "_Death";
 			}
 		}
 		if (_armatureComponent != null)

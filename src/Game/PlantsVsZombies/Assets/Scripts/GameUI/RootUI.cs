@@ -79,7 +79,7 @@ public class RootUI : MonoBehaviour
 
         string eventName = "GameScreen";
         Dictionary<string, object> data = new Dictionary<string, object>();
-        data.Add("coins", GameData.Instance.UserLevel);
+        data.Add("coins", GameData.Instance.Coins);
         data.Add("version", Application.version);
         Analytics.CustomEvent(eventName, data);
 

@@ -152,16 +152,13 @@ public class OctopusBoss : EnemyCharacter
 
 			if (enemyBullet != null)
 			{
-				StartCoroutine("Shoot");
+				StartCoroutine("Shoot", posToShoot);
 			}
 		}
 	}
 
-	IEnumerator Shoot()
+	IEnumerator Shoot(Vector2 posToShoot)
 	{
-		Vector2 posToShoot = mainCharPos;
-		posToShoot.y += 1f;
-
 		Vector3 vel = GetForceFrom(shotgunHand.transform.position, posToShoot, 1f);
 		float angle = Mathf.Atan2(vel.y, vel.x) * Mathf.Rad2Deg;
 

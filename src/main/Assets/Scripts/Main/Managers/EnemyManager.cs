@@ -570,7 +570,7 @@ public class EnemyManager : MonoBehaviour
                     {
                         if(seperated.Length > 1)
                         {
-                            waitForSecond = System.Convert.ToSingle(seperated[1]);
+                            waitForSecond = System.Convert.ToSingle(seperated[1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     else if(eventID == -4) // Triggering FinalWave
