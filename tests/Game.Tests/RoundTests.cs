@@ -120,6 +120,43 @@ public class RoundTests
 		Assert.True(Harness.RunUntil(() => shots.Contains("HarrySmall M29"), 10), string.Join(",", shots)); // the Pig's meat is an M29 bullet
 	}
 
+	// An NPC stops while any enemy touches it: when one of two dies it fights on against the other, then walks on.
+	[Fact]
+	public void Rule_AnNpcFightsOnWhileAnEnemyStillTouchesIt()
+	{
+		MainChar farmer = Harness.Round("1_3>40", "UPDATE Npc SET data = replace(data, '\"health\":30', '\"health\":300') WHERE name = 'Chicken';");
+		var npcHits = new List<string>();
+		NPCCharacter.Hit += (e, npc) => npcHits.Add(e.Name);
+		Harness.ClickWhenReady("NPCHudUI/bottom-layer/CardContainer/Chicken", 5);
+		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 1, 15));
+		Assert.NotNull(Enemy("HarrySmall"));
+		Transform chicken = Harness.Find("npcHolder/Chicken").transform;
+		float x = chicken.position.x;
+		int hits = npcHits.Count;
+		Harness.Run(1.5f);
+		Assert.Equal(x, chicken.position.x, 2);
+		Assert.True(npcHits.Count > hits);
+		Assert.True(Harness.RunUntil(() => farmer.EnemyKilled == 2, 15));
+		Harness.Run(0.5f);
+		Assert.True(chicken.position.x > x + 0.1f);
+	}
+
+	// The boss aims its volleys at the NPC nearest to it, when there is one, rather than at the farmer.
+	[Fact]
+	public void Rule_TheBossShootsAtTheNearestNpc()
+	{
+		Harness.Round("13", "UPDATE Npc SET unlocked = 'True', data = replace(data, '\"health\":40', '\"health\":4000') WHERE name = 'Pig';");
+		Harness.ClickWhenReady("NPCHudUI/bottom-layer/CardContainer/Pig", 8);
+		Transform pig = Harness.Find("npcHolder/Pig").transform;
+		float farthest = 99;
+		for (float t = 0; t < 12; t += 1f / 30)
+		{
+			foreach (EnemyBullet b in Object.FindObjectsOfType<EnemyBullet>()) farthest = Mathf.Min(farthest, b.transform.position.x);
+			Engine.Step();
+		}
+		Assert.InRange(farthest, pig.position.x - 3, pig.position.x); // they end at the Pig, not at the farmer (x -5.4)
+	}
+
 	// Damage of a hit: the weapon's damage at its current level; the Molotov's spread over its burn steps.
 	[Fact]
 	public void Rule_DamageByWeaponLevel()
