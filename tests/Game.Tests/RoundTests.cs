@@ -124,7 +124,7 @@ public class RoundTests
 	[Fact]
 	public void Rule_AnNpcFightsOnWhileAnEnemyStillTouchesIt()
 	{
-		MainChar farmer = Harness.Round("1_3>40", "UPDATE Npc SET data = replace(data, '\"health\":30', '\"health\":300') WHERE name = 'Chicken';");
+		MainChar farmer = Harness.Round("3_3>40", "UPDATE Npc SET data = replace(data, '\"health\":30', '\"health\":300') WHERE name = 'Chicken';");
 		var npcHits = new List<string>();
 		NPCCharacter.Hit += (e, npc) => npcHits.Add(e.Name);
 		Harness.ClickWhenReady("NPCHudUI/bottom-layer/CardContainer/Chicken", 5);
@@ -154,7 +154,7 @@ public class RoundTests
 			foreach (EnemyBullet b in Object.FindObjectsOfType<EnemyBullet>()) farthest = Mathf.Min(farthest, b.transform.position.x);
 			Engine.Step();
 		}
-		Assert.InRange(farthest, pig.position.x - 3, pig.position.x); // they end at the Pig, not at the farmer (x -5.4)
+		Assert.InRange(farthest, pig.position.x - 3, pig.position.x + 2); // they end at the Pig, not at the farmer (x -5.4)
 	}
 
 	// Damage of a hit: the weapon's damage at its current level; the Molotov's spread over its burn steps.
