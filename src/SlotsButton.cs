@@ -46,12 +46,12 @@ public class SlotsButton : MonoBehaviour {
         }
 
         SlotsButton.Selected += OnSlotSelected;
-        CardEquipButton.UnEquip += CardEquipButton_UnEquip;
+        CardEquipButton.UnEquip += OnCardUnEquipHandler;
         GameData.CoinsChanged += OnCoinsChanged;
     }
 
-    private void CardEquipButton_UnEquip(string p_name) {
-        if (p_name.Equals(itemName)) {
+    private void OnCardUnEquipHandler(string cardName) {
+        if (cardName.Equals(itemName)) {
             OnUnEquipHandler();
         }
     }
@@ -238,7 +238,7 @@ public class SlotsButton : MonoBehaviour {
         unEquipButton.onClick.RemoveListener(OnUnEquipHandler);
 
         SlotsButton.Selected -= OnSlotSelected;
-        CardEquipButton.UnEquip -= CardEquipButton_UnEquip;
+        CardEquipButton.UnEquip -= OnCardUnEquipHandler;
         GameData.CoinsChanged -= OnCoinsChanged;
 
         Destroy(gameObject);
@@ -246,7 +246,7 @@ public class SlotsButton : MonoBehaviour {
 
     private void OnDestroy() {
         SlotsButton.Selected -= OnSlotSelected;
-        CardEquipButton.UnEquip -= CardEquipButton_UnEquip;
+        CardEquipButton.UnEquip -= OnCardUnEquipHandler;
         GameData.CoinsChanged -= OnCoinsChanged;
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null && go.transform.parent == null) go.persistent = true;
         }
-        public static Object FindObjectOfType(Type type) { return Engine.Components(true).FirstOrDefault(type.IsInstanceOfType); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Components(true).OfType<T>().ToArray(); }
     }

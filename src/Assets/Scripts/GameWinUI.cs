@@ -257,7 +257,6 @@ public class GameWinUI : PopupBase
         total.MoveUp();        
         if(GameData.Instance.UserLevel>2 && !TutorialHandler.Instance.skipAllTutorial)
         {
-            tutorial = null;
             tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(8);
             print("looking for tutorial: " + (tutorial == null));
             if (tutorial!=null)

@@ -288,7 +288,6 @@ public class LevelSelectionUI : MonoBehaviour
         {
             Scroller.enabled = false;
             shopButton.gameObject.SetActive(false);
-            tutorial = null;
             tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(7);
             if (tutorial != null)
             {

@@ -358,7 +358,7 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
     }
 
 
-    public virtual void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, double moreHealth = 0,string version="",bool positionOverride=false) {
+    public virtual void Create(int deadWeaponGiveAwayId = 0, int deadWeaponGiveAwayCount = 0, double moreHealth = 0,string version="",bool positionOverride=false) {
 
         if (EnemyBorn != null) {
             EnemyBorn(this);
@@ -367,11 +367,11 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         this.walkState = version + walkState;
         this.attackState = version + attackState;
         this.deathState = string.IsNullOrEmpty(deathState) ? deathState : version + deathState;
-        _deadWeaponGiveAwayCount = DeadWeaponGivAwayCount;
-        if (DeadWeaponGivAwayCount > 0)
+        _deadWeaponGiveAwayCount = deadWeaponGiveAwayCount;
+        if (deadWeaponGiveAwayCount > 0)
         {
-            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(DeadWeaponGiveAwayName);
-            weaponUi = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+            _deadWeaponGiveAwayName = WeaponsManager.Instance.GetGiveAwayWeaponName(deadWeaponGiveAwayId);
+            weaponUi = FindObjectOfType<WeaponsUI>();
         }
         this.version = version;
         gameObject.SetActive(true);
@@ -401,23 +401,23 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         origionalSortingLayerName = _armatureComponent.sortingLayerName;
         if (canFly)
         {
-            origionalSortingOrderDepth = 50 * 1000 + ((int)EnemyManager.Instance.sortingOrder);
+            origionalSortingOrderDepth = 50 * 1000 + EnemyManager.Instance.sortingOrder;
 
         }
         else
         {
             if (transform.position.y == EnemyManager.Instance.Pos[0])
             {
-                origionalSortingOrderDepth = (int)EnemyManager.Instance.sortingOrder;
+                origionalSortingOrderDepth = EnemyManager.Instance.sortingOrder;
 
             } else if (transform.position.y == EnemyManager.Instance.Pos[1])
             {
-                origionalSortingOrderDepth = 5000 + ((int)EnemyManager.Instance.sortingOrder);
+                origionalSortingOrderDepth = 5000 + EnemyManager.Instance.sortingOrder;
             }
 
             if (transform.position.y == EnemyManager.Instance.Pos[2])
             {
-                origionalSortingOrderDepth = 10000 + ((int)EnemyManager.Instance.sortingOrder);
+                origionalSortingOrderDepth = 10000 + EnemyManager.Instance.sortingOrder;
             }
         }
         ChangeSortingDepth(origionalSortingLayerName);
@@ -460,16 +460,16 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         NPCCharacter.Hit += OnNPCHitHandler;
         Penguin.PenguinFreezed += OnPenguineFreez;
         HudUI.GAME_PAUSED += OnGamePausedHandler;
-        CardFoundHandler.GAME_PAUSED += CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED += OnCardFoundPausedHandler;
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
         NPCCharacter.Killed += OnNpcCharacterKilled;
         MainChar.RoundOver += OnRoundOverHandler;
     }
 
-    void CardFoundHandler_GAME_PAUSED(bool c_paused) {
-        cardFoundAnim = c_paused;
+    void OnCardFoundPausedHandler(bool cardPaused) {
+        cardFoundAnim = cardPaused;
         if (animator != null) {
-            animator.timeScale = c_paused ? 0 : 1;
+            animator.timeScale = cardPaused ? 0 : 1;
         }
     }
 
@@ -518,7 +518,6 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
     protected virtual void OnPenguineFreez(bool freez) {
         this.freez = freez;
         if (animator != null) {
-            freezDivider = 10;
             freezDivider = freez ? 10 : 1;
             animator.timeScale = freez ? 1.0f / freezDivider : 1.0f;
         }
@@ -669,13 +668,13 @@ public class EnemyCharacter : MonoBehaviour, IEnemyCharacter {
         NPCCharacter.Hit -= OnNPCHitHandler;
         Penguin.PenguinFreezed -= OnPenguineFreez;
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
-        CardFoundHandler.GAME_PAUSED -= CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED -= OnCardFoundPausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
         NPCCharacter.Killed -= OnNpcCharacterKilled;
         MainChar.RoundOver -= OnRoundOverHandler;
     }
 
-    private void OnRoundOverHandler(MainChar mainChars)
+    private void OnRoundOverHandler(MainChar mainChar)
     {
         if (_armatureComponent.HasEventListener(EventObject.LOOP_COMPLETE))
             _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);

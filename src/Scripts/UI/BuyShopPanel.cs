@@ -8,7 +8,7 @@ using VoxelBusters.NativePlugins;
 using UnityEngine.Analytics;
 
 
-public delegate void BuyShopPanelEvent(string what,int quantity,bool state);
+public delegate void BuyShopPanelEvent(string itemName,int quantity,bool success);
 
 public class BuyShopPanel : MonoBehaviour
 {
@@ -41,8 +41,8 @@ public class BuyShopPanel : MonoBehaviour
     
     public void purchaseDoubleUpCoins()
     {
-        IapPack tempPack = coinsPack[coinsPack.Count-1];
-        OnInAppPurchaseBegineHandler(tempPack.productId ,tempPack.quantity);
+        IapPack doubleUpPack = coinsPack[coinsPack.Count-1];
+        OnInAppPurchaseBegineHandler(doubleUpPack.productId ,doubleUpPack.quantity);
     }
 
     private void OnInAppPurchaseBegineHandler(string productId ,int quantity )
@@ -83,8 +83,8 @@ public class BuyShopPanel : MonoBehaviour
         if(this.slots  !=null && this.slots.Count >0)
         {
             string table = "InAppPurchase";
-            string final = "select * from " +table;
-            DataTable data = GameData.Instance.Database.ExecuteQuery(final) ;
+            string query = "select * from " +table;
+            DataTable data = GameData.Instance.Database.ExecuteQuery(query) ;
             
             List<DataRow> rows = data.Rows;
 

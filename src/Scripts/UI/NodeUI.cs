@@ -94,21 +94,21 @@ public class NodeUI : MonoBehaviour
         levelTextFieldLeft.transform.parent.gameObject.SetActive(true);
 
         weaponIcon.enabled =false;
-        briefcase.gameObject.SetActive(false);
+        briefcase.SetActive(false);
         
         if(!string.IsNullOrEmpty(node.Icon))
         {
             string[] iconNames = node.Icon.Split(',');
-            string b = iconNames[0] ; 
+            string briefcaseIconName = iconNames[0] ; 
             string weaponIconName= iconNames[1];
             if(!string.IsNullOrEmpty(weaponIconName))
             {
                 weaponIconName = node.Locked? weaponIconName +"_Locked": weaponIconName;
             }
             
-            if(!string.IsNullOrEmpty(b))
+            if(!string.IsNullOrEmpty(briefcaseIconName))
             {
-                briefcase.gameObject.SetActive(true);
+                briefcase.SetActive(true);
             }
 
             if(!string.IsNullOrEmpty(weaponIconName))
@@ -125,7 +125,7 @@ public class NodeUI : MonoBehaviour
             levelTextFieldLeft.transform.parent.gameObject.SetActive(false);
         }
 
-        starPlate.gameObject.SetActive(!this.node.Locked);
+        starPlate.SetActive(!this.node.Locked);
         button.interactable = !node.Locked;
 
         for(int i = 0 ; i< this.starIcon.Length ; i++)

@@ -292,10 +292,10 @@ public class PopupBase : MonoBehaviour
         {
             foreach (Button button in this.buttons)
             {
-                Animator animator = button.GetComponent<Animator>();
-                if (animator != null)
+                Animator buttonAnimator = button.GetComponent<Animator>();
+                if (buttonAnimator != null)
                 {
-                    animator.enabled = show;
+                    buttonAnimator.enabled = show;
                 }
                 button.GetComponent<RectTransform>().DOScale(scale, time);
             }

@@ -169,8 +169,8 @@ public class MainChar : MonoBehaviour
         enemyKilled = 0;
         giveAwayWeapons = 0;
 
-        hudUI = FindObjectOfType(typeof(HudUI)) as HudUI;
-        npchudUI = FindObjectOfType(typeof(NPCHudUI)) as NPCHudUI;
+        hudUI = FindObjectOfType<HudUI>();
+        npchudUI = FindObjectOfType<NPCHudUI>();
         if (hudUI != null)
         {
             hudUI.ResetQuiver();
@@ -389,7 +389,7 @@ public class MainChar : MonoBehaviour
         GiveAwayWeapon.NPCFound += OnNPCRecievedHandler;
         MultikillData.Multikill += OnMultikillHandler;
         HudUI.GAME_PAUSED += OnGamePausedHandler;
-        CardFoundHandler.GAME_PAUSED += CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED += OnCardFoundPausedHandler;
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
         PauseUI.REPLAY += OnGameRaplayHandler;
         PauseUI.SHOW_MAIN_MENU += OnShowMainMenuHandler;
@@ -420,12 +420,12 @@ public class MainChar : MonoBehaviour
         finalWave = true;
     }
 
-    void CardFoundHandler_GAME_PAUSED(bool c_paused)
+    void OnCardFoundPausedHandler(bool cardPaused)
     {
-        cardFoundAnim = c_paused;
+        cardFoundAnim = cardPaused;
         if (animator != null)
         {
-            animator.timeScale = c_paused ? 0 : 1;
+            animator.timeScale = cardPaused ? 0 : 1;
         }
     }
 
@@ -534,7 +534,7 @@ public class MainChar : MonoBehaviour
         GiveAwayWeapon.NPCFound -= OnNPCRecievedHandler;
         MultikillData.Multikill -= OnMultikillHandler;
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
-        CardFoundHandler.GAME_PAUSED -= CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED -= OnCardFoundPausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
         PauseUI.REPLAY -= OnGameRaplayHandler;
         PauseUI.SHOW_MAIN_MENU -= OnShowMainMenuHandler;
@@ -610,7 +610,7 @@ public class MainChar : MonoBehaviour
 
     public void UpdateWeaponHUD()
     {
-        weaponUi = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+        weaponUi = FindObjectOfType<WeaponsUI>();
 
         if (weaponUi != null)
         {
@@ -1053,7 +1053,7 @@ public class MainChar : MonoBehaviour
         Node n = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
         if (totalHealth < 30 && !n.Cleared && n.PlayedCount > 0 && !healthGiven)
         {
-            WeaponsUI ui = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+            WeaponsUI ui = FindObjectOfType<WeaponsUI>();
             ui.GenerateGiveAwayWeaponHolder("Health", n.HealthOnReplay);
             healthGiven = true;
         }

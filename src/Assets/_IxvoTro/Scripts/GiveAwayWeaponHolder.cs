@@ -29,7 +29,7 @@ public class GiveAwayWeaponHolder : MonoBehaviour
 
         HudUI.GAME_PAUSED += OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
-        CardFoundHandler.GAME_PAUSED += CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED += OnCardFoundPausedHandler;
 
         if (Added != null)
         {
@@ -100,15 +100,15 @@ public class GiveAwayWeaponHolder : MonoBehaviour
         paused = false;
     }
 
-    void CardFoundHandler_GAME_PAUSED(bool c_paused)
+    void OnCardFoundPausedHandler(bool cardPaused)
     {
-        paused = c_paused;
+        paused = cardPaused;
     }
 
     void OnDestroy()
     {
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
-        CardFoundHandler.GAME_PAUSED -= CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED -= OnCardFoundPausedHandler;
     }
 }

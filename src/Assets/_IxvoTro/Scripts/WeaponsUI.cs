@@ -188,7 +188,7 @@ public class WeaponsUI : MonoBehaviour
         this.isRoundRunning = true;
     }
 
-    private void OnRoundOverHandler(MainChar mainChars)
+    private void OnRoundOverHandler(MainChar mainChar)
     {
         this.isRoundRunning = false;
     }

@@ -52,7 +52,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
     [SerializeField] protected string origionalSortingLayerName;
 
     protected Transform healthBar;
-    protected Collider2D coll;
+    protected Collider2D charCollider;
     protected List<IEnemyCharacter> enemyColliders;
 
     [SerializeField] protected int origionalSortingOrderDepth;
@@ -281,9 +281,9 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         healthBar = transform.Find("Base/Scaler");
         currentHealthScale = 0f;
 
-        healthBar.transform.DOScaleX(currentHealthScale, 0f);
+        healthBar.DOScaleX(currentHealthScale, 0f);
 
-        coll = GetComponent<Collider2D>();
+        charCollider = GetComponent<Collider2D>();
         if (string.IsNullOrEmpty(appear))
         {
             canMove = true;
@@ -342,7 +342,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
                 currentHealthScale = 1.0f;
             }
 
-           ShortcutExtensions.DOScaleX(healthBar, currentHealthScale, .25f);
+           healthBar.DOScaleX(currentHealthScale, .25f);
             if (health <= 0 && !killed)
             {
                 killed = true;
@@ -355,7 +355,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
                 EnemyCharacter.Enemykilled -= OnEnemyKilledHandler;
 
                 canMove = false;
-                coll.enabled = false;
+                charCollider.enabled = false;
                 animator.Play(death, 1);
                 if (deathSound != null)
                 {
@@ -423,7 +423,7 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
         if (enemyColliders != null && enemyColliders.Count == 0)
         {
             canMove = true;
-            if (coll.enabled)
+            if (charCollider.enabled)
                 PlayState(walk);
         }
     }
@@ -525,15 +525,15 @@ public class NPCCharacter : MonoBehaviour, INPCCharacter
 
     protected virtual void RemoveObject()
     {
-        coll.enabled = false;
+        charCollider.enabled = false;
         RemoveEvent();
         Destroy(gameObject);
     }
 
-    public void Initialize(int id, string p_name, string subTitle, int level, bool unlocked, bool equipped, int cost, int buy_cost, string data)
+    public void Initialize(int id, string npcName, string subTitle, int level, bool unlocked, bool equipped, int cost, int buy_cost, string data)
     {
         _id = id;
-        _name = p_name;
+        _name = npcName;
         _subTitle = subTitle;
         _level = level;
         _unlocked = unlocked;

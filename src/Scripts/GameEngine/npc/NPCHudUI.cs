@@ -80,7 +80,7 @@ public class NPCHudUI : MonoBehaviour
         }
     }
 
-    private void OnRoundOverHandler(MainChar mainChars)
+    private void OnRoundOverHandler(MainChar mainChar)
     {
         StopCoroutine("FillBar");
         ResetEverything();

@@ -68,8 +68,7 @@ public class NPCManager : MonoBehaviour
 
         string query = "select * from Npc";
 
-        DataTable dataTable = null;
-        dataTable = GameData.Instance.Database.ExecuteQuery(query);
+        DataTable dataTable = GameData.Instance.Database.ExecuteQuery(query);
 
         List<DataRow> rows = dataTable.Rows;
         foreach (DataRow row in rows)
@@ -101,13 +100,13 @@ public class NPCManager : MonoBehaviour
 
     public void Generate(string npcName)
     {
-        NPCCharacter monster = GetNpcCharacterByName(npcName);
-        if (monster != null)
+        NPCCharacter npc = GetNpcCharacterByName(npcName);
+        if (npc != null)
         {
-            NPCCharacter monsterIns = (NPCCharacter)Instantiate(monster);
-            monsterIns.gameObject.name = monster.name;
-            monsterIns.transform.parent = npcHolder;
-            monsterIns.Create();
+            NPCCharacter npcInstance = Instantiate(npc);
+            npcInstance.gameObject.name = npc.name;
+            npcInstance.transform.parent = npcHolder;
+            npcInstance.Create();
         }
     }
 
@@ -118,11 +117,11 @@ public class NPCManager : MonoBehaviour
             return null;
         }
 
-        foreach (NPCCharacter monster in _npcCharacterList)
+        foreach (NPCCharacter npc in _npcCharacterList)
         {
-            if (monster.name.Equals(npcName))
+            if (npc.name.Equals(npcName))
             {
-                return monster;
+                return npc;
             }
         }
 

@@ -38,14 +38,14 @@ public class CoinPouchHandler : MonoBehaviour
         PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
         MainChar.Killed += OnMainCharacterKilledHandler;
         MainChar.RoundOver += OnMainCharacterKilledHandler;
-        CardFoundHandler.GAME_PAUSED += CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED += OnCardFoundPausedHandler;
         PauseUI.SHOW_MAIN_MENU += Remove;
         PauseUI.REPLAY += Remove;
     }
 
-    private void CardFoundHandler_GAME_PAUSED(bool c_paused)
+    private void OnCardFoundPausedHandler(bool cardPaused)
     {
-        if (c_paused)
+        if (cardPaused)
         {
             tweener.Pause();
             coll.enabled = false;
@@ -99,7 +99,6 @@ public class CoinPouchHandler : MonoBehaviour
             // Show Hit Tutorial
             //
             coll = GetComponent<Collider2D>();
-            tutorial = null;
             tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(6);
             if (tutorial != null)
             {
@@ -143,8 +142,7 @@ public class CoinPouchHandler : MonoBehaviour
         if (CoinChanged != null)
             CoinChanged(coinAmnt);
         coinAmnt = (RootUI.cleared) ? coinAmnt / GameData.Instance.ReplayCoinsDevider : coinAmnt;
-        string message = "" + coinAmnt;
-        displayMessage.Tween(message);
+        displayMessage.Tween(coinAmnt.ToString());
 
         DG.Tweening.DOTween.Kill(transform);
         //
@@ -218,7 +216,7 @@ public class CoinPouchHandler : MonoBehaviour
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
         MainChar.Killed -= OnMainCharacterKilledHandler;
         MainChar.RoundOver -= OnMainCharacterKilledHandler;
-        CardFoundHandler.GAME_PAUSED -= CardFoundHandler_GAME_PAUSED;
+        CardFoundHandler.GAME_PAUSED -= OnCardFoundPausedHandler;
         PauseUI.SHOW_MAIN_MENU -= Remove;
         PauseUI.REPLAY -= Remove;
 

@@ -19,7 +19,7 @@ public class DrillerCarShieldedCharacter : DrillerCarCharacter
             //
             if (SmokeAnimation != null)
             {
-                ArmatureComponentRemoveScript smoke = (ArmatureComponentRemoveScript)Instantiate(SmokeAnimation, transform.position, Quaternion.identity);
+                ArmatureComponentRemoveScript smoke = Instantiate(SmokeAnimation, transform.position, Quaternion.identity);
                 if (smoke != null)
                     smoke.Initialize("Metal_Shatter");
             }
@@ -44,7 +44,7 @@ public class DrillerCarShieldedCharacter : DrillerCarCharacter
     {
         if (refrenceEnemy != null)
         {
-            EnemyCharacter newEnemy = (EnemyCharacter)Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
+            EnemyCharacter newEnemy = Instantiate(refrenceEnemy, transform.position, Quaternion.identity);
             newEnemy.gameObject.name = refrenceEnemy.name;
             newEnemy.Create(0, 0, 0, string.Empty, true);
             newEnemy.transform.parent = transform.parent;

@@ -6,7 +6,7 @@ using DG.Tweening;
 
 public class FlyChar : EnemyCharacter 
 {	
-	float tChange;
+	float nextDirectionChangeTime;
 	
 	float randomX;
 	
@@ -19,9 +19,9 @@ public class FlyChar : EnemyCharacter
 
     [SerializeField]
     private GameObject Bullet;
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int deadWeaponGiveAwayId = 0, int deadWeaponGiveAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
     {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+        base.Create(deadWeaponGiveAwayId, deadWeaponGiveAwayCount, moreHealth, version, positionOverride);
         canMove = false;
 
         if(walkSound != null)
@@ -60,11 +60,11 @@ public class FlyChar : EnemyCharacter
             return;
         }
 		
-		if (Time.time >= tChange)
+		if (Time.time >= nextDirectionChangeTime)
 		{
 			randomX = Random.Range(-3f,2f);
 			randomY = Random.Range(-3f,2f);
-			tChange  = Time.time + Random.Range(0.5f,1.5f);
+			nextDirectionChangeTime  = Time.time + Random.Range(0.5f,1.5f);
 		}
 		
 		transform.Translate(new Vector3(randomX, randomY, 0) * speed * Time.deltaTime);
@@ -89,7 +89,7 @@ public class FlyChar : EnemyCharacter
 	{
 		switch (type) 
 		{
-		case "loopComplete":
+		case DragonBones.EventObject.LOOP_COMPLETE:
 			if (eventObject.animationState.name == attackState) 
 			{
 				if(animator != null)
@@ -151,9 +151,9 @@ public class FlyChar : EnemyCharacter
     {
         // moving it slightly above
         GameObject closest = GetClosestObject();
-        Vector2 mainChar = mainCharPos;
-        mainChar.y += Random.Range(0.5f, 1.5f);
-        mainChar.x ++;
+        Vector2 target = mainCharPos;
+        target.y += Random.Range(0.5f, 1.5f);
+        target.x ++;
 
         // if any npc i would rather just shoot at them and remove npc
         if(closest != null)
@@ -167,7 +167,7 @@ public class FlyChar : EnemyCharacter
                     }
                     npcColliders.Add(closest.GetComponent<INPCCharacter>());
                     collidingWithMainChar = false;
-                    mainChar = closest.transform.position;
+                    target = closest.transform.position;
             }
             else
             {
@@ -179,13 +179,13 @@ public class FlyChar : EnemyCharacter
             collidingWithMainChar = true;
         }
 
-        GameObject bullet = (GameObject) Instantiate(this.Bullet, transform.position, Quaternion.identity);
+        GameObject bullet = Instantiate(this.Bullet, transform.position, Quaternion.identity);
         bullet.name = "EnemyBullet";
 
-        bullet.transform.DOMove(mainChar, 0.25f).SetEase(Ease.InSine).OnComplete(() => 
+        bullet.transform.DOMove(target, 0.25f).SetEase(Ease.InSine).OnComplete(() => 
         {
             publishEvent(this);
-            Destroy(bullet.gameObject);
+            Destroy(bullet);
         });
     }
 

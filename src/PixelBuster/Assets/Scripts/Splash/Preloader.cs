@@ -6,7 +6,7 @@ using UnityEngine.Analytics;
 [RequireComponent(typeof(SpriteRenderer))]
 public class Preloader : MonoBehaviour
 {
-    private SpriteRenderer sprite;
+    private SpriteRenderer spriteRenderer;
 
     [SerializeField]
     private Sprite makeInIndia;
@@ -19,7 +19,7 @@ public class Preloader : MonoBehaviour
         eventParams.Add("version", Application.version);
         Analytics.CustomEvent(eventName, eventParams);
 
-        sprite = GetComponent<SpriteRenderer>();
+        spriteRenderer = GetComponent<SpriteRenderer>();
         DOTween.Init();
 
         FadeIn();
@@ -30,19 +30,19 @@ public class Preloader : MonoBehaviour
 
     public void FadeOutLogo()
     {
-        sprite.DOFade(0f, 0.25f).OnComplete(ShowMakeInIndia);
+        spriteRenderer.DOFade(0f, 0.25f).OnComplete(ShowMakeInIndia);
     }
 
     private void ShowMakeInIndia()
     {
-        sprite.sprite = makeInIndia;
-        sprite.DOFade(1f, 0.25f);
+        spriteRenderer.sprite = makeInIndia;
+        spriteRenderer.DOFade(1f, 0.25f);
         Invoke("HideMakeInIndia", 2f);
     }
 
     private void HideMakeInIndia()
     {
-        sprite.DOFade(0f, 0.25f).OnComplete(Complete);
+        spriteRenderer.DOFade(0f, 0.25f).OnComplete(Complete);
     }
 
     private void Complete()
@@ -53,8 +53,8 @@ public class Preloader : MonoBehaviour
 
     public void FadeIn()
     {
-        sprite.DOFade(0f, 0f);
-        sprite.DOFade(1f, 1f);
+        spriteRenderer.DOFade(0f, 0f);
+        spriteRenderer.DOFade(1f, 1f);
     }
 
     void DidLaunchWithLocalNotificationEvent (VoxelBusters.NativePlugins.CrossPlatformNotification _notification)

@@ -60,8 +60,8 @@ public class Bullet : MonoBehaviour
 		}
 		weaponRef.signature = MainChar.signature;
 
-		HudUI.GAME_PAUSED += new HudUIEvent(OnGamePausedHandler);
-		PauseUI.GAME_UN_PAUSED += new PauseUIEvent (OnGameUnPausedHandler);
+		HudUI.GAME_PAUSED += OnGamePausedHandler;
+		PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
 
 		paused 	= false;
 	}
@@ -147,7 +147,7 @@ public class Bullet : MonoBehaviour
 		}
 	}
 
-	protected bool SetVisible
+	protected bool TrailVisible
 	{
 		get
 		{
@@ -178,7 +178,7 @@ public class Bullet : MonoBehaviour
 	//used to destroy/remove the gameobject
 	protected virtual void DestroyGameObject()
 	{
-		SetVisible = false;
+		TrailVisible = false;
 		GameObject.Destroy(this.gameObject);
 	}
 
@@ -214,7 +214,7 @@ public class Bullet : MonoBehaviour
 
 	protected virtual void OnDestroy()
 	{
-		HudUI.GAME_PAUSED -= new HudUIEvent(OnGamePausedHandler);
-		PauseUI.GAME_UN_PAUSED -= new PauseUIEvent (OnGameUnPausedHandler);
+		HudUI.GAME_PAUSED -= OnGamePausedHandler;
+		PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
 	}
 }

@@ -78,9 +78,9 @@ public class Pig : NPCCharacter
             {
                 StopAndAttack();
                 var endPos = closestObject.transform.position;
-                var force = GetForceFrom(hand.transform.position, closestObject.transform.position) * 1f;
+                var force = GetForceFrom(hand.position, closestObject.transform.position);
                 float angle = Mathf.Atan2(force.y, force.x) * Mathf.Rad2Deg;
-                var newMeat = CreateArrow(angle); ;
+                var newMeat = CreateArrow(angle);
                 newMeat.Throw(new Vector2(force.x, force.y), angle, endPos.x + 1f);
 
                 IEnemyCharacter enemy = closestObject.GetComponent<IEnemyCharacter>();
@@ -119,12 +119,7 @@ public class Pig : NPCCharacter
 
     private Vector2 GetForceFrom(Vector3 fromPos, Vector3 toPos)
     {
-        var a = new Vector2(toPos.x, toPos.y);
-        var b = new Vector2(fromPos.x, fromPos.y);
-
-        var c = (a - b) * 1f;
-
-        return c;
+        return new Vector2(toPos.x, toPos.y) - new Vector2(fromPos.x, fromPos.y);
     }
 
     /// <summary>
@@ -135,7 +130,7 @@ public class Pig : NPCCharacter
         var newMeat = Instantiate(BulletRef);
         newMeat.Initialize("M29");
         newMeat.transform.SetParent(hand);
-        newMeat.transform.position = hand.transform.position;
+        newMeat.transform.position = hand.position;
         newMeat.transform.eulerAngles = new Vector3(0, 0, angle);
         return newMeat;
     }
@@ -146,19 +141,19 @@ public class Pig : NPCCharacter
     /// <returns>The closest object.</returns>
     private GameObject GetClosestObject()
     {
-        var allObjects = GameObject.FindGameObjectsWithTag("enemy");
-        List<GameObject> myCharacters = new List<GameObject>();
-        for (int Index = 0; Index < allObjects.Length; Index++)
+        var enemies = GameObject.FindGameObjectsWithTag("enemy");
+        List<GameObject> groundEnemies = new List<GameObject>();
+        for (int Index = 0; Index < enemies.Length; Index++)
         {
-            IEnemyCharacter enemy = allObjects[Index].GetComponent<IEnemyCharacter>();
+            IEnemyCharacter enemy = enemies[Index].GetComponent<IEnemyCharacter>();
             if (enemy != null && !enemy.CanFly)
             {
-                myCharacters.Add(allObjects[Index]);
+                groundEnemies.Add(enemies[Index]);
             }
         }
 
         GameObject closest = null;
-        foreach (GameObject go in myCharacters)
+        foreach (GameObject go in groundEnemies)
         {
             if (!closest)
             {

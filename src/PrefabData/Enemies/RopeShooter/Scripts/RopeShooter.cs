@@ -49,7 +49,7 @@ public class RopeShooter : EnemyCharacter
 	{
 		switch (type)
 		{
-			case "loopComplete":
+			case DragonBones.EventObject.LOOP_COMPLETE:
 				if (eventObject.animationState.name == walkState)
 				{
 					Attack();
@@ -88,7 +88,7 @@ public class RopeShooter : EnemyCharacter
 	IEnumerator ThrowBullet()
 	{
 		yield return new WaitForSeconds(.55f);
-		GameObject bullet = (GameObject)Instantiate(Bullet);
+		GameObject bullet = Instantiate(Bullet);
 		bullet.transform.position = hand.position;
 		bullet.name = "EnemyBullet";
 
@@ -100,7 +100,7 @@ public class RopeShooter : EnemyCharacter
 			.OnComplete(() =>
 			{
 				publishEvent(this);
-				GameObject.Destroy(bullet.gameObject);
+				GameObject.Destroy(bullet);
 			});
 	}
 
@@ -142,7 +142,7 @@ public class RopeShooter : EnemyCharacter
 
 	private Vector3 GetRandomPosition()
 	{
-		return new Vector3(Random.Range(minX, maxX), Random.Range(-0f, 1f), 0f);
+		return new Vector3(Random.Range(minX, maxX), Random.Range(0f, 1f), 0f);
 	}
 
 	void EnableCollision(bool value)

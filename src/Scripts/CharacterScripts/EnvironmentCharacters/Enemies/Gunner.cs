@@ -27,9 +27,9 @@ public class Gunner : EnemyCharacter
 		}
 	}
 
-	override public void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
+	override public void Create(int deadWeaponGiveAwayId = 0, int deadWeaponGiveAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
 	{
-		base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+		base.Create(deadWeaponGiveAwayId, deadWeaponGiveAwayCount, moreHealth, version, positionOverride);
 
 		origionalSpeed = speed;
 		backSpeed = -speed;
@@ -53,8 +53,8 @@ public class Gunner : EnemyCharacter
 		canMove = true;
 		animator.Play(walkState);
 
-		float randomPosition = Random.Range(-0.5f, 1.5f);
-		var attackTime = interval + randomPosition;
+		float randomDelay = Random.Range(-0.5f, 1.5f);
+		var attackTime = interval + randomDelay;
 
 		if (transform.position.x < stopAt)
 		{
@@ -98,50 +98,50 @@ public class Gunner : EnemyCharacter
 			animator.Play(attackState, 1);
 			Vector2 posToShoot = mainCharPos;
 			posToShoot.y += 1f;
-			GameObject go = GetClosestObject();
+			GameObject closest = GetClosestObject();
 
-			if (go != null)
+			if (closest != null)
 			{
 				if (npcColliders == null)
 					npcColliders = new List<INPCCharacter>();
 
-				npcColliders.Add(go.GetComponent<INPCCharacter>());
+				npcColliders.Add(closest.GetComponent<INPCCharacter>());
 				collidingWithMainChar = false;
-				posToShoot = go.transform.position;
+				posToShoot = closest.transform.position;
 			}
 			else {
 				collidingWithMainChar = true;
 			}
 
-			GameObject bullet = (GameObject)Instantiate(Bullet, transform.position, Quaternion.identity);
+			GameObject bullet = Instantiate(Bullet, transform.position, Quaternion.identity);
 			bullet.name = "EnemyBullet";
 
 			bullet.transform.DOMove(posToShoot, .2f)
 		.OnComplete(() =>
 		{
 			publishEvent(this);
-			GameObject.Destroy(bullet.gameObject);
+			GameObject.Destroy(bullet);
 		});
 		}
 	}
 
 	protected GameObject GetClosestObject()
 	{
-		GameObject[] g = GameObject.FindGameObjectsWithTag("NPC");
-		GameObject go = null;
+		GameObject[] npcs = GameObject.FindGameObjectsWithTag("NPC");
+		GameObject closest = null;
 
-		foreach (GameObject item in g)
+		foreach (GameObject item in npcs)
 		{
-			if (!go)
+			if (!closest)
 			{
-				go = item;
+				closest = item;
 			}
-			if (Vector3.Distance(transform.position, item.transform.position) <= Vector3.Distance(transform.position, go.transform.position))
+			if (Vector3.Distance(transform.position, item.transform.position) <= Vector3.Distance(transform.position, closest.transform.position))
 			{
-				go = item;
+				closest = item;
 			}
 		}
-		return go;
+		return closest;
 	}
 
 	override protected void Remove()

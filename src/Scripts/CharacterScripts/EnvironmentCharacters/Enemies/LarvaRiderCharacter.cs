@@ -80,9 +80,9 @@ public class LarvaRiderCharacter : EnemyCharacter
 		currentState = string.Empty;
 	}
 
-	public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
+	public override void Create(int deadWeaponGiveAwayId = 0, int deadWeaponGiveAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
 	{
-		base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, positionOverride);
+		base.Create(deadWeaponGiveAwayId, deadWeaponGiveAwayCount, moreHealth, version, positionOverride);
 		if (version == "V2_")
 		{
 			walkState = walkState.Replace(version, string.Empty);
@@ -133,7 +133,7 @@ public class LarvaRiderCharacter : EnemyCharacter
 
 							if (BlastAnimation != null)
 							{
-								ArmatureComponentRemoveScript obj = Instantiate(BlastAnimation, transform.position, Quaternion.identity) as ArmatureComponentRemoveScript;
+								ArmatureComponentRemoveScript obj = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
 								if (obj != null)
 								{
 									obj.Initialize(blastState, null);
@@ -208,7 +208,7 @@ public class LarvaRiderCharacter : EnemyCharacter
 
 			if (BlastAnimation != null)
 			{
-				ArmatureComponentRemoveScript obj = Instantiate(BlastAnimation, transform.position, Quaternion.identity) as ArmatureComponentRemoveScript;
+				ArmatureComponentRemoveScript obj = Instantiate(BlastAnimation, transform.position, Quaternion.identity);
 				if (obj != null)
 				{
 					obj.Initialize("Blast", null);

@@ -36,9 +36,9 @@ public class Blast : Bullet
         }
     }
 
-    public void SendEnemies(List<GameObject> myChars)
+    public void SendEnemies(List<GameObject> enemies)
     {
-        foreach (GameObject go in myChars)
+        foreach (GameObject go in enemies)
         {
             DispatchEvent(go);
         }

@@ -66,16 +66,16 @@ public class Projectile : KamikazeBee
         //Let's calculate vertical velocity.
         Vector3 newVelocity = (target - transform.position);
         //Target - current height.
-        float gravity = newVelocity.y;
+        float heightDiff = newVelocity.y;
         newVelocity.y = 0;
         //get horizontal distance between target point and starting point.
         float distance = newVelocity.magnitude;
         newVelocity.y = distance;
-        distance += gravity;
+        distance += heightDiff;
 
-        float Vy = Mathf.Sqrt(distance * Mathf.Abs(Physics.gravity.magnitude));
+        float launchSpeed = Mathf.Sqrt(distance * Physics.gravity.magnitude);
 
-        Vector3 velocity = Vy * newVelocity.normalized;
+        Vector3 velocity = launchSpeed * newVelocity.normalized;
 
         //This is where the throwing starts.
         rigid.WakeUp();

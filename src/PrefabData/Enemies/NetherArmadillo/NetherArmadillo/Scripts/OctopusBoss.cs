@@ -24,7 +24,7 @@ public class OctopusBoss : EnemyCharacter
 	{
 		switch (type)
 		{
-			case "loopComplete":
+			case DragonBones.EventObject.LOOP_COMPLETE:
 				if (eventObject.animationState.name == walkTransition)
 				{
 					WalkRandom();
@@ -41,13 +41,13 @@ public class OctopusBoss : EnemyCharacter
 		}
 	}
 
-	override public void Create(int DeadWeaponGiveAwayName = 0,
-		int DeadWeaponGivAwayCount = 0,
+	override public void Create(int deadWeaponGiveAwayId = 0,
+		int deadWeaponGiveAwayCount = 0,
 		double moreHealth = 0,
 		string version = "",
 		bool positionOverride = false)
 	{
-		base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, true);
+		base.Create(deadWeaponGiveAwayId, deadWeaponGiveAwayCount, moreHealth, version, true);
 		transform.position = new Vector3(transform.position.x, -1, transform.position.z);
 		origionalSortingOrderDepth = 20000 + EnemyManager.Instance.sortingOrder;
 		ChangeSortingDepth(origionalSortingLayerName);
@@ -73,8 +73,8 @@ public class OctopusBoss : EnemyCharacter
 		canMove = true;
 		animator.Play(walkState);
 
-		float randomPosition = Random.Range(-0.5f, 1.5f);
-		var attackTime = interval + randomPosition;
+		float randomDelay = Random.Range(-0.5f, 1.5f);
+		var attackTime = interval + randomDelay;
 
 		if (transform.position.x < stopAt)
 		{
@@ -135,16 +135,16 @@ public class OctopusBoss : EnemyCharacter
 			animator.Play(attackState, 1);
 			Vector2 posToShoot = mainCharPos;
 			posToShoot.y += 1f;
-			GameObject go = GetClosestObject();
+			GameObject closest = GetClosestObject();
 
-			if (go != null)
+			if (closest != null)
 			{
 				if (npcColliders == null)
 					npcColliders = new List<INPCCharacter>();
 
-				npcColliders.Add(go.GetComponent<INPCCharacter>());
+				npcColliders.Add(closest.GetComponent<INPCCharacter>());
 				collidingWithMainChar = false;
-				posToShoot = go.transform.position;
+				posToShoot = closest.transform.position;
 			}
 			else {
 				collidingWithMainChar = true;
@@ -159,7 +159,7 @@ public class OctopusBoss : EnemyCharacter
 
 	IEnumerator Shoot(Vector2 posToShoot)
 	{
-		Vector3 vel = GetForceFrom(shotgunHand.transform.position, posToShoot, 1f);
+		Vector3 vel = GetForceFrom(shotgunHand.position, posToShoot, 1f);
 		float angle = Mathf.Atan2(vel.y, vel.x) * Mathf.Rad2Deg;
 
 		float nAngle = 0f;
@@ -202,21 +202,21 @@ public class OctopusBoss : EnemyCharacter
 
 	protected GameObject GetClosestObject()
 	{
-		GameObject[] g = GameObject.FindGameObjectsWithTag("NPC");
-		GameObject go = null;
+		GameObject[] npcs = GameObject.FindGameObjectsWithTag("NPC");
+		GameObject closest = null;
 
-		foreach (GameObject item in g)
+		foreach (GameObject item in npcs)
 		{
-			if (!go)
+			if (!closest)
 			{
-				go = item;
+				closest = item;
 			}
-			if (Vector3.Distance(transform.position, item.transform.position) <= Vector3.Distance(transform.position, go.transform.position))
+			if (Vector3.Distance(transform.position, item.transform.position) <= Vector3.Distance(transform.position, closest.transform.position))
 			{
-				go = item;
+				closest = item;
 			}
 		}
-		return go;
+		return closest;
 	}
 
 	override protected void Remove()
@@ -227,7 +227,7 @@ public class OctopusBoss : EnemyCharacter
 
 	EnemyBullet CreateBullet(float angle)
 	{
-		EnemyBullet bullet = Instantiate(enemyBullet) as EnemyBullet;
+		EnemyBullet bullet = Instantiate(enemyBullet);
 		bullet.Initialize(this);
 
 		bullet.name = "EnemyBullet";

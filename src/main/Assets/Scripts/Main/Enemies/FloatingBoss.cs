@@ -48,14 +48,14 @@ public class FloatingBoss : EnemyCharacter
     }
 
     /// <summary>
-    /// Create the specified DeadWeaponGiveAwayName, DeadWeaponGivAwayCount and moreHealth.
+    /// Create the specified deadWeaponGiveAwayId, deadWeaponGiveAwayCount and moreHealth.
     /// </summary>
-    /// <param name="DeadWeaponGiveAwayName">Dead weapon give away name.</param>
-    /// <param name="DeadWeaponGivAwayCount">Dead weapon giv away count.</param>
+    /// <param name="deadWeaponGiveAwayId">Dead weapon give away id.</param>
+    /// <param name="deadWeaponGiveAwayCount">Dead weapon giv away count.</param>
     /// <param name="moreHealth">More health.</param>
-    public override void Create(int DeadWeaponGiveAwayName = 0, int DeadWeaponGivAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
+    public override void Create(int deadWeaponGiveAwayId = 0, int deadWeaponGiveAwayCount = 0, double moreHealth = 0, string version = "", bool positionOverride = false)
     {
-        base.Create(DeadWeaponGiveAwayName, DeadWeaponGivAwayCount, moreHealth, version, true);
+        base.Create(deadWeaponGiveAwayId, deadWeaponGiveAwayCount, moreHealth, version, true);
         transform.position = new Vector3(transform.position.x, 0, transform.position.z);
         origionalSortingOrderDepth = 100 + EnemyManager.Instance.sortingOrder;
         floating = true;

@@ -21,10 +21,10 @@ public class FlyBombCharacter : EnemyCharacter
         {
             SFXManager.Instance.PlaySound(attackSound, false, false);
         }
-        ArmatureComponentRemoveScript elem = (ArmatureComponentRemoveScript)Instantiate(blast, new Vector2(transform.position.x, transform.position.y + 4f), Quaternion.identity);
-        if(elem != null)
+        ArmatureComponentRemoveScript blastInstance = Instantiate(blast, new Vector2(transform.position.x, transform.position.y + 4f), Quaternion.identity);
+        if(blastInstance != null)
         {
-            elem.Initialize(DefaultState);
+            blastInstance.Initialize(DefaultState);
         }
         publishEvent(this);
         StartCoroutine(KillMeNatuarally());

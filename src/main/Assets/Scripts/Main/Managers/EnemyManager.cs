@@ -447,21 +447,21 @@ public class EnemyManager : MonoBehaviour
                 bool waitForNextEvent = false;
                 foreach(string s in levelDataSeparated)
                 {
-                    int secondParameter = 0;
-                    int levelParameter = 0;
+                    int giveAwayWeaponId = 0;
+                    int giveAwayWeaponCount = 0;
 
                     string version = "";
                     string[] seperated = s.Split('|');
                     string[] id = seperated[0].Split('>');
                     int eventID = int.Parse(id[0]);
-                    int firstParameter = 0;
+                    int extraHealth = 0;
                     if(id.Length == 2)
                     {
-                        firstParameter = int.Parse(id[1]);
+                        extraHealth = int.Parse(id[1]);
                     }
                     if(id.Length == 3)
                     {
-                        firstParameter = int.Parse(id[1]);
+                        extraHealth = int.Parse(id[1]);
                         version = "V" + id[2] + "_";
                     }
 
@@ -476,97 +476,90 @@ public class EnemyManager : MonoBehaviour
                     {
                         if(seperated.Length > 1)
                         {
-                            secondParameter = int.Parse(seperated[1]);
-                            int secondNumber = 0;
+                            giveAwayWeaponId = int.Parse(seperated[1]);
+                            int extraTime = 0;
                             if(seperated.Length > 2)
                             {
                                 string[] levelInfo = seperated[2].Split('>');
-                                levelParameter = int.Parse(levelInfo[0]);
+                                giveAwayWeaponCount = int.Parse(levelInfo[0]);
                                 if(levelInfo.Length == 2)
                                 {
-                                    secondNumber = int.Parse(levelInfo[1]);
+                                    extraTime = int.Parse(levelInfo[1]);
                                 }
                             }
 
-                            WeaponsUI ui = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
-                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(secondParameter);
+                            WeaponsUI ui = FindObjectOfType<WeaponsUI>();
+                            string weaponName = WeaponsManager.Instance.GetGiveAwayWeaponName(giveAwayWeaponId);
 
-                            int wave = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
+                            int playedCount = NodesManager.Instance.GetNodeById(RootUI.selectedLevel).PlayedCount;
                             // dont generate if already unlocked
                             if(!(
-                                secondParameter >= 50 
+                                giveAwayWeaponId >= 50 
                                 && NPCManager.Instance.isUnlocked(weaponName)
                             ))
                             {
-                                if(wave > 0)
+                                if(playedCount > 0)
                                 {
-                                    if(secondParameter < 0)
+                                    if(giveAwayWeaponId < 0)
                                     {
-                                        ui.GenerateGiveAwayWeaponHolder(weaponName, levelParameter, secondNumber);
+                                        ui.GenerateGiveAwayWeaponHolder(weaponName, giveAwayWeaponCount, extraTime);
                                     }
                                     else
                                     {
                                         List<string> unlocked = WeaponsManager.Instance.UnlockedWeapons;
                                         int randomIndex = UnityEngine.Random.Range(1, unlocked.Count);
-                                        string log = string.Empty;
-                                        int count = 0;
-                                        foreach(string w0 in unlocked)
-                                        {
-                                            log += count + ": " + w0 + ", ";
-                                            count++;
-                                        }
 
                                         if(randomIndex != 0)
                                         {
-                                            Weapon sW = WeaponsManager.Instance.GetWeaponByName(weaponName);
-                                            Weapon uW = sW;
+                                            Weapon giveAwayWeapon = WeaponsManager.Instance.GetWeaponByName(weaponName);
+                                            Weapon unlockedWeapon = giveAwayWeapon;
                                             if(unlocked.Count > 1)
                                             {
-                                                uW = WeaponsManager.Instance.GetWeaponByName(unlocked[randomIndex]);
+                                                unlockedWeapon = WeaponsManager.Instance.GetWeaponByName(unlocked[randomIndex]);
                                             }
 
                                             string[] mainCharWeapon = WeaponsManager.Instance.MainCharWeapons;
-                                            int exists = System.Array.IndexOf(mainCharWeapon, uW.Name);
+                                            int exists = System.Array.IndexOf(mainCharWeapon, unlockedWeapon.Name);
                                             if(exists > -1)
                                             {
 
-                                                levelParameter = UnityEngine.Random.Range(1, levelParameter);
-                                                if(levelParameter != 0)
+                                                giveAwayWeaponCount = UnityEngine.Random.Range(1, giveAwayWeaponCount);
+                                                if(giveAwayWeaponCount != 0)
                                                 {
-                                                    if(uW.IsPrimary)
+                                                    if(unlockedWeapon.IsPrimary)
                                                     {
-                                                        if(sW.IsPrimary)
+                                                        if(giveAwayWeapon.IsPrimary)
                                                         {
-                                                            levelParameter = UnityEngine.Random.Range(1, levelParameter);
+                                                            giveAwayWeaponCount = UnityEngine.Random.Range(1, giveAwayWeaponCount);
                                                         }
                                                         else
                                                         {
-                                                            levelParameter *= 20;
+                                                            giveAwayWeaponCount *= 20;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        levelParameter = 1;
+                                                        giveAwayWeaponCount = 1;
                                                     }
-                                                    weaponName = uW.Name;
-                                                    ui.GenerateGiveAwayWeaponHolder(weaponName, levelParameter, secondNumber);
+                                                    weaponName = unlockedWeapon.Name;
+                                                    ui.GenerateGiveAwayWeaponHolder(weaponName, giveAwayWeaponCount, extraTime);
                                                 }
                                             }
                                             else
                                             {
-                                                ui.GenerateGiveAwayWeaponHolder(weaponName, levelParameter, secondNumber);
+                                                ui.GenerateGiveAwayWeaponHolder(weaponName, giveAwayWeaponCount, extraTime);
                                             }
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    ui.GenerateGiveAwayWeaponHolder(weaponName, levelParameter, secondNumber);
+                                    ui.GenerateGiveAwayWeaponHolder(weaponName, giveAwayWeaponCount, extraTime);
                                 }
                             }
                         }
                     }
-                    else if(eventID == -3)  // NOP wait for secondParameter;
+                    else if(eventID == -3)  // NOP wait for the seconds given;
                     {
                         if(seperated.Length > 1)
                         {
@@ -585,7 +578,7 @@ public class EnemyManager : MonoBehaviour
                     }
                     else if(eventID == -5)
                     {
-                        WeaponsUI ui = FindObjectOfType(typeof(WeaponsUI)) as WeaponsUI;
+                        WeaponsUI ui = FindObjectOfType<WeaponsUI>();
                         if(ui != null)
                         {
                             ui.GenerateCoinPouchHolder();
@@ -597,17 +590,17 @@ public class EnemyManager : MonoBehaviour
                         {
                             if(seperated.Length > 1)
                             {
-                                secondParameter =  int.Parse(seperated[1]);
+                                giveAwayWeaponId =  int.Parse(seperated[1]);
                             }
 
                             if(seperated.Length > 2)
                             {
-                                levelParameter = int.Parse(seperated[2]);
+                                giveAwayWeaponCount = int.Parse(seperated[2]);
                             }
                         }
 
                         EnemyCharacter enemy = GetEnemyByID(eventID);
-                        GenerateEnemy(enemy, secondParameter, levelParameter, firstParameter, version);
+                        GenerateEnemy(enemy, giveAwayWeaponId, giveAwayWeaponCount, extraHealth, version);
                     }
 
                     if(Generated != null)
@@ -640,7 +633,7 @@ public class EnemyManager : MonoBehaviour
         EnemyCharacter enemy = null;
         if(refrenceEnemy != null)
         {
-            enemy = (EnemyCharacter) Instantiate(refrenceEnemy);
+            enemy = Instantiate(refrenceEnemy);
             enemy.gameObject.name = refrenceEnemy.gameObject.name;
             enemy.Create(_giveAwayWeaponId, _giveAwayWeaponCount, extraHealth, version, positionOverride);
             enemy.transform.parent = enemies;
@@ -732,13 +725,13 @@ public class EnemyManager : MonoBehaviour
             return new Vector3(11.0f, UnityEngine.Random.Range(0.5f, 1f), 0f);
         }
         
-        float x = pos[localCounter++];
+        float y = pos[localCounter++];
         if(localCounter > 2)
         {
             localCounter = 0;
         }
 
-        return new Vector3(UnityEngine.Random.Range(8f, 10f), x, 0f);
+        return new Vector3(UnityEngine.Random.Range(8f, 10f), y, 0f);
     }
 
     // removing all event and memory handling
@@ -831,17 +824,17 @@ public class LevelStats
 
     public override string ToString()
     {
-        string all = "\nother data\n";
-        string enem = "\nenemies data\n";
+        string othersText = "\nother data\n";
+        string enemiesText = "\nenemies data\n";
         foreach (KeyValuePair<string, int> pair in others)
         {
-            all += pair.Key + " : " +  pair.Value + "\n";
+            othersText += pair.Key + " : " +  pair.Value + "\n";
         }
 
         foreach (KeyValuePair<string, int> pair in enemies)
         {
-            enem += pair.Key + " : " +  pair.Value + "\n";
+            enemiesText += pair.Key + " : " +  pair.Value + "\n";
         }
-        return string.Format("LevelEnemyStats:\nHealth={0}, \nCoins={1}{2}{3}\nTotal={4}", Health, Coins, enem, all, Total);
+        return string.Format("LevelEnemyStats:\nHealth={0}, \nCoins={1}{2}{3}\nTotal={4}", Health, Coins, enemiesText, othersText, Total);
     }
 }
