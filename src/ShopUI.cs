@@ -57,7 +57,7 @@ public class ShopUI : PopupBase {
 
         _armatureComponent = null;
         if (content == null) {
-            content = transform.Find("Scroll View/Viewport/Content").GetComponent<Transform>();
+            content = transform.Find("Scroll View/Viewport/Content");
         }
 
         GameData.CoinsChanged += OnCoinsChanged;
@@ -173,7 +173,7 @@ public class ShopUI : PopupBase {
                 List<Weapon> weaponsList = WeaponsManager.Instance.Weapons;
                 foreach (Weapon weapon in weaponsList) {
                     if (weapon.IsPrimary && _lastOpenShopTabIndex == 0) {
-                        SlotsButton sl = (SlotsButton)Instantiate(slotButtonRef);
+                        SlotsButton sl = Instantiate(slotButtonRef);
                         sl.transform.SetParent(content, false);
 
                         sl.Initialize(this, weapon.Name, _lastOpenShopTabIndex, WeaponsManager.Instance.isUnlocked(weapon.Name), col);
@@ -181,7 +181,7 @@ public class ShopUI : PopupBase {
                         col++;
                     }
                     else if (!weapon.IsPrimary && _lastOpenShopTabIndex == 1) {
-                        SlotsButton sl = (SlotsButton)Instantiate(slotButtonRef);
+                        SlotsButton sl = Instantiate(slotButtonRef);
                         sl.transform.SetParent(content, false);
 
                         sl.Initialize(this, weapon.Name, _lastOpenShopTabIndex, WeaponsManager.Instance.isUnlocked(weapon.Name), col);
@@ -204,7 +204,7 @@ public class ShopUI : PopupBase {
                 NPCManager.Instance.ParseData(RootUI.selectedLevel);
                 List<NPCCharacter> npcList = NPCManager.Instance.AllNpcCharacters;
                 foreach (NPCCharacter npc in npcList) {
-                    SlotsButton sl = (SlotsButton)Instantiate(slotButtonRef);
+                    SlotsButton sl = Instantiate(slotButtonRef);
                     sl.transform.SetParent(content, false);
 
                     sl.Initialize(this, npc.Name, _lastOpenShopTabIndex, NPCManager.Instance.isUnlocked(npc.Name), col);

@@ -322,7 +322,7 @@ public class Weapon {
                 count = value;
                 string query = "update Weapons set counts = " + count + " where id = " + id;
 
-                bool unlocked = WeaponsManager.Instance.UnlockWeapons(this, false);
+                bool unlocked = WeaponsManager.Instance.UnlockWeapon(this, false);
 
                 GameData.Instance.Database.ExecuteNonQuery(query);
 

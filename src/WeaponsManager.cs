@@ -93,7 +93,7 @@ public class WeaponsManager
     /// Unlocks the weapon; one bought in the shop also gets a free slot of the farmer.
     /// </summary>
     /// <returns><c>true</c> when it was locked before.</returns>
-    public bool UnlockWeapons(Weapon weapon, bool fromShop)
+    public bool UnlockWeapon(Weapon weapon, bool fromShop)
     {
         if (isUnlocked(weapon.Name))
         {

@@ -323,7 +323,7 @@ public class ShopInfoPanel : MonoBehaviour
 			if (weapon.BuyCost <= GameData.Instance.Coins)
 			{				
 				GameData.Instance.Coins -= weapon.BuyCost;
-				WeaponsManager.Instance.UnlockWeapons(weapon, true);
+				WeaponsManager.Instance.UnlockWeapon(weapon, true);
 				ShowInfo(_categorie, _itemName, weapon.SubTitle, weapon.Count.ToString(), weapon.CurrentLevel, weapon.Description);
 				PlayEffect();
 				buyCostText.text = weapon.RequiredCoinsForAmmoCountChange.ToString();

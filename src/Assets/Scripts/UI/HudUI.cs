@@ -68,13 +68,13 @@ public class HudUI : MonoBehaviour
             switch (param)
             {
                 case "Health":
-                    targetPos = headIcon.GetComponent<RectTransform>().transform.position;
+                    targetPos = headIcon.position;
                     break;
                 case "Coin":
-                    targetPos = coinsText.GetComponent<RectTransform>().transform.position;
+                    targetPos = coinsText.transform.position;
                     break;
                 case "Potions":
-                    targetPos = potionsText.GetComponent<RectTransform>().transform.position;
+                    targetPos = potionsText.transform.position;
                     break;
                 default:
                     break;
@@ -142,7 +142,7 @@ public class HudUI : MonoBehaviour
     public void StartEnemyBar(double origionalHealth)
     {
         this.origionalHealth = Convert.ToInt32(origionalHealth);
-        HudEnemy.DOAnchorPosX(-165, (float)(EnemyManager.Instance.Stats.Total+10));
+        HudEnemy.DOAnchorPosX(-165, EnemyManager.Instance.Stats.Total+10);
     }
 
     public void ResetQuiver()
@@ -245,11 +245,11 @@ public class HudUI : MonoBehaviour
         get { return headIcon; }
     }
 
-    public RectTransform CoinsText
+    public RectTransform CoinsIcon
     {
         get { return coinIcon; }
     }
-    public RectTransform PotionsText
+    public RectTransform PotionsIcon
     {
         get { return potionsIcon; }
     }

@@ -130,13 +130,12 @@ public class WeaponsUI : MonoBehaviour
                 }
             }
 
-            Vector2 secondaryPosition = position;
             if (param == "Moltov" || param == "Kamikaze Bee" || param == "Penguin" || param == "Elephant" || param == "Drum")
             {
                 tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(2);
                 if (tutorial != null)
                 {
-                    Vector3 targetPosition = new Vector3(secondaryPosition.x + 0.5f, secondaryPosition.y - 1f, -1);
+                    Vector3 targetPosition = new Vector3(position.x + 0.5f, position.y - 1f, -1);
                     GameObject clone = Instantiate(giveAway.gameObject);
                     TutorialHandler.Instance.DisplayUI(2, targetPosition, clone.transform);
                 }
@@ -153,7 +152,7 @@ public class WeaponsUI : MonoBehaviour
             }
             else
             {
-                giveAway.DOMove(secondaryPosition, 0.5f)
+                giveAway.DOMove(position, 0.5f)
                     .SetEase(Ease.InCubic)
                     .OnComplete(() =>
                     {
@@ -339,8 +338,8 @@ public class WeaponsUI : MonoBehaviour
     public void GenerateGiveAwayWeaponHolder(string giveAwayWeaponName, int giveAwayWeaponCount = 1, int extraTime = 0)
     {
         GiveAwayWeaponHolder giveAwayWeaponHolderClone = Instantiate(this.giveAwayWeaponHolder);
-        Tutorial tutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
-        if(tutorial != null)
+        Tutorial giveAwayTutorial = TutorialHandler.Instance.GetUnfinishedTutorialById(5);
+        if(giveAwayTutorial != null)
         {
             giveAwayWeaponHolderClone.transform.position = new Vector3(-1, Random.Range(-0.5f, -1), this.transform.position.z);
         }
@@ -354,11 +353,11 @@ public class WeaponsUI : MonoBehaviour
             giveAwayWeaponHolderClone.transform.parent = this.giveAwayContainers;
         }
 
-        foreach (GiveAwayWeapon giveAwayWP in giveAwayWeapons)
+        foreach (GiveAwayWeapon giveAwayWeapon in giveAwayWeapons)
         {
-            if (giveAwayWP.ToString().Equals(giveAwayWeaponName))
+            if (giveAwayWeapon.ToString().Equals(giveAwayWeaponName))
             {
-                GiveAwayWeapon giveAwayWeaponClone = Instantiate(giveAwayWP, giveAwayWeaponHolderClone.transform, false);
+                GiveAwayWeapon giveAwayWeaponClone = Instantiate(giveAwayWeapon, giveAwayWeaponHolderClone.transform, false);
                 giveAwayWeaponClone.name = giveAwayWeaponName;
                 giveAwayWeaponClone.Initialize(giveAwayWeaponName, giveAwayWeaponCount, giveAwayWeaponHolderClone, this.hudUI);
                 giveAwayWeaponHolderClone.Initialize(giveAwayWeaponClone, extraTime);
@@ -381,12 +380,12 @@ public class WeaponsUI : MonoBehaviour
             {
                 if (!string.IsNullOrEmpty(weapon) || !weapon.Equals("null"))
                 {
-                    Weapon wP = WeaponsManager.Instance.GetWeaponByName(weapon);
-                    if(wP == null)
+                    Weapon weaponData = WeaponsManager.Instance.GetWeaponByName(weapon);
+                    if(weaponData == null)
                     {
                         continue;
                     }
-                    if (wP.IsPrimary)
+                    if (weaponData.IsPrimary)
                     {
                         primaryWeapons.Add(weapon);
                     }
@@ -405,12 +404,12 @@ public class WeaponsUI : MonoBehaviour
         {
             if (weapon != null)
             {
-                Weapon wP = WeaponsManager.Instance.GetWeaponByName(weapon);
-                if(wP == null)
+                Weapon weaponData = WeaponsManager.Instance.GetWeaponByName(weapon);
+                if(weaponData == null)
                 {
                     continue;
                 }
-                OnWeaponCountChangedHandler(wP);
+                OnWeaponCountChangedHandler(weaponData);
             }
         }
     }
@@ -427,7 +426,7 @@ public class WeaponsUI : MonoBehaviour
         if (weaponIconPrefabList.Count > 0)
         {
             this.base_1.gameObject.SetActive(true);
-            clone = Instantiate(weaponIconPrefabList[0], new Vector3(this.base_1.position.x, this.base_1.position.y, this.base_1.position.z), Quaternion.identity, this.base_1);
+            clone = Instantiate(weaponIconPrefabList[0], this.base_1.position, Quaternion.identity, this.base_1);
             clone.name = primaryWeapons[0];
             if (this.primary_base_1_text != null)
             {
@@ -440,7 +439,7 @@ public class WeaponsUI : MonoBehaviour
         if (weaponIconPrefabList.Count > 1)
         {
             this.base_2.gameObject.SetActive(true);
-            clone = Instantiate(weaponIconPrefabList[1], new Vector3(this.base_2.position.x, this.base_2.position.y, this.base_2.position.z), Quaternion.identity, this.base_2);
+            clone = Instantiate(weaponIconPrefabList[1], this.base_2.position, Quaternion.identity, this.base_2);
             clone.name = primaryWeapons[1];
             if (this.primary_base_2_text != null)
             {
@@ -484,7 +483,7 @@ public class WeaponsUI : MonoBehaviour
         if (weaponIconPrefabList.Count > 0)
         {
             this.secondary_base_1.gameObject.SetActive(true);
-            clone = Instantiate(weaponIconPrefabList[0], new Vector3(this.secondary_base_1.position.x, this.secondary_base_1.position.y, this.secondary_base_1.position.z), Quaternion.identity, this.secondary_base_1);
+            clone = Instantiate(weaponIconPrefabList[0], this.secondary_base_1.position, Quaternion.identity, this.secondary_base_1);
             clone.name = secondaryWeapons[0];
             if (this.secondary_base_1_text != null)
             {
@@ -500,7 +499,7 @@ public class WeaponsUI : MonoBehaviour
         if (weaponIconPrefabList.Count > 1)
         {
             this.secondary_base_2.gameObject.SetActive(true);
-            clone = Instantiate(weaponIconPrefabList[1], new Vector3(this.secondary_base_2.position.x, this.secondary_base_2.position.y, this.secondary_base_2.position.z), Quaternion.identity, this.secondary_base_2);
+            clone = Instantiate(weaponIconPrefabList[1], this.secondary_base_2.position, Quaternion.identity, this.secondary_base_2);
             clone.name = secondaryWeapons[1];
             if (this.secondary_base_2_text != null)
             {
@@ -517,7 +516,7 @@ public class WeaponsUI : MonoBehaviour
         if (weaponIconPrefabList.Count > 2)
         {
             this.secondary_base_3.gameObject.SetActive(true);
-            clone = Instantiate(weaponIconPrefabList[2], new Vector3(this.secondary_base_3.position.x, this.secondary_base_3.position.y, this.secondary_base_3.position.z), Quaternion.identity, this.secondary_base_3);
+            clone = Instantiate(weaponIconPrefabList[2], this.secondary_base_3.position, Quaternion.identity, this.secondary_base_3);
             clone.name = secondaryWeapons[2];
             if (this.secondary_base_3_text != null)
             {
@@ -692,17 +691,17 @@ public class WeaponsUI : MonoBehaviour
         }
     }
 
-    private void UpdateCount(Weapon wParam)
+    private void UpdateCount(Weapon weapon)
     {
-        if (wParam != null && this.countList != null && this.countList.Count > 0)
+        if (weapon != null && this.countList != null && this.countList.Count > 0)
         {
             foreach (Text text in this.countList)
             {
                 if (text != null)
                 {
-                    if (text.name.Equals(wParam.Name))
+                    if (text.name.Equals(weapon.Name))
                     {
-                        text.text = wParam.Count.ToString();
+                        text.text = weapon.Count.ToString();
                     }
                 }
             }

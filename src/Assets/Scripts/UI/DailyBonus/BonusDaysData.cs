@@ -98,7 +98,7 @@ public class BonusDaysData
         }
     }
 
-    public void UpdatNotificationeDates()
+    public void UpdateNotificationDates()
     {
         Save("next_notification = '" + DateTime.Now.AddSeconds(NotificationSeconds).ToString("o", CultureInfo.InvariantCulture) + "'");
     }

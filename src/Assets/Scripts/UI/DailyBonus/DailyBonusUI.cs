@@ -91,22 +91,22 @@ public class DailyBonusUI : PopupBase
         yield return new WaitForSeconds(0.5f);
 
         var count = rewardData.Keys.Count;
-        var anims = new List<RectTransform>();
+        var rewardItems = new List<RectTransform>();
         Dictionary<string, object> analyticsDict = new Dictionary<string, object>();
         analyticsDict.Add("level", GameData.Instance.UserLevel);
         analyticsDict.Add("version", Application.version);
         for (var i = 0; i < count; i++)
         {
-            var rt = Instantiate(rewardsTransform.gameObject, rewardsTransform.transform.parent);
-            anims.Add(rt.GetComponent<RectTransform>());
-            rt.SetActive(true);
+            var rewardObject = Instantiate(rewardsTransform.gameObject, rewardsTransform.parent);
+            rewardItems.Add(rewardObject.GetComponent<RectTransform>());
+            rewardObject.SetActive(true);
 
             var giveAwayName = rewardData.Keys.ElementAt(i);
             var quantity = rewardData.Values.ElementAt(i).ToString();
 
-            var clone = rt.GetComponentInChildren<UnityArmatureComponent>();
+            var armatureComponent = rewardObject.GetComponentInChildren<UnityArmatureComponent>();
 
-            var anim = clone.armature.animation;
+            var anim = armatureComponent.armature.animation;
 
             if(giveAwayName == "Kamikaze Bee")
             {
@@ -121,15 +121,15 @@ public class DailyBonusUI : PopupBase
 
             analyticsDict.Add(giveAwayName, quantity);
 
-            rt.GetComponentInChildren<Text>().text = quantity;
+            rewardObject.GetComponentInChildren<Text>().text = quantity;
 
-            extraHidingPool.Add(rt.transform);
-            rt.SetActive(false);
+            extraHidingPool.Add(rewardObject.transform);
+            rewardObject.SetActive(false);
         }
 
-        if (anims.Count == 1)
+        if (rewardItems.Count == 1)
         {
-            var first = anims[0];
+            var first = rewardItems[0];
             first.gameObject.SetActive(true);
             first.DOScale(Vector3.zero, 0);
 
@@ -141,9 +141,9 @@ public class DailyBonusUI : PopupBase
             }
         }
 
-        if (anims.Count == 2)
+        if (rewardItems.Count == 2)
         {
-            var first = anims[0];
+            var first = rewardItems[0];
             first.gameObject.SetActive(true);
             first.DOScale(Vector3.zero, 0);
 
@@ -156,7 +156,7 @@ public class DailyBonusUI : PopupBase
 
             yield return new WaitForSeconds(0.5f);
 
-            var second = anims[1];
+            var second = rewardItems[1];
             second.gameObject.SetActive(true);
             second.DOScale(Vector3.zero, 0);
 
@@ -168,9 +168,9 @@ public class DailyBonusUI : PopupBase
             }
         }
 
-        if (anims.Count == 3)
+        if (rewardItems.Count == 3)
         {
-            var first = anims[0];
+            var first = rewardItems[0];
             first.gameObject.SetActive(true);
             first.DOScale(Vector3.zero, 0);
 
@@ -183,7 +183,7 @@ public class DailyBonusUI : PopupBase
 
             yield return new WaitForSeconds(0.5f);
 
-            var second = anims[1];
+            var second = rewardItems[1];
             second.gameObject.SetActive(true);
             second.DOScale(Vector3.zero, 0);
 
@@ -196,7 +196,7 @@ public class DailyBonusUI : PopupBase
 
             yield return new WaitForSeconds(0.5f);
 
-            var third = anims[2];
+            var third = rewardItems[2];
             third.gameObject.SetActive(true);
             third.DOScale(Vector3.zero, 0);
 

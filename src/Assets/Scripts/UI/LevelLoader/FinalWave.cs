@@ -29,8 +29,8 @@ public class FinalWave : MonoBehaviour
         EnemyManager.FinalWave += OnFinalWaveGenerated;
         PauseUI.REPLAY += OnGameRaplayHandler;
         PauseUI.SHOW_MAIN_MENU += OnShowMainMenuHandler;
-        MainChar.GameLose += OnGameWinHandler;
-        MainChar.GameWin += OnGameWinHandler;
+        MainChar.GameLose += OnRoundOverHandler;
+        MainChar.GameWin += OnRoundOverHandler;
     }
 
     /// <summary>
@@ -53,7 +53,7 @@ public class FinalWave : MonoBehaviour
     /// Raises the game win handler event.
     /// </summary>
     /// <param name="mainChar">Main character</param>
-    protected virtual void OnGameWinHandler(MainChar mainChar)
+    protected virtual void OnRoundOverHandler(MainChar mainChar)
     {
         AutoClose();
     }
@@ -130,8 +130,8 @@ public class FinalWave : MonoBehaviour
         PauseUI.REPLAY -= OnGameRaplayHandler;
         PauseUI.SHOW_MAIN_MENU -= OnShowMainMenuHandler;
 
-        MainChar.GameWin -= OnGameWinHandler;
-        MainChar.GameLose -= OnGameWinHandler;
+        MainChar.GameWin -= OnRoundOverHandler;
+        MainChar.GameLose -= OnRoundOverHandler;
 
         if (_armatureComponent.HasEventListener(DragonBones.EventObject.LOOP_COMPLETE))
         {

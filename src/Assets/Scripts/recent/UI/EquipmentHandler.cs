@@ -83,8 +83,8 @@ public class EquipmentHandler : MonoBehaviour
         if (_armatureComponent == null)
             _armatureComponent = briefcaseButton.GetComponentInChildren<UnityArmatureComponent>();
 
-        if (!_armatureComponent.HasEventListener("loopComplete"))
-            _armatureComponent.AddEventListener("loopComplete", AnimationEventHandler);
+        if (!_armatureComponent.HasEventListener(EventObject.LOOP_COMPLETE))
+            _armatureComponent.AddEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
 
         animator = _armatureComponent.armature.animation;
 
@@ -135,7 +135,7 @@ public class EquipmentHandler : MonoBehaviour
             briefcaseButton.interactable = false;
             animator.Play("3 Hourly_Static", -1);
             CancelInvoke("PlayReadyAnim");
-            BonusDaysData.Instance.UpdatNotificationeDates();
+            BonusDaysData.Instance.UpdateNotificationDates();
         }
 
     }
@@ -415,17 +415,17 @@ public class EquipmentHandler : MonoBehaviour
 
                     WeaponsManager.Instance.ParseMainCharWeapons();
 
-                    string[] rows = WeaponsManager.Instance.MainCharWeapons;
+                    string[] weaponNames = WeaponsManager.Instance.MainCharWeapons;
 
-                    foreach (string row in rows)
+                    foreach (string weaponName in weaponNames)
                     {
-                        if (row != null)
+                        if (weaponName != null)
                         {
-                            Weapon weapon = WeaponsManager.Instance.GetWeaponByName(row);
+                            Weapon weapon = WeaponsManager.Instance.GetWeaponByName(weaponName);
                             if (weapon != null)
                             {
                                 if (weapon.IsPrimary)
-                                    itemList.Add(row);
+                                    itemList.Add(weaponName);
                             }
 
                         }
@@ -471,7 +471,7 @@ public class EquipmentHandler : MonoBehaviour
                 {
                     if (itemList[i] != null)
                     {
-                        Button button = Instantiate(equipButton, content) as Button;
+                        Button button = Instantiate(equipButton, content);
                         button.name = itemList[i];
                         button.GetComponent<Animator>().Play(itemList[i]);
                         button.GetComponent<CardEquipButton>().Initialize(this);
@@ -495,9 +495,7 @@ public class EquipmentHandler : MonoBehaviour
 
     private void RemoveContent()
     {
-        UnityEngine.Transform transform = content.transform;
-
-        foreach (UnityEngine.Transform child in transform)
+        foreach (UnityEngine.Transform child in content)
         {
             Destroy(child.gameObject);
         }
@@ -516,7 +514,7 @@ public class EquipmentHandler : MonoBehaviour
     public void OnDestroy()
     {
         if (_armatureComponent != null)
-            _armatureComponent.RemoveEventListener("loopComplete", AnimationEventHandler);
+            _armatureComponent.RemoveEventListener(EventObject.LOOP_COMPLETE, AnimationEventHandler);
         SlotsButton.Equiped -= OnSlotButtonEquipHandler;
         RootUI.TIMER_TICK -= OnTimerTickHandler;
 

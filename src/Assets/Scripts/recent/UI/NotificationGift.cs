@@ -23,7 +23,7 @@ public class NotificationGift : MonoBehaviour
     [SerializeField]
     public List<GameObject> cardFlipObjects;
 
-    private int sequence = 0;
+    private int cardIndex = 0;
 
     private EquipmentHandler equipmentHandler;
 
@@ -44,7 +44,7 @@ public class NotificationGift : MonoBehaviour
 
         animator = _armatureComponent.armature.animation;
 
-        sequence = 0;
+        cardIndex = 0;
     }
 
     public void Close()
@@ -74,7 +74,7 @@ public class NotificationGift : MonoBehaviour
 
             animator = _armatureComponent.armature.animation;
 
-            sequence = 0;
+            cardIndex = 0;
             foreach (GameObject go in cardFlipObjects)
             {
                 go.SetActive(false);
@@ -90,18 +90,18 @@ public class NotificationGift : MonoBehaviour
 
     private void GenerateAndMoveCard()
     {
-        GameObject go = cardFlipObjects[sequence];
-        go.gameObject.SetActive(true);
+        GameObject go = cardFlipObjects[cardIndex];
+        go.SetActive(true);
 
         RectTransform rt = go.GetComponent<RectTransform>();
-        rt.position = _armatureComponent.gameObject.transform.position;
+        rt.position = _armatureComponent.transform.position;
 
         Button button = go.GetComponent<Button>();
 
         button.interactable = false;
 
         UnityArmatureComponent armatureComponent = go.GetComponentInChildren<UnityArmatureComponent>();
-        DragonBones.Animation animator = armatureComponent.animation;
+        DragonBones.Animation cardAnimator = armatureComponent.animation;
 
 
 
@@ -114,14 +114,14 @@ public class NotificationGift : MonoBehaviour
 
         Vector2 target = new Vector2(0, 150);
 
-        if (sequence == 1)
+        if (cardIndex == 1)
         {
             target = new Vector2(300, 150);
-            animator.Play("Ads", 1);
+            cardAnimator.Play("Ads", 1);
         }
         else
         {
-            animator.Play("Back", 1);
+            cardAnimator.Play("Back", 1);
         }
 
         rt.DOAnchorPos(target, moveTime).OnComplete(() =>
@@ -135,16 +135,16 @@ public class NotificationGift : MonoBehaviour
 
     private void OnButtonClickHandler()
     {
-        Button button = cardFlipObjects[sequence].GetComponent<Button>();
+        Button button = cardFlipObjects[cardIndex].GetComponent<Button>();
 
         button.interactable = false;
 
         button.onClick.RemoveAllListeners();
 
-        UnityArmatureComponent armatureComponent = cardFlipObjects[sequence].GetComponentInChildren<UnityArmatureComponent>();
-        DragonBones.Animation animator = armatureComponent.animation;
+        UnityArmatureComponent armatureComponent = cardFlipObjects[cardIndex].GetComponentInChildren<UnityArmatureComponent>();
+        DragonBones.Animation cardAnimator = armatureComponent.animation;
 
-        if (sequence == 0)
+        if (cardIndex == 0)
         {
             if (rewardData != null)
             {
@@ -153,7 +153,7 @@ public class NotificationGift : MonoBehaviour
                     string result = rewardData["Coins"].ToString();
 
                     currentTextField.text = result;
-                    animator.Play("Coins", 1);
+                    cardAnimator.Play("Coins", 1);
                     closeButton.interactable = false;
 
                     SaveRewards("Coins", int.Parse(result));
@@ -165,7 +165,7 @@ public class NotificationGift : MonoBehaviour
 
                         rt.DOAnchorPosX(-300, 0.25f).SetDelay(0.75f).OnComplete(() =>
                         {
-                            sequence++;
+                            cardIndex++;
                             GenerateAndMoveCard();
                         });
                     }
@@ -197,8 +197,8 @@ public class NotificationGift : MonoBehaviour
         closeButton.interactable = true;
         if (result == ShowResult.Finished)
         {
-            UnityArmatureComponent armatureComponent = cardFlipObjects[sequence].GetComponentInChildren<UnityArmatureComponent>();
-            DragonBones.Animation animator = armatureComponent.animation;
+            UnityArmatureComponent armatureComponent = cardFlipObjects[cardIndex].GetComponentInChildren<UnityArmatureComponent>();
+            DragonBones.Animation cardAnimator = armatureComponent.animation;
 
             int itemIndex = UnityEngine.Random.Range(1, rewardData.Keys.Count);
 
@@ -209,11 +209,11 @@ public class NotificationGift : MonoBehaviour
 
             if (giveAwayName == "Kamikaze Bee")
             {
-                animator.Play("KamikazeBee", 1);
+                cardAnimator.Play("KamikazeBee", 1);
             }
             else
             {
-                animator.Play(giveAwayName, 1);
+                cardAnimator.Play(giveAwayName, 1);
             }
 
             string rewardText = rewardData[giveAwayName].ToString();
