@@ -155,26 +155,25 @@ public class GameWinUI : PopupBase
     protected override void Shown()
     {
         base.Shown();
-        int s = 0;
-        Node n = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
-        Vector2 bonus = n.RoundEndData.GetBonusCoins(mainCharHealth);
-        s = (int)bonus.y;
-        int b = (int)bonus.x;
-        b = n.Cleared == true ? b / GameData.Instance.ReplayCoinsDevider : b;
+        Node node = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
+        Vector2 coinsAndStars = node.RoundEndData.GetBonusCoins(mainCharHealth);
+        int stars = (int)coinsAndStars.y;
+        int bonusCoins = (int)coinsAndStars.x;
+        bonusCoins = node.Cleared == true ? bonusCoins / GameData.Instance.ReplayCoinsDevider : bonusCoins;
         if (starAnimation != null)
-            starAnimation.SetInteger("param", s);
+            starAnimation.SetInteger("param", stars);
 
-        this.bonus.TextValue = this.bonus.TextValue + b;
+        bonus.TextValue = bonus.TextValue + bonusCoins;
         this.bonus.UpdateText();
-        total.TextValue = total.TextValue + b;
+        total.TextValue = total.TextValue + bonusCoins;
         total.UpdateText();
 
 
         GameData.Instance.Coins += total.TextValue;
 
-		print ("got stars: "+s+", bonus: "+b+", total "+total.TextValue+", game Coins: "+GameData.Instance.Coins);
+		print ("got stars: "+stars+", bonus: "+bonusCoins+", total "+total.TextValue+", game Coins: "+GameData.Instance.Coins);
 
-        updateDB(true,s);
+        updateDB(true,stars);
 
     }
     /// <summary>
@@ -189,9 +188,7 @@ public class GameWinUI : PopupBase
 
 
 
-        string appAction = cleared == true ? "gameWin" : "gameLose";
-        string content = appAction;
-        string customEventName = content;
+        string customEventName = cleared == true ? "gameWin" : "gameLose";
         var customEventData = new Dictionary<string, object>();
         customEventData.Add("level", RootUI.selectedLevel);
         customEventData.Add("potions", GameData.Instance.Potions);
@@ -312,7 +309,7 @@ public class GameWinUI : PopupBase
             customEventData.Add("level", RootUI.selectedLevel);
             customEventData.Add("potions", GameData.Instance.Potions);
             customEventData.Add("coins", GameData.Instance.Coins);
-            customEventData.Add("coinsEarned", (int)(total.TextValue / 2));
+            customEventData.Add("coinsEarned", total.TextValue / 2);
             customEventData.Add("version",Application.version);
             Analytics.CustomEvent(customEventName, customEventData);
         }
@@ -466,12 +463,12 @@ public class GameWinUI : PopupBase
         /// <summary>
         /// Initializes a new instance of the <see cref="GameWinUI+FancyText"/> class.
         /// </summary>
-        /// <param name="rect">Rect.</param>
-        public FancyText(Image rect)
+        /// <param name="image">Image.</param>
+        public FancyText(Image image)
         {
-            canvasGroup = rect.GetComponent<CanvasGroup>();
-            image = rect;
-            this.rect = image.rectTransform;
+            canvasGroup = image.GetComponent<CanvasGroup>();
+            this.image = image;
+            rect = image.rectTransform;
             this.finalPos = this.rect.anchoredPosition;
 
             int side = Random.Range(0,2);

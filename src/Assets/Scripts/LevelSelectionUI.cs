@@ -45,9 +45,9 @@ public class LevelSelectionUI : MonoBehaviour
     [SerializeField]
     ScrollRect Scroller;
     /// <summary>
-    /// The time.
+    /// The scroll duration.
     /// </summary>
-    float time = .5f;
+    float scrollDuration = .5f;
     /// <summary>
     /// The worlds.
     /// </summary>
@@ -135,9 +135,7 @@ public class LevelSelectionUI : MonoBehaviour
     public void ShareViaWhatsApp()
     {
         //Do not change text displayed
-        string content = "Share";
-
-        string customEventName = content;
+        string customEventName = "Share";
         var customEventData = new Dictionary<string, object>();
 
         customEventData.Add("level", GameData.Instance.UserLevel);
@@ -160,9 +158,7 @@ public class LevelSelectionUI : MonoBehaviour
     public void ShareViaFacebook()
     {
         //Do not change text displayed
-        string content = "Share";
-
-        string customEventName = content;
+        string customEventName = "Share";
         var customEventData = new Dictionary<string, object>();
 
         customEventData.Add("level", GameData.Instance.UserLevel);
@@ -200,9 +196,7 @@ public class LevelSelectionUI : MonoBehaviour
         GameData.Instance.Coins += 3000;
         GameData.Instance.CodeShared = true;
 
-        string content = "ShareFinished";
-
-        string customEventName = content;
+        string customEventName = "ShareFinished";
         var customEventData = new Dictionary<string, object>();
 
         customEventData.Add("level", GameData.Instance.UserLevel);
@@ -222,10 +216,10 @@ public class LevelSelectionUI : MonoBehaviour
         if (tgl.isOn && tgl.IsInteractable())
         {
             string[] names = tgl.name.Split('_');
-            int n = int.Parse(names[1]);
-            if (currentWorld != n)
+            int world = int.Parse(names[1]);
+            if (currentWorld != world)
             {
-                InitializeUI(n);
+                InitializeUI(world);
 
             }
         }
@@ -261,25 +255,25 @@ public class LevelSelectionUI : MonoBehaviour
         InitializeNodeData();
         ParseNodes();
 
-        int val = currentLevel % 16;
+        int levelInWorld = currentLevel % 16;
         if (currentWorld == 1 && currentLevel >= 16)
         {
-            val = 16;
+            levelInWorld = 16;
         }
         if (currentWorld == 2 && currentLevel >= 32)
         {
-            val = 16;
+            levelInWorld = 16;
         }
-        int pos = (-500 - ((val - 3) * gap));
+        int pos = (-500 - ((levelInWorld - 3) * gap));
 
-        if (val > 2)
+        if (levelInWorld > 2)
         {
-            Content.DOAnchorPosX(pos, time).OnComplete(()=> {
+            Content.DOAnchorPosX(pos, scrollDuration).OnComplete(()=> {
             });
         }
         else
         {
-            Content.DOAnchorPosX(0, time).OnComplete(()=> {
+            Content.DOAnchorPosX(0, scrollDuration).OnComplete(()=> {
             });
         }
 

@@ -185,9 +185,9 @@ public class ShopInfoPanel : MonoBehaviour
 					}
 
 					/// checks if a weapon's current quantity is max or not
-					bool upgradeQuantity = weapon.CanUpgradeCount;
+					bool canUpgradeQuantity = weapon.CanUpgradeCount;
 
-					if (upgradeQuantity)
+					if (canUpgradeQuantity)
 					{
 						buyCostText.text = weapon.RequiredCoinsForAmmoCountChange.ToString();
 					}
@@ -196,7 +196,7 @@ public class ShopInfoPanel : MonoBehaviour
 						buyTitleText.text = string.Empty;
 						buyCostText.text = "0";
 					}
-					DisplayButton(state, weapon.RequiredCoinsForAmmoCountChange, weapon.RequiredCoinsForLevelupgrade, !upgradeQuantity);
+					DisplayButton(state, weapon.RequiredCoinsForAmmoCountChange, weapon.RequiredCoinsForLevelupgrade, !canUpgradeQuantity);
 				}
 				ShowInfo(categorie, itemName, weapon.SubTitle, countText, weapon.CurrentLevel, weapon.Description);				
 				break;
@@ -399,8 +399,8 @@ public class ShopInfoPanel : MonoBehaviour
 				}
 
 				/// Qunatity upgrade check for (max)
-				bool upgradeQuantity = weapon.CanUpgradeCount;
-				if (upgradeQuantity)
+				bool canUpgradeQuantity = weapon.CanUpgradeCount;
+				if (canUpgradeQuantity)
 				{
 					buyCostText.text = weapon.RequiredCoinsForAmmoCountChange.ToString();
 				}
@@ -410,7 +410,7 @@ public class ShopInfoPanel : MonoBehaviour
 					buyCostText.text = "0";
 				}
 				
-				DisplayButton(state, weapon.RequiredCoinsForAmmoCountChange, weapon.RequiredCoinsForLevelupgrade, !upgradeQuantity);
+				DisplayButton(state, weapon.RequiredCoinsForAmmoCountChange, weapon.RequiredCoinsForLevelupgrade, !canUpgradeQuantity);
 				ShowInfo(_categorie, _itemName, weapon.SubTitle, weapon.Count.ToString(), weapon.CurrentLevel, weapon.Description);
 			}
 			else
@@ -490,8 +490,8 @@ public class ShopInfoPanel : MonoBehaviour
 			ShowInfo(_categorie, _itemName, weapon.SubTitle, counttext, weapon.CurrentLevel, weapon.Description);
 			
 			/// Qunatity upgrade check for (max)
-			bool upgradeQuantity = weapon.CanUpgradeCount;
-			if (upgradeQuantity)
+			bool canUpgradeQuantity = weapon.CanUpgradeCount;
+			if (canUpgradeQuantity)
 			{
 				buyCostText.text = weapon.RequiredCoinsForAmmoCountChange.ToString();
 			}
@@ -531,7 +531,7 @@ public class ShopInfoPanel : MonoBehaviour
 			{
 				state = ButtonState.OnlyBuy;
 			}
-			DisplayButton(state, int.Parse(buyCostText.text), weapon.RequiredCoinsForLevelupgrade, !upgradeQuantity);
+			DisplayButton(state, int.Parse(buyCostText.text), weapon.RequiredCoinsForLevelupgrade, !canUpgradeQuantity);
 		}
 		else
 		{

@@ -60,7 +60,7 @@ public class TutorialHandler : MonoBehaviour
     /// <summary>
     /// Shows the overlay at a world position; a given transform is shown inside it (the last one only).
     /// </summary>
-    public void DisplayUI(int id, Vector3 pos, Transform parent = null)
+    public void DisplayUI(int id, Vector3 pos, Transform attachment = null)
     {
         Transform overlay = SetOverlay(id, true);
         if (overlay == null)
@@ -69,14 +69,14 @@ public class TutorialHandler : MonoBehaviour
         }
 
         overlay.position = pos;
-        if (parent != null)
+        if (attachment != null)
         {
             if (attached != null)
             {
                 Destroy(attached.gameObject);
             }
-            attached = parent;
-            parent.SetParent(overlay, true);
+            attached = attachment;
+            attachment.SetParent(overlay, true);
         }
     }
 

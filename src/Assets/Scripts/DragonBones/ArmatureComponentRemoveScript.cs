@@ -30,8 +30,8 @@ public class ArmatureComponentRemoveScript : MonoBehaviour
         this.destroyAfterState = destroyAfterState;
         _armatureComponent = GetComponent<UnityArmatureComponent>();
 
-        HudUI.GAME_PAUSED += new HudUIEvent(OnGamePausedHandler);
-        PauseUI.GAME_UN_PAUSED += new PauseUIEvent (OnGameUnPausedHandler);
+        HudUI.GAME_PAUSED += OnGamePausedHandler;
+        PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
     }
 
     void Start()
@@ -104,8 +104,8 @@ public class ArmatureComponentRemoveScript : MonoBehaviour
 
     void OnDestroy()
     {
-        HudUI.GAME_PAUSED -= new HudUIEvent(OnGamePausedHandler);
-        PauseUI.GAME_UN_PAUSED -= new PauseUIEvent (OnGameUnPausedHandler);
+        HudUI.GAME_PAUSED -= OnGamePausedHandler;
+        PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
 
         if (_armatureComponent != null)
         {

@@ -109,16 +109,16 @@ public class Splash : MonoBehaviour {
 			{
 				if (row["extra"] != null)
 				{
-					Dictionary<string, object> all =(Dictionary<string, object>) Json.Deserialize(row["extra"].ToString());
-					if (all.ContainsKey("secondary_weapon") && all["secondary_weapon"] != null )
+					Dictionary<string, object> extra =(Dictionary<string, object>) Json.Deserialize(row["extra"].ToString());
+					if (extra.ContainsKey("secondary_weapon") && extra["secondary_weapon"] != null )
 					{
 						int currentLevel = 0;
-						Dictionary<string, object> secondary_weapon =(Dictionary<string, object>)all["secondary_weapon"];
-						if (secondary_weapon != null && secondary_weapon.ContainsKey("current_level")  )
+						Dictionary<string, object> secondaryWeapon =(Dictionary<string, object>)extra["secondary_weapon"];
+						if (secondaryWeapon != null && secondaryWeapon.ContainsKey("current_level")  )
 						{
 							currentLevel = shotgunCurrentLevel;
-							secondary_weapon["current_level"] = currentLevel.ToString();
-							string modifiedExtra = Json.Serialize(all);
+							secondaryWeapon["current_level"] = currentLevel.ToString();
+							string modifiedExtra = Json.Serialize(extra);
 							sql = "update " + table + " set extra = '"+SqlValue(modifiedExtra)+"' where id = '1'";
 							database.ExecuteNonQuery(sql);
 						}
@@ -218,7 +218,7 @@ public class Splash : MonoBehaviour {
 		{
 			modifiedSql = modifiedSql + column +" = '"+SqlValue(row[column])+"',";
 		}
-		modifiedSql = modifiedSql.TrimEnd(new char[1]{','});
+		modifiedSql = modifiedSql.TrimEnd(',');
 		queries.Add(modifiedSql);
 		return queries;
 	}
@@ -244,7 +244,7 @@ public class Splash : MonoBehaviour {
 			}
 			index++;
 		}
-		modifiedSql = modifiedSql.TrimEnd(new char[1]{','});
+		modifiedSql = modifiedSql.TrimEnd(',');
 		queries.Add(modifiedSql);
 		return queries;
 	}
@@ -270,7 +270,7 @@ public class Splash : MonoBehaviour {
 			}
 			index++;
 		}
-		modifiedSql = modifiedSql.TrimEnd(new char[1]{','});
+		modifiedSql = modifiedSql.TrimEnd(',');
 		queries.Add(modifiedSql);
 		return queries;
 	}
@@ -289,14 +289,14 @@ public class Splash : MonoBehaviour {
 			string modifiedSql 		 = "UPDATE "+table+" SET currentLevel = '"+SqlValue(row["currentLevel"])+"' , counts = '"+SqlValue(row["counts"])+"' where id='"+SqlValue(row["id"])+"'";
 			if (row["extra"] != null)
 			{
-				Dictionary<string, object>all =(Dictionary<string, object>) Json.Deserialize(row["extra"].ToString());
-				if (all.ContainsKey("secondary_weapon") && all["secondary_weapon"] != null )
+				Dictionary<string, object> extra =(Dictionary<string, object>) Json.Deserialize(row["extra"].ToString());
+				if (extra.ContainsKey("secondary_weapon") && extra["secondary_weapon"] != null )
 				{
 					int currentLevel = 0;
-					Dictionary<string, object> secondary_weapon =(Dictionary<string, object>)all["secondary_weapon"];
-					if (secondary_weapon != null && secondary_weapon.ContainsKey("current_level")  )
+					Dictionary<string, object> secondaryWeapon =(Dictionary<string, object>)extra["secondary_weapon"];
+					if (secondaryWeapon != null && secondaryWeapon.ContainsKey("current_level")  )
 					{
-						currentLevel = Convert.ToInt32(secondary_weapon["current_level"]);
+						currentLevel = Convert.ToInt32(secondaryWeapon["current_level"]);
 						shotgunCurrentLevel = currentLevel;
 					}
 				}
@@ -313,8 +313,8 @@ public class Splash : MonoBehaviour {
 
 		string table 	= "Unlocked_Weapon";
 		string sql		= "select * from " + table;
-		DataTable dtGameSettings = database.ExecuteQuery(sql);
-		List<DataRow> rows		 = dtGameSettings.Rows;
+		DataTable dtUnlockedWeapons = database.ExecuteQuery(sql);
+		List<DataRow> rows		 = dtUnlockedWeapons.Rows;
 		int index				 = 0;
 		foreach(DataRow row in rows)
 		{

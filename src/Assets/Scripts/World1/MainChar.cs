@@ -458,10 +458,10 @@ public class MainChar : MonoBehaviour
         coins = RootUI.cleared ? coins / GameData.Instance.ReplayCoinsDevider : coins;
 
         RoundCoins += coins;
-        CallBackScript call = MessagePool.Instance.GetPooledObject();
-        call.transform.position = data.Position;
+        CallBackScript coinMessage = MessagePool.Instance.GetPooledObject();
+        coinMessage.transform.position = data.Position;
         string message = coins.ToString();
-        call.Tween(message);
+        coinMessage.Tween(message);
 
         bonusEarned += coins;
         if (GameData.Instance.IsVibrationOn)
@@ -547,19 +547,19 @@ public class MainChar : MonoBehaviour
         StopAllCoroutines();
     }
 
-    void OnEnemyCharacterKilledHandler(IEnemyCharacter enemy, Weapon weapon, Vector3 Position)
+    void OnEnemyCharacterKilledHandler(IEnemyCharacter enemy, Weapon weapon, Vector3 position)
     {
         enemyKilled++;
-        DetectMultiKill(weapon, Position);
+        DetectMultiKill(weapon, position);
         int coins = RootUI.cleared ? (enemy.Coins / GameData.Instance.ReplayCoinsDevider) : enemy.Coins;
         coinsEarned +=  coins;
         RoundCoins += coins;
-        CallBackScript call = MessagePool.Instance.GetPooledObject();
-        if (call != null)
+        CallBackScript coinMessage = MessagePool.Instance.GetPooledObject();
+        if (coinMessage != null)
         {
-            call.transform.position = Position;
+            coinMessage.transform.position = position;
             string message = coins.ToString();
-            call.Tween(message);
+            coinMessage.Tween(message);
         }
 
         if (enemyKilled >= EnemyManager.Instance.TotalEnemy)
@@ -574,7 +574,7 @@ public class MainChar : MonoBehaviour
 
     }
 
-    void DetectMultiKill(Weapon weapon, Vector3 Position)
+    void DetectMultiKill(Weapon weapon, Vector3 position)
     {
         if (weapon != null)
         {
@@ -583,7 +583,7 @@ public class MainChar : MonoBehaviour
                 case "Shotgun":
                 case "Kamikaze Bee":
                 case "Moltov":
-                    multikillData.Add(weapon, Position);
+                    multikillData.Add(weapon, position);
                     break;
             }
         }
@@ -923,8 +923,7 @@ public class MainChar : MonoBehaviour
         }
         else if (current_weapon.Equals("Handgun") && hudUI.QuiverCounter > 0)
         {
-            Bullet blt = null;
-            blt = CreateArrow(angle);
+            Bullet blt = CreateArrow(angle);
             if (blt.Weapon.Count > 0)
             {
                 blt.Throw(new Vector2(force.x, force.y), angle, mousePos.x);
@@ -940,8 +939,7 @@ public class MainChar : MonoBehaviour
         }
         else if (current_weapon.Equals("Sniper") && hudUI.QuiverCounter > 0)
         {
-            Bullet blt = null;
-            blt = CreateArrow(angle, true);
+            Bullet blt = CreateArrow(angle, true);
             if (blt.Weapon.Count > 0)
             {
                 blt.Throw(new Vector2(force.x, force.y), angle, mousePos.x);
@@ -956,8 +954,7 @@ public class MainChar : MonoBehaviour
         }
         else if (current_weapon.Equals("GrenadeLauncher") && hudUI.QuiverCounter > 0)
         {
-            Projectile blt = null;
-            blt = CreateProjectileBullet(angle);
+            Projectile blt = CreateProjectileBullet(angle);
             if (blt.Weapon.Count > 0)
             {
                 blt.Throw(mousePos);
@@ -1050,11 +1047,11 @@ public class MainChar : MonoBehaviour
     {
         totalHealth -= enemy.Damage;
 
-        Node n = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
-        if (totalHealth < 30 && !n.Cleared && n.PlayedCount > 0 && !healthGiven)
+        Node node = NodesManager.Instance.GetNodeById(RootUI.selectedLevel);
+        if (totalHealth < 30 && !node.Cleared && node.PlayedCount > 0 && !healthGiven)
         {
             WeaponsUI ui = FindObjectOfType<WeaponsUI>();
-            ui.GenerateGiveAwayWeaponHolder("Health", n.HealthOnReplay);
+            ui.GenerateGiveAwayWeaponHolder("Health", node.HealthOnReplay);
             healthGiven = true;
         }
 
