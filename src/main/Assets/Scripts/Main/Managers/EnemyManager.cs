@@ -163,20 +163,20 @@ public class EnemyManager : MonoBehaviour
             Penguin.PenguinFreezed += OnPenguineFreez;
             HudUI.GAME_PAUSED += OnGamePausedHandler;
             PauseUI.GAME_UN_PAUSED += OnGameUnPausedHandler;
-            TutorialHandler.TUTORIAL_START += OnTutorialStartHandler;
-            TutorialHandler.TUTORIAL_END += OnTutorialStartHandler;
+            TutorialHandler.TUTORIAL_START += OnTutorialStateHandler;
+            TutorialHandler.TUTORIAL_END += OnTutorialStateHandler;
 			_instance = this;
 			DontDestroyOnLoad(this);
 		}
 	}
 
     /// <summary>
-    /// Ons the tutorial start handler.
+    /// Stops the spawning while a tutorial pauses the game, and starts it again after.
     /// </summary>
-    /// <param name="PauseGamePlay">If set to <c>true</c> pause GamePlay</param>
-    void OnTutorialStartHandler(bool PauseGamePlay)
+    /// <param name="pauseGamePlay">If set to <c>true</c> pause GamePlay</param>
+    void OnTutorialStateHandler(bool pauseGamePlay)
     {
-        if(PauseGamePlay)
+        if(pauseGamePlay)
         {
             StopCoroutine("GenerateEnemy");
         }
@@ -742,8 +742,8 @@ public class EnemyManager : MonoBehaviour
         Penguin.PenguinFreezed -= OnPenguineFreez;
         HudUI.GAME_PAUSED -= OnGamePausedHandler;
         PauseUI.GAME_UN_PAUSED -= OnGameUnPausedHandler;
-        TutorialHandler.TUTORIAL_START -= OnTutorialStartHandler;
-        TutorialHandler.TUTORIAL_END -= OnTutorialStartHandler;
+        TutorialHandler.TUTORIAL_START -= OnTutorialStateHandler;
+        TutorialHandler.TUTORIAL_END -= OnTutorialStateHandler;
     }
 }
 
